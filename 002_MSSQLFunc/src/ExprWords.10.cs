@@ -12,9 +12,9 @@ namespace MSSQLFunc
         {
             TDBNativeExpression xExpr = (TDBNativeExpression)Expr;
 
-            string s = ConceptTools.UpStr(xExpr.ExprWord.Name.Trim());
+            string s = ConceptTools_UpStr(xExpr.ExprWord.Name.Trim());
 
-            if (ParserState == TParserState.tpsCalcResult)
+            if (ParserState == TParserState.psCalculate)
             {
                 object Value = GetFormContext2(Expr, true);
 
@@ -32,7 +32,7 @@ namespace MSSQLFunc
                     return;
                 }
 
-                if (!ConceptTools.IsNumeric(Customer))
+                if (!ConceptTools_IsNumeric(Customer))
                 {
                     xExpr.Result = 0;
                     return;
@@ -59,10 +59,10 @@ namespace MSSQLFunc
                 int ToYear = 0;
                 int ToMonth = 0;
 
-                CalcARGAB(ARGA, ARGB, out FromYear,
-                              out FromMonth,
-                              out ToYear,
-                              out ToMonth);
+                __CalcARGAB(ARGA, ARGB, ref FromYear,
+                              ref FromMonth,
+                              ref ToYear,
+                              ref ToMonth);
 
                 string ValueChoosedFrom = string.Empty;
 
@@ -76,7 +76,7 @@ namespace MSSQLFunc
                         return;
                     }
 
-                    ValueChoosedFrom = ConceptTools.StripQuotes(Value.ToString());
+                    ValueChoosedFrom = ConceptTools_StripQuotes(Value.ToString());
                 }
 
                 ValueChoosedFrom = ValueChoosedFrom.Replace(".", "-").Replace("'", "''");
@@ -130,7 +130,7 @@ namespace MSSQLFunc
 
                   if (s == "DMOOTS")
                     SQL = SQL + " AND AvailableFromDate = CAST(" +
-                          ConceptTools.Qx(xExpr.GetValues(3)) +
+                          ConceptTools_Qx(xExpr.GetValues(3)) +
                           " AS DATETIME) ORDER BY ToValue ";
 
                 xExpr.Result = ValueToDBFLT8(xExpr.Handle, SQL, xExpr.ExprWord, false);
@@ -142,7 +142,7 @@ namespace MSSQLFunc
                 CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(2));
 
                 if (s == "DMOOTS")
-                    CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtDateTime, xExpr.GetExprValueTypes(3));
+                    CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(3));
             }
         } // _MOOTS
 
@@ -153,9 +153,9 @@ namespace MSSQLFunc
         {
             TDBNativeExpression xExpr = (TDBNativeExpression)Expr;
 
-            string s = ConceptTools.UpStr(xExpr.ExprWord.Name.Trim());
+            string s = ConceptTools_UpStr(xExpr.ExprWord.Name.Trim());
 
-            if (ParserState == TParserState.tpsCalcResult)
+            if (ParserState == TParserState.psCalculate)
             {
                 object CustomerAndSerialNumber = GetFormContext2(Expr, true);
 
@@ -178,7 +178,7 @@ namespace MSSQLFunc
                     return;
                 }
 
-                if (!ConceptTools.IsNumeric(Numerator))
+                if (!ConceptTools_IsNumeric(Numerator))
                     throw new Exception(String.Format(ParseConstants.S_InvalidVar,
                       Numerator, "коефициент", "NUMERATOR"));
 
@@ -207,17 +207,17 @@ namespace MSSQLFunc
                 char DelimeterChar = ' ';
 
                 List<string> vars = new List<string>();
-                int varsCount = DecodeANPRxOutput(CustomerAndSerialNumber, out DelimeterChar, out vars);
+                int varsCount = __DecodeANPRxOutput(CustomerAndSerialNumber, ref DelimeterChar, ref vars);
 
                 if (varsCount < 2)
                     throw new Exception(String.Format(ParseConstants.S_VarCountErr,
                       GetFormContext2Name(Expr), 2, varsCount));
 
-                if (!ConceptTools.IsNumeric(vars[0].Trim()))
+                if (!ConceptTools_IsNumeric(vars[0].Trim()))
                     throw new Exception(String.Format(ParseConstants.S_InvalidVar,
                       vars[0], "Код на контрагент", GetFormContext2Name(Expr)));
 
-                if (!ConceptTools.IsNumeric(vars[1].Trim()))
+                if (!ConceptTools_IsNumeric(vars[1].Trim()))
                     throw new Exception(String.Format(ParseConstants.S_InvalidVar,
                       vars[1], "Сериен номер", GetFormContext2Name(Expr)));
 
@@ -246,10 +246,10 @@ namespace MSSQLFunc
                 int ToYear = 0;
                 int ToMonth = 0;
 
-                CalcARGAB(ARGA, ARGB, out FromYear,
-                              out FromMonth,
-                              out ToYear,
-                              out ToMonth);
+                __CalcARGAB(ARGA, ARGB, ref FromYear,
+                              ref FromMonth,
+                              ref ToYear,
+                              ref ToMonth);
 
                 string ValueChoosedFrom = string.Empty;
 
@@ -263,7 +263,7 @@ namespace MSSQLFunc
                         return;
                     }
 
-                    ValueChoosedFrom = ConceptTools.StripQuotes(Value.ToString());
+                    ValueChoosedFrom = ConceptTools_StripQuotes(Value.ToString());
                 }
 
                 ValueChoosedFrom = ValueChoosedFrom.Replace(".", "-").Replace("'", "''");
@@ -315,7 +315,7 @@ namespace MSSQLFunc
 
                   if (s == "DSOPL")
                     SQL = SQL + " AND AvailableFromDate = CAST(" +
-                          ConceptTools.Qx(xExpr.GetValues(3)) +
+                          ConceptTools_Qx(xExpr.GetValues(3)) +
                           " AS DATETIME) ORDER BY ToValue ";
 
                 int NFP = ValueDBINT(xExpr.Handle, SQL, xExpr.ExprWord, false);
@@ -345,7 +345,7 @@ namespace MSSQLFunc
                           " FROM BasePriceListDates WITH (NOLOCK) " +
                           " WHERE SerialNumber = " + vars[1].Trim() + " AND" +
                           " DatePriceList = " +
-                          " CAST(" + ConceptTools.Qx(xExpr.GetValues(3)) + " AS DATETIME) "; break;
+                          " CAST(" + ConceptTools_Qx(xExpr.GetValues(3)) + " AS DATETIME) "; break;
                 }
 
                 double SalePriceOfMats = ValueToDBFLT8(xExpr.Handle, SQL, xExpr.ExprWord, false);
@@ -363,7 +363,7 @@ namespace MSSQLFunc
                 CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(2));
 
                 if (s == "DSOPL")
-                    CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtDateTime, xExpr.GetExprValueTypes(3));
+                    CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(3));
             }
         } // _SOPL
 
@@ -373,7 +373,7 @@ namespace MSSQLFunc
         {
             TDBNativeExpression xExpr = (TDBNativeExpression)Expr;
 
-            if (ParserState == TParserState.tpsCalcResult)
+            if (ParserState == TParserState.psCalculate)
             {
                 object Value = GetFormContext2(Expr, true);
 
@@ -397,7 +397,7 @@ namespace MSSQLFunc
                     throw new Exception(String.Format(ParseConstants.S_InvalidParamValue,
                       ARGA, "ARGA", xExpr.ExprWord.Name));
 
-                if (!ConceptTools.IsInteger(IdNumber))
+                if (!ConceptTools_IsInteger(IdNumber))
                     throw new Exception(String.Format(ParseConstants.S_InvalidVar,
                       IdNumber, "InvoicesHead.IdNumber", GetFormContext2Name(Expr)));
 
@@ -425,9 +425,9 @@ namespace MSSQLFunc
         {
             TDBNativeExpression xExpr = (TDBNativeExpression)Expr;
 
-            string s = ConceptTools.UpStr(xExpr.ExprWord.Name.Trim());
+            string s = ConceptTools_UpStr(xExpr.ExprWord.Name.Trim());
 
-            if (ParserState == TParserState.tpsCalcResult)
+            if (ParserState == TParserState.psCalculate)
             {
                 string WhoIs = string.Empty;
 
@@ -453,17 +453,17 @@ namespace MSSQLFunc
                 char DelimeterChar = ' ';
 
                 List<string> vars = new List<string>();
-                int varsCount = DecodeANPRxOutput(Value, out DelimeterChar, out vars);
+                int varsCount = __DecodeANPRxOutput(Value, ref DelimeterChar, ref vars);
 
                 if (varsCount < 2)
                     throw new Exception(String.Format(ParseConstants.S_VarCountErr,
                       WhoIs, 2, varsCount));
 
-                if (!ConceptTools.IsInteger(vars[0].Trim()))
+                if (!ConceptTools_IsInteger(vars[0].Trim()))
                     throw new Exception(String.Format(ParseConstants.S_InvalidVar,
                       vars[0], "RabatGroup", WhoIs));
 
-                if (!ConceptTools.IsInteger(vars[1].Trim()))
+                if (!ConceptTools_IsInteger(vars[1].Trim()))
                     throw new Exception(String.Format(ParseConstants.S_InvalidVar,
                       vars[1], "GroupReduction/ShopGroup", WhoIs));
 
@@ -485,7 +485,7 @@ namespace MSSQLFunc
                         return;
                     }
 
-                    ValueChoosedFrom = ConceptTools.StripQuotes(Value.ToString());
+                    ValueChoosedFrom = ConceptTools_StripQuotes(Value.ToString());
                 }
 
                 ValueChoosedFrom = ValueChoosedFrom.Replace(".", "-").Replace("'", "''");
@@ -507,14 +507,14 @@ namespace MSSQLFunc
                                   " ORDER BY AvailableFromDate DESC) ";
                 else
                     if ((s == "KPTO") || (s == "KSTO"))
-                        SQL = SQL + "  AND AvailableFromDate = " + ConceptTools.Qx(xExpr.GetValues(0));
+                        SQL = SQL + "  AND AvailableFromDate = " + ConceptTools_Qx(xExpr.GetValues(0));
 
                 xExpr.Result = ValueToDBFLT8(xExpr.Handle, SQL, xExpr.ExprWord, false);
             }
             else
             {
                 if ((s == "KPTO") || (s == "KSTO"))
-                    CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtDateTime, xExpr.GetExprValueTypes(0));
+                    CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(0));
             }
         } // CalcGroupRebate
 
@@ -523,7 +523,7 @@ namespace MSSQLFunc
         {
             TDBNativeExpression xExpr = (TDBNativeExpression)Expr;
 
-            string s = ConceptTools.UpStr(xExpr.ExprWord.Name.ToUpper().Trim());
+            string s = ConceptTools_UpStr(xExpr.ExprWord.Name.ToUpper().Trim());
 
             char PrefixOne = s[0];
 
@@ -543,7 +543,7 @@ namespace MSSQLFunc
 
             string PrefixOwner = s.Substring(2, 3);
 
-            if (ParserState == TParserState.tpsCalcResult)
+            if (ParserState == TParserState.psCalculate)
             {
                 object Value = null;
 
@@ -567,7 +567,7 @@ namespace MSSQLFunc
                     xObjectCode = Convert.ToString(((object[])Value)[1]);
                     xDateToSeekFor = Convert.ToString(((object[])Value)[2]).Replace("'", "''");
 
-                    if (!ConceptTools.IsNumeric(xIDY) || ((xObjectCode != string.Empty) && !ConceptTools.IsNumeric(xObjectCode)))
+                    if (!ConceptTools_IsNumeric(xIDY) || ((xObjectCode != string.Empty) && !ConceptTools_IsNumeric(xObjectCode)))
                     {
                         xExpr.Result = 0;
                         return;
@@ -584,7 +584,7 @@ namespace MSSQLFunc
                             xExpr.Result = 0;
                             return;
                         }
-                        ValueChoosedFrom = ConceptTools.StripQuotes(Value.ToString());
+                        ValueChoosedFrom = ConceptTools_StripQuotes(Value.ToString());
                         ValueChoosedFrom = ValueChoosedFrom.Replace(".", "-").Replace("'", "''");
                     }
 
@@ -622,7 +622,7 @@ namespace MSSQLFunc
                                       " WHERE AvailableFromDate <= '" + xDateToSeekFor + "' " +
                                       " ORDER BY AvailableFromDate DESC) ";
                     else
-                        SQL = SQL + " CAST(" + ConceptTools.Qx(xExpr.GetValues(0)) + " AS DATETIME) ";
+                        SQL = SQL + " CAST(" + ConceptTools_Qx(xExpr.GetValues(0)) + " AS DATETIME) ";
 
                     if (xObjectCode == string.Empty)
                         SQL = SQL + " AND Partner = " + xIDY;
@@ -639,17 +639,17 @@ namespace MSSQLFunc
                     char DelimeterChar = ' ';
 
                     List<string> vars = new List<string>();
-                    int varsCount = DecodeANPRxOutput(Value, out DelimeterChar, out vars);
+                    int varsCount = __DecodeANPRxOutput(Value, ref DelimeterChar, ref vars);
 
                     if (varsCount < 2)
                         throw new Exception(String.Format(ParseConstants.S_VarCountErr,
                           GetFormContextName(Table), 2, varsCount));
 
-                    if (!ConceptTools.IsInteger(vars[0].Trim()))
+                    if (!ConceptTools_IsInteger(vars[0].Trim()))
                         throw new Exception(String.Format(ParseConstants.S_InvalidVar,
                           vars[0], "Код на контрагент", GetFormContextName(Table)));
 
-                    if (!ConceptTools.IsInteger(vars[1].Trim()))
+                    if (!ConceptTools_IsInteger(vars[1].Trim()))
                         throw new Exception(String.Format(ParseConstants.S_InvalidVar,
                           vars[1], "Код на обект", GetFormContextName(Table)));
 
@@ -675,7 +675,7 @@ namespace MSSQLFunc
                                       " WHERE AvailableFromDate <= '" + ValueChoosedFrom + "' " +
                                       " ORDER BY AvailableFromDate DESC) ";
                     else
-                        SQL = SQL + " CAST(" + ConceptTools.Qx(xExpr.GetValues(0)) + " AS DATETIME) ";
+                        SQL = SQL + " CAST(" + ConceptTools_Qx(xExpr.GetValues(0)) + " AS DATETIME) ";
 
                     SQL = SQL + " AND Partner = " + vars[0].Trim() + " AND ObjectCode = " + vars[1].Trim();
                 }
@@ -689,7 +689,7 @@ namespace MSSQLFunc
                         return;
                     }
 
-                    if (!ConceptTools.IsNumeric(IDY))
+                    if (!ConceptTools_IsNumeric(IDY))
                         throw new Exception(String.Format(ParseConstants.S_InvalidVar,
                           IDY, "Id", GetFormContextName(Table)));
 
@@ -709,7 +709,7 @@ namespace MSSQLFunc
                                       " WHERE AvailableFromDate <= '" + ValueChoosedFrom + "' " +
                                       " ORDER BY AvailableFromDate DESC) ";
                     else
-                        SQL = SQL + " CAST(" + ConceptTools.Qx(xExpr.GetValues(0)) + " AS DATETIME)";
+                        SQL = SQL + " CAST(" + ConceptTools_Qx(xExpr.GetValues(0)) + " AS DATETIME)";
 
                     SQL = SQL + " AND " + Filter + " = " + IDY.Trim();
                 }
@@ -720,7 +720,7 @@ namespace MSSQLFunc
             }
 
             if (PrefixOne == 'K')
-                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtDateTime, xExpr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(0));
         } // _DMOTS
     }
 }

@@ -15,7 +15,7 @@ namespace MSSQLFunc
 					TDBNativeExpression _Expr = (TDBNativeExpression)Expr;
 					String SName = ConceptTools_UpStr(_Expr.ExprWord.Name.Trim());
 					
-					if(ParserState == TParserState.Exec)
+					if(ParserState == TParserState.psCalculate)
 					{
 						// TOOTS and DTOOTS take the turnover kind as argument 0; any other word
 						// bound here takes a date string first and the kind as argument 1,
@@ -84,12 +84,12 @@ namespace MSSQLFunc
 						if(SName == "TOOTS" || SName == "DTOOTS")
 						{
 							// чернова компилация
-							CommonProcs.CompatibileTypes(_Expr.ExprWord, TExprValueType.DBInt32s, _Expr.GetExprValueTypes(0));
+							CommonProcs.CompatibileTypes(_Expr.ExprWord, TExprValueType.evtInteger, _Expr.GetExprValueTypes(0));
 						}
 						else
 						{
-							CommonProcs.CompatibileTypes(_Expr.ExprWord, TExprValueType.String, _Expr.GetExprValueTypes(0));
-							CommonProcs.CompatibileTypes(_Expr.ExprWord, TExprValueType.DBInt32s, _Expr.GetExprValueTypes(1));
+							CommonProcs.CompatibileTypes(_Expr.ExprWord, TExprValueType.evtString, _Expr.GetExprValueTypes(0));
+							CommonProcs.CompatibileTypes(_Expr.ExprWord, TExprValueType.evtInteger, _Expr.GetExprValueTypes(1));
 						}
 					}
 				}
@@ -99,7 +99,7 @@ namespace MSSQLFunc
 				{
 					// Only the execution pass reads the context; the compile pass has no argument
 					// types to check.
-					if(ParserState == TParserState.Exec)
+					if(ParserState == TParserState.psCalculate)
 					{						
 						TDBNativeExpression _Expr = (TDBNativeExpression)Expr;										
 						_Expr.Result = GetFormContext0("CTCCONTEXT", Expr, true);
@@ -109,7 +109,7 @@ namespace MSSQLFunc
 				// PAVIH
 				public static void _PAVIH(TExpression Expr, TParserState ParserState)
 				{
-					if(ParserState == TParserState.Exec)
+					if(ParserState == TParserState.psCalculate)
 					{						
 						TDBNativeExpression _Expr = (TDBNativeExpression)Expr;							
 						
@@ -143,7 +143,7 @@ namespace MSSQLFunc
 					// invoice head.
 					int Attr = (int)_Expr.GetValues(0);
 					
-					if(ParserState == TParserState.Exec)
+					if(ParserState == TParserState.psCalculate)
 					{
 						int HeadID;
 						String SrcTable;
@@ -178,7 +178,7 @@ namespace MSSQLFunc
 					else
 					{
 						// чернова компилация
-						CommonProcs.CompatibileTypes(_Expr.ExprWord, TExprValueType.DBInt32s, _Expr.GetExprValueTypes(0));
+						CommonProcs.CompatibileTypes(_Expr.ExprWord, TExprValueType.evtInteger, _Expr.GetExprValueTypes(0));
 						// Only 1 (article voucher) and 2 (invoice) are valid values.
 						if(Attr < 1 || Attr > 2)
 							throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, Attr, "ARGA", _Expr.ExprWord.Name));								
@@ -188,7 +188,7 @@ namespace MSSQLFunc
 				// AVPDK, AVPVDK, AVPK_, AVPCDK, AVPCVDK, AVPCK_, AVPMDK, AVPMVDK, AVPMK_
 				public static void _Group639(TExpression Expr, TParserState ParserState)
 				{									
-					if(ParserState == TParserState.Exec)
+					if(ParserState == TParserState.psCalculate)
 					{						
 						TDBNativeExpression _Expr = (TDBNativeExpression)Expr;
 						// Both IDs are formatted into the SQL as doubles; integral values print
@@ -213,7 +213,7 @@ namespace MSSQLFunc
 				// IHLCNC, IHLCCP, IHLCPP, IHLCMP
 				public static void _InvoiceLeaseContract(TExpression Expr, TParserState ParserState)
 				{
-					if(ParserState == TParserState.Exec)
+					if(ParserState == TParserState.psCalculate)
 					{						
 						TDBNativeExpression _Expr = (TDBNativeExpression)Expr;
 						// The invoice ID from context must be a boxed int or the cast throws.
@@ -239,7 +239,7 @@ namespace MSSQLFunc
 				// IIVHSST, AIVHSST
 				public static void _StoreSum(TExpression Expr, TParserState ParserState)
 				{									
-					if(ParserState == TParserState.Exec)
+					if(ParserState == TParserState.psCalculate)
 					{						
 						TDBNativeExpression _Expr = (TDBNativeExpression)Expr;					
 						// The context must be an object array of at least three boxed ints:
@@ -276,7 +276,7 @@ namespace MSSQLFunc
 					// For example "IPINT" becomes "PINT" after upper-casing; the first character
 					// of that is the table letter and the remainder "INT" is the field kind.
 					SName = SName.Substring(1, SName.Length-1).ToUpper();
-					if(ParserState == TParserState.Exec)
+					if(ParserState == TParserState.psCalculate)
 					{
 						int idx = (int)_Expr.GetValues(0);
 						// Most field kinds allow indexes 1..5; FN allows 1..20.
@@ -550,14 +550,14 @@ namespace MSSQLFunc
 					else
 					{
 						// чернова компилация
-						CommonProcs.CompatibileTypes(_Expr.ExprWord, TExprValueType.DBInt32s, _Expr.GetExprValueTypes(0));
+						CommonProcs.CompatibileTypes(_Expr.ExprWord, TExprValueType.evtInteger, _Expr.GetExprValueTypes(0));
 					}	
 				}
 
 				// NUMPARTNER
 				public static void _GroupY_1(TExpression Expr, TParserState ParserState)
 				{
-					if(ParserState == TParserState.Exec)
+					if(ParserState == TParserState.psCalculate)
 					{
 						TDBNativeExpression _Expr = (TDBNativeExpression)Expr;
 						// идентификатора на обекта
@@ -584,7 +584,7 @@ namespace MSSQLFunc
 				// PERCENTRABQUAN
 				public static void _GroupY_2(TExpression Expr, TParserState ParserState)
 				{
-					if(ParserState == TParserState.Exec)
+					if(ParserState == TParserState.psCalculate)
 					{						
 						TDBNativeExpression _Expr = (TDBNativeExpression)Expr;
 						// The argument is unboxed as int first and then narrowed; values above the
@@ -607,7 +607,7 @@ namespace MSSQLFunc
 				{
 					TDBNativeExpression _Expr = (TDBNativeExpression)Expr;
 					String SName = ConceptTools_UpStr(_Expr.ExprWord.Name.Trim());
-					if(ParserState == TParserState.Exec)
+					if(ParserState == TParserState.psCalculate)
 					{
 						object ContextVar = GetFormContext2(Expr, true);
 						if(ContextVar ==null)
@@ -698,7 +698,7 @@ namespace MSSQLFunc
 						if(SName == "DMKO")
 						{
 							// чернова компилация
-							CommonProcs.CompatibileTypes(_Expr.ExprWord, TExprValueType.String, _Expr.GetExprValueTypes(0));
+							CommonProcs.CompatibileTypes(_Expr.ExprWord, TExprValueType.evtString, _Expr.GetExprValueTypes(0));
 						}
 
 					}

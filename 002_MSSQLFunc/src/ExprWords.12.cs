@@ -17,7 +17,7 @@ namespace MSSQLFunc
         {
             TDBNativeExpression Exp = (TDBNativeExpression)Expr;
             string RName = ConceptTools_UpStr(Expr.ExprWord.Name.Trim());
-            if (ParserState == TParserState.Compile)
+            if (ParserState == TParserState.psCalculate)
             {
                 object Num = GetFormContext2(Expr, true);
                 if (Num == null)
@@ -87,7 +87,7 @@ namespace MSSQLFunc
             }
             else
                 if (RName == "DKOPL")
-                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.Int, Expr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.evtString, Expr.GetExprValueTypes(0));
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace MSSQLFunc
         /// </summary>
         public static void _RSTU(TExpression Expr, TParserState ParserState)
         {
-            if (ParserState == TParserState.Compile)
+            if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr;
                 string RName = ConceptTools_UpStr(Expr.ExprWord.Name.Trim());
@@ -148,7 +148,7 @@ namespace MSSQLFunc
 
         public static void InvoiceKind(TExpression Expr, TParserState ParserState)
         {
-            if (ParserState == TParserState.Compile)
+            if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr;
                 object DDS = GetFormContext("INVOICESHEAD", Expr, true);
@@ -174,7 +174,7 @@ namespace MSSQLFunc
         /// </summary>
         public static void _KRow(TExpression Expr, TParserState ParserState)
         {
-            if (ParserState == TParserState.Compile)
+            if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr;
                 // Starts as false, so a missing or non-array KROW context returns false.
@@ -233,7 +233,7 @@ namespace MSSQLFunc
         /// </summary>
         public static void _InvGroup_V1G1(TExpression Expr, TParserState ParserState)
         {
-            if (ParserState == TParserState.Compile)
+            if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr;
                 string FieldName = ConceptTools_UpStr(Expr.ExprWord.Name.Trim());
@@ -300,7 +300,7 @@ namespace MSSQLFunc
         /// </summary>
         public static void _InvGroup_D1(TExpression Expr, TParserState ParserState)
         {
-            if (ParserState == TParserState.Compile)
+            if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr;
                 byte Numer = (byte)(int)Expr.GetValues(0);
@@ -399,7 +399,7 @@ namespace MSSQLFunc
         /// </summary>
         public static void _InvGroup_E1(TExpression Expr, TParserState ParserState)
         {
-            if (ParserState == TParserState.Compile)
+            if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr;
                 byte Numer = (byte)(int)Expr.GetValues(0);
@@ -464,7 +464,7 @@ namespace MSSQLFunc
         /// </summary>
         public static void RowRabatValue(TExpression Expr, TParserState ParserState)
         {
-            if (ParserState == TParserState.Compile)
+            if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr; int Coefficient = 0, RowCoefficient = 0;
                 string RName = ConceptTools_UpStr(Expr.ExprWord.Name.Trim());
@@ -521,7 +521,7 @@ namespace MSSQLFunc
         /// </summary>
         public static void _Inv_Ch(TExpression Expr, TParserState ParserState)
         {
-            if (ParserState == TParserState.Compile)
+            if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr;
                 string RName = ConceptTools_UpStr(Expr.ExprWord.Name.Trim());

@@ -9,13 +9,13 @@ namespace MSSQLFunc
 	    /// <summary>
 	    /// Report-formula function: argA picks the document section and the related record, argB
 	    /// picks which classification field to read, and argC lists the values to test. The fetched
-	    /// number is compared against argC and d.Result becomes true on the first match. In the Run
+	    /// number is compared against argC and d.Result becomes true on the first match. In the psCalculate
 	    /// state the query is built and executed. In any other state only the argument types are
 	    /// checked.
 	    /// </summary>
 	    public static void EvaluateFneExpression(TExpression Expr, TParserState ParserState) {
             var d = (TDBNativeExpression) Expr;
-            if (ParserState == TParserState.Run) {
+            if (ParserState == TParserState.psCalculate) {
                 // argA and argB are cast straight to int, so the parse-time check in the else
                 // branch must have accepted them as integers or this cast throws.
                 var argA = (int) d.GetValues(0);
@@ -1009,11 +1009,11 @@ namespace MSSQLFunc
                 #endregion
 			}
 			else {
-                // Outside Run, only the argument types are validated: argA and argB must be
-                // integers, and argC is checked against the null type.
-                CommonProcs.CompatibileTypes(d.ExprWord, TExprValueType.vtInteger, d.GetExprValueTypes(0));
-                CommonProcs.CompatibileTypes(d.ExprWord, TExprValueType.vtInteger, d.GetExprValueTypes(1));
-                CommonProcs.CompatibileTypes(d.ExprWord, TExprValueType.vtNull, d.GetExprValueTypes(2));
+                // Outside psCalculate, only the argument types are validated: argA and argB must be
+                // integers, and argC must be a value list.
+                CommonProcs.CompatibileTypes(d.ExprWord, TExprValueType.evtInteger, d.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(d.ExprWord, TExprValueType.evtInteger, d.GetExprValueTypes(1));
+                CommonProcs.CompatibileTypes(d.ExprWord, TExprValueType.evtVarArray, d.GetExprValueTypes(2));
 			}
 	    }
     }

@@ -9,9 +9,9 @@ namespace MSSQLFunc
     public static void _PayRecFNE(TExpression Expr, TParserState ParserState)
     {
       // During parsing only the argument types are checked. The database is read only in the
-      // psQuery state.
+      // psCalculate state.
       TDBNativeExpression Expression = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.psQuery)
+      if (ParserState == TParserState.psCalculate)
       {
         Int32 ExprWordCode = (Int32)Expression.GetValues(0);
         Int32 ARGB = (Int32)Expression.GetValues(1);
@@ -96,17 +96,17 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.vtInteger, Expression.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.vtInteger, Expression.GetExprValueTypes(1));
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.vtInteger, Expression.GetExprValueTypes(2));
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.vtArray, Expression.GetExprValueTypes(3));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(2));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtVarArray, Expression.GetExprValueTypes(3));
       }
     }
 
     public static void DocumentDescriptionMatches(TExpression Expr, TParserState ParserState)
     {
       TDBNativeExpression Expression = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.psQuery)
+      if (ParserState == TParserState.psCalculate)
       {
         Expression.Result = false;
         Int32 IdCreditDebit = (Int32)Expression.GetValues(0);
@@ -191,8 +191,8 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.vtInteger, Expression.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.vtString, Expression.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtString, Expression.GetExprValueTypes(1));
         String CreditDebit = (String)Expression.GetValues(1);
         // The side can only be "dt" or "ct", in any case. Anything else is rejected while the
         // formula is being parsed.
@@ -204,7 +204,7 @@ namespace MSSQLFunc
     public static void _VATRecordsHead(TExpression Expr, TParserState ParserState)
     {
       TDBNativeExpression Expression = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.psQuery)
+      if (ParserState == TParserState.psCalculate)
       {
         Byte PropertyCode = 0;
         // The property code is optional. Without it the code stays 0.
@@ -291,7 +291,7 @@ namespace MSSQLFunc
       {
         if (Expression.Count > 0)
         {
-          CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.vtInteger, Expression.GetExprValueTypes(0));
+          CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(0));
           Int32 PropertyCode = (Int32)Expression.GetValues(0);
           // The property code selects one of five numbered columns, so only 1..5 pass when the
           // formula is parsed.
@@ -303,7 +303,7 @@ namespace MSSQLFunc
     public static void _VATRecordsRows(TExpression Expr, TParserState ParserState)
     {
       TDBNativeExpression Expression = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.psQuery)
+      if (ParserState == TParserState.psCalculate)
       {
         Double RecordNumber = Convert.ToDouble(GetFormContext0("VATRECORDSHEADCONTEXT", Expression, true));
         // A row is addressed by the pair of head record number and row number, both taken from the
@@ -338,7 +338,7 @@ namespace MSSQLFunc
       {
         if (Expression.Count > 0)
         {
-          CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.vtInteger, Expression.GetExprValueTypes(0));
+          CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(0));
           Int32 PropertyCode = (Int32)Expression.GetValues(0);
           if (!IsValueInInterval(PropertyCode, 1, 5)) throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, PropertyCode, "ARGA", Expression.ExprWord.Name));
         }
@@ -348,7 +348,7 @@ namespace MSSQLFunc
     // Сумма с учетом амортизации и результата переоценки по внеоборотным активам
     public static void _AmSum(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psQuery)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
 
@@ -370,7 +370,7 @@ namespace MSSQLFunc
     // Сумма с учетом амортизации и результата переоценки по внеоборотным активам по валюте
     public static void _CAmSum(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psQuery)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
 
@@ -388,7 +388,7 @@ namespace MSSQLFunc
 
     public static void _GenDocNCAConcept(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psQuery)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
 
@@ -406,7 +406,7 @@ namespace MSSQLFunc
     // Результат переоценки
     public static void _Reval(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psQuery)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
         // The :PSNCA4ANumber parameter is resolved by Params.ParseSQL before the query is run.

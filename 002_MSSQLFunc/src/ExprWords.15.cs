@@ -18,7 +18,7 @@ namespace MSSQLFunc
 		   TDBNativeExpression dexpr = (TDBNativeExpression)Expr;
 		   int nArg1 = (int)Expr.GetValues(0);  
 		   
-		   if(ParserState == TParserState.psExecute)
+		   if(ParserState == TParserState.psCalculate)
        {
          int nPayRecDoc = Convert.ToInt32(GetFormContext0("PAYRECDOCCONTEXT", dexpr, true));
          int nPayRecTable = Convert.ToInt32(GetFormContext0("PAYRECTABLECONTEXT", dexpr, true));
@@ -246,7 +246,7 @@ namespace MSSQLFunc
 		   TDBNativeExpression dexpr = (TDBNativeExpression)Expr;
 		   int nArg1 = (int)Expr.GetValues(0);  
 		   
-		   if(ParserState == TParserState.psExecute)
+		   if(ParserState == TParserState.psCalculate)
        {
          int nPayRecDoc = Convert.ToInt32(GetFormContext0("PAYRECDOCCONTEXT", dexpr, true));
          int nPayRecTable = Convert.ToInt32(GetFormContext0("PAYRECTABLECONTEXT", dexpr, true));
@@ -458,7 +458,7 @@ namespace MSSQLFunc
 	   public static void _PayRecDirections(TExpression Expr, TParserState ParserState)
 	   {
 		   TDBNativeExpression dexpr = (TDBNativeExpression)Expr;
-		    if (ParserState == TParserState.psExecute)
+		    if (ParserState == TParserState.psCalculate)
 		    {
             // A direct cast rather than Convert, so the context values must already be boxed ints
             // or the cast throws InvalidCastException.
@@ -539,7 +539,7 @@ namespace MSSQLFunc
 	   public static void _PRPTYPE(TExpression Expr, TParserState ParserState)
 	   {		   
 		   TDBNativeExpression dexpr = (TDBNativeExpression)Expr;
-		    if (ParserState == TParserState.psExecute)
+		    if (ParserState == TParserState.psCalculate)
 		    {
                 int docID = (int)GetFormContext0("PAYRECDOCCONTEXT", dexpr, true);
                 int nKindPayDoc = Convert.ToInt32(GetFormContext0("KINDPAYDOCCONTEXT", dexpr, true));
@@ -698,8 +698,8 @@ namespace MSSQLFunc
                }
             else
             {
-               CommonProcs.CompatibileTypes(dexpr.ExprWord, TExprValueType.vtVariant, dexpr.GetExprValueTypes(0));
-               CommonProcs.CompatibileTypes(dexpr.ExprWord, TExprValueType.vtVariant, dexpr.GetExprValueTypes(1));
+               CommonProcs.CompatibileTypes(dexpr.ExprWord, TExprValueType.evtInteger, dexpr.GetExprValueTypes(0));
+               CommonProcs.CompatibileTypes(dexpr.ExprWord, TExprValueType.evtInteger, dexpr.GetExprValueTypes(1));
             
                int nArg1 = (int)Expr.GetValues(0);
                int nArg2 = (int)Expr.GetValues(1);
@@ -723,7 +723,7 @@ namespace MSSQLFunc
 	   public static void _DARPR(TExpression Expr, TParserState ParserState)
 	   {
 		   TDBNativeExpression dexpr = (TDBNativeExpression)Expr;
-		   if(ParserState == TParserState.psExecute)
+		   if(ParserState == TParserState.psCalculate)
        {
          // Form context 2 must supply at least four values, each a boxed int, or the unboxing
          // casts throw.
@@ -738,10 +738,10 @@ namespace MSSQLFunc
 		   }
 		   else
 		   {
-		     CommonProcs.CompatibileTypes(dexpr.ExprWord, TExprValueType.vtVariant, dexpr.GetExprValueTypes(0));
-		     CommonProcs.CompatibileTypes(dexpr.ExprWord, TExprValueType.vtVariant, dexpr.GetExprValueTypes(1));
-		     CommonProcs.CompatibileTypes(dexpr.ExprWord, TExprValueType.vtVariant, dexpr.GetExprValueTypes(2));
-		     CommonProcs.CompatibileTypes(dexpr.ExprWord, TExprValueType.vtVariant, dexpr.GetExprValueTypes(3));
+		     CommonProcs.CompatibileTypes(dexpr.ExprWord, TExprValueType.evtInteger, dexpr.GetExprValueTypes(0));
+		     CommonProcs.CompatibileTypes(dexpr.ExprWord, TExprValueType.evtInteger, dexpr.GetExprValueTypes(1));
+		     CommonProcs.CompatibileTypes(dexpr.ExprWord, TExprValueType.evtInteger, dexpr.GetExprValueTypes(2));
+		     CommonProcs.CompatibileTypes(dexpr.ExprWord, TExprValueType.evtInteger, dexpr.GetExprValueTypes(3));
        }
      }
      
@@ -755,7 +755,7 @@ namespace MSSQLFunc
 	   public static void _PayRecInv(TExpression Expr, TParserState ParserState)
 	   {
 		   TDBNativeExpression dexpr = (TDBNativeExpression)Expr;
-		    if (ParserState == TParserState.psExecute)
+		    if (ParserState == TParserState.psCalculate)
 		    {
 		        // Each of these functions reads one column from the invoice row given by
 		        // PAYRECINVOICESCONTEXT.

@@ -16,7 +16,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression NExpr = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.FunctionCode)
+      if (ParserState == TParserState.psCalculate)
       {
         Int32 Month = Convert.ToInt32(NExpr.GetValues(0));
         String CodeList = Convert.ToString(NExpr.GetValues(1));
@@ -71,8 +71,8 @@ namespace MSSQLFunc
       else
       {
         //Number, InclExclList
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.INTEGER, NExpr.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.STRING, NExpr.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtInteger, NExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtString, NExpr.GetExprValueTypes(1));
 
         Int32 Month = Convert.ToInt32(NExpr.GetValues(0));
         if (!IsValueInInterval(Month, 1, 12))
@@ -90,7 +90,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression NExpr = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.FunctionCode)
+      if (ParserState == TParserState.psCalculate)
       {
         Int32 Month = Convert.ToInt32(NExpr.GetValues(0));
         String CodeList = Convert.ToString(NExpr.GetValues(1));
@@ -148,8 +148,8 @@ namespace MSSQLFunc
       else
       {
         //Number, InclExclList
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.INTEGER, NExpr.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.STRING, NExpr.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtInteger, NExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtString, NExpr.GetExprValueTypes(1));
 
         Int32 Month = Convert.ToInt32(NExpr.GetValues(0));
         if (!IsValueInInterval(Month, 1, 12))
@@ -170,7 +170,7 @@ namespace MSSQLFunc
       */
       TDBNativeExpression NExpr = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.FunctionCode)
+      if (ParserState == TParserState.psCalculate)
       {      
         Int32 Month = Convert.ToInt32(NExpr.GetValues(0));
         String PersonList = Convert.ToString(NExpr.GetValues(1));
@@ -269,8 +269,8 @@ namespace MSSQLFunc
       else
       {
         //Number, InclExclList
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.INTEGER, NExpr.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.STRING, NExpr.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtInteger, NExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtString, NExpr.GetExprValueTypes(1));
 
         Int32 Month = Convert.ToInt32(NExpr.GetValues(0));
         if (!IsValueInInterval(Month, 1, 12))
@@ -288,7 +288,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression NExpr = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.FunctionCode)
+      if (ParserState == TParserState.psCalculate)
       {
         Int32 Month = Convert.ToInt32(NExpr.GetValues(0));
         String CodeList = Convert.ToString(NExpr.GetValues(1));
@@ -334,8 +334,8 @@ namespace MSSQLFunc
       else
       {
         //Number, InclExclList
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.INTEGER, NExpr.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.STRING, NExpr.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtInteger, NExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtString, NExpr.GetExprValueTypes(1));
 
         Int32 Month = Convert.ToInt32(NExpr.GetValues(0));
         if (!IsValueInInterval(Month, 1, 12))
@@ -353,7 +353,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression NExpr = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.FunctionCode)
+      if (ParserState == TParserState.psCalculate)
       {
         Int32 Month = Convert.ToInt32(NExpr.GetValues(0));
         String CodeList = Convert.ToString(NExpr.GetValues(1));
@@ -403,8 +403,8 @@ namespace MSSQLFunc
       else
       {
         //Number, InclExclList
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.INTEGER, NExpr.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.STRING, NExpr.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtInteger, NExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtString, NExpr.GetExprValueTypes(1));
 
         Int32 Month = Convert.ToInt32(NExpr.GetValues(0));
         if (!IsValueInInterval(Month, 1, 12))
@@ -422,7 +422,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression NExpr = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.FunctionCode)
+      if (ParserState == TParserState.psCalculate)
       {      
         Int32 Month = Convert.ToInt32(NExpr.GetValues(0));
         String PersonList = Convert.ToString(NExpr.GetValues(1));
@@ -510,8 +510,8 @@ namespace MSSQLFunc
       else
       {
         //Number, InclExclList
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.INTEGER, NExpr.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.STRING, NExpr.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtInteger, NExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtString, NExpr.GetExprValueTypes(1));
 
         Int32 Month = Convert.ToInt32(NExpr.GetValues(0));
         if (!IsValueInInterval(Month, 1, 12))
@@ -533,7 +533,7 @@ namespace MSSQLFunc
       Int32 Month = Convert.ToInt32(NExpr.GetValues(0));
       Int32 KindPayDoc = Convert.ToInt32(NExpr.GetValues(1));
 
-      if (ParserState == TParserState.FunctionCode)
+      if (ParserState == TParserState.psCalculate)
       {
         String Sign = String.Empty;
 
@@ -607,12 +607,12 @@ namespace MSSQLFunc
       else
       {
 
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.INTEGER, NExpr.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.INTEGER, NExpr.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtInteger, NExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtInteger, NExpr.GetExprValueTypes(1));
 
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.STRING, NExpr.GetExprValueTypes(2));
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.STRING, NExpr.GetExprValueTypes(3));
-        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.STRING, NExpr.GetExprValueTypes(4));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtString, NExpr.GetExprValueTypes(2));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtString, NExpr.GetExprValueTypes(3));
+        CommonProcs.CompatibileTypes(NExpr.ExprWord, TExprValueType.evtString, NExpr.GetExprValueTypes(4));
 
         if (!IsValueInInterval(Month, 1, 12))
           throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, Month,

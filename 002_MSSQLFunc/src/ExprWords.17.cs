@@ -22,8 +22,8 @@ namespace MSSQLFunc
       int ARGA = Convert.ToInt32(parent.GetValues(0));
       int ARGB = Convert.ToInt32(parent.GetValues(1));
 
-      // ParserState == psPrepare
-      if (ParserState == TParserState.psPrepare)
+      // ParserState == psCalculate
+      if (ParserState == TParserState.psCalculate)
       {
         string Sign = string.Empty;
         // YSUMPRINV takes every month up to and including ARGA. MSUMPRINV takes only month ARGA.
@@ -119,11 +119,11 @@ namespace MSSQLFunc
       else
       {
         // Parameter types are checked in the non-prepare state: two integers, then three strings.
-        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evInt, parent.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evInt, parent.GetExprValueTypes(1));
-        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evString, parent.GetExprValueTypes(2));
-        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evString, parent.GetExprValueTypes(3));
-        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evString, parent.GetExprValueTypes(4));
+        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evtInteger, parent.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evtInteger, parent.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evtString, parent.GetExprValueTypes(2));
+        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evtString, parent.GetExprValueTypes(3));
+        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evtString, parent.GetExprValueTypes(4));
         
         // ARGA is a month number, 1 to 12.
         if (!IsValueInInterval(ARGA, 1, 12))
@@ -317,7 +317,7 @@ namespace MSSQLFunc
     /// </summary>
     public static void SupplyArtVchHeadValue(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psPrepare)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression parent = (TDBNativeExpression)Expr;
 
@@ -371,7 +371,7 @@ namespace MSSQLFunc
     /// </summary>
     public static void _SAVR(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psPrepare)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression parent = (TDBNativeExpression)Expr;
 
@@ -423,7 +423,7 @@ namespace MSSQLFunc
 
     public static void SupplyInvoiceHeadValue(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psPrepare)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression parent = (TDBNativeExpression)Expr;
 
@@ -483,7 +483,7 @@ namespace MSSQLFunc
     /// </summary>
     public static void SupplyInvoiceRowValue(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psPrepare)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression parent = (TDBNativeExpression)Expr;
 
@@ -533,7 +533,7 @@ namespace MSSQLFunc
     /// </summary>
     public static void _SuppRows(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psPrepare)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression parent = (TDBNativeExpression)Expr;
 
@@ -570,8 +570,8 @@ namespace MSSQLFunc
 
       int ARGA = (int)parent.GetValues(0);
 
-      // ParserState == psPrepare
-      if (ParserState == TParserState.psPrepare)
+      // ParserState == psCalculate
+      if (ParserState == TParserState.psCalculate)
       {
         parent.Result = false;
 
@@ -631,7 +631,7 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evInt, parent.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evtInteger, parent.GetExprValueTypes(0));
 
         // Only 1 and 2 are valid for ARGA, matching the two columns picked above.
         if (ARGA < 1 || ARGA > 2)
@@ -644,7 +644,7 @@ namespace MSSQLFunc
     /// </summary>
     public static void _KindTC(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psPrepare)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression parent = (TDBNativeExpression)Expr;
 
@@ -706,7 +706,7 @@ namespace MSSQLFunc
     }
     public static void _SPAVIH (TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psPrepare)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression parent = (TDBNativeExpression)Expr;
 
@@ -725,8 +725,8 @@ namespace MSSQLFunc
 
       int ARGA = (int)parent.GetValues(0);
 
-      // ParserState == psPrepare
-      if (ParserState == TParserState.psPrepare)
+      // ParserState == psCalculate
+      if (ParserState == TParserState.psCalculate)
       {
         string expr = ConceptTools_UpStr(parent.ExprWord.Name.Trim());
 
@@ -778,7 +778,7 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evInt, parent.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evtInteger, parent.GetExprValueTypes(0));
 
         // Both values read the same columns from different head tables, so no other value is
         // allowed.
@@ -792,7 +792,7 @@ namespace MSSQLFunc
     /// </summary>
     public static void _Group809(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psPrepare)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression parent = (TDBNativeExpression)Expr;
 

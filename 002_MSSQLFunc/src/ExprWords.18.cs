@@ -11,7 +11,7 @@ namespace MSSQLFunc
     {
         public static void _InvGroup_K(TExpression Expr, TParserState ParserState)
         {
-            if (ParserState == TParserState.psEvaluate)
+            if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression nexpr = (TDBNativeExpression)(object)Expr;
                 // The first argument selects which field to read; any value outside 1..21 throws
@@ -137,7 +137,7 @@ namespace MSSQLFunc
 
         public static void _InvGroup_L(TExpression Expr, TParserState ParserState)
         {
-            if (ParserState == TParserState.psEvaluate)
+            if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression nexpr = (TDBNativeExpression)(object)Expr;
                 byte P1 = (byte)(int)((TExpression)nexpr).GetValues(0);  // 1=ДатаНаФактура, 2=ДатаНаПФ, 3=ДатаНаАРВ, 4=ДатаНаОфертата, 5=Маturity (+ 6-10=ДатаДок1-5/ArtVch)
@@ -310,9 +310,10 @@ namespace MSSQLFunc
             return (value is int) ? (int)value : int.Parse(value.ToString());
         }
 
-        private static double ValueToDBFLT8(SqlConnection conn, string sql, TExprWord ExprWord, bool RaiseExcept)
+        private static double ValueToDBFLT8(SqlConnection conn, string sql, TExprWord ExprWord, bool RaiseExcept, params SqlParameter[] Parameters)
         {
             SqlDataAdapter adapter = new SqlDataAdapter(sql, conn);
+            adapter.SelectCommand.Parameters.AddRange(Parameters);
             DataSet dataSet = new DataSet();
             if (conn.State != ConnectionState.Open)
                 conn.Open();
@@ -807,7 +808,7 @@ namespace MSSQLFunc
                                 try
                                 {
                                     incompatible = false;
-                                    CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.vtInteger, Expr.GetExprValueTypes(argIndex));
+                                    CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.evtInteger, Expr.GetExprValueTypes(argIndex));
                                 }
                                 catch (Exception)
                                 {
@@ -818,11 +819,11 @@ namespace MSSQLFunc
                                 throw new Exception(ParseConstants.rErrIncompatible);
                         }
                         else if (code == 8)
-                            CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.vtString, Expr.GetExprValueTypes(argIndex));
+                            CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.evtString, Expr.GetExprValueTypes(argIndex));
                         else if ((code >= 9 && code <= 11) || code == 15)
-                            CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.vtInteger, Expr.GetExprValueTypes(argIndex));
+                            CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.evtInteger, Expr.GetExprValueTypes(argIndex));
                         else if (code >= 12 && code <= 14)
-                            CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.vtDateTime, Expr.GetExprValueTypes(argIndex));
+                            CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.evtString, Expr.GetExprValueTypes(argIndex));
                     }
                 }
             }
@@ -854,11 +855,11 @@ namespace MSSQLFunc
             {
                 TExpression argument = new TExpression(newExpr, OldExpression.Parser);
                 TExpression oldArgument = OldExpression.GetArguments(paramNumber);
-                argument.ExprWord = oldArgument.ExprWord.GetMemberwiseClone();
+                argument.ExprWord = oldArgument.ExprWord.Clone();
                 argument.Result = OldExpression.GetValues(paramNumber);
                 newExpr.AddArgument(argument);
             }
-            NewEvaluateProc(newExpr, TParserState.psEvaluate);
+            NewEvaluateProc(newExpr, TParserState.psCalculate);
             return newExpr.Result;
         }
     }

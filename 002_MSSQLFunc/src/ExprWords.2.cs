@@ -104,11 +104,43 @@ namespace MSSQLFunc
       __GroupVG("MGKOR2D", Expr, ParserState);
     }
 
+    // Correspondence turnover (groups 203, 204): the sum of one AccDocumentsRows column over the
+    // rows that debit the first account and credit the second. The P forms read one accounting
+    // month and the G forms months 1 through it. PKOR/GKOR use the current accounting month; the
+    // M forms take the month as their first argument, before the two accounts. The suffix picks
+    // the column: RowSum, or the debit or credit value of non-analytic sign 1 or 2.
+    private static void __GroupVG(string code, TExpression Expr, TParserState ParserState)
+    {
+      TDBNativeExpression MsSqlExpr = (TDBNativeExpression)Expr;
+      int first = code[0] == 'M' ? 1 : 0;
+      if (ParserState == TParserState.psCalculate)
+      {
+        int month = first == 1 ? (int)(MsSqlExpr.GetValues(0)) : GetAccMonth(MsSqlExpr);
+        string field = first == 1 ? ConceptTools_RetFieldByConG(code) : ConceptTools_RetFieldByConV(code);
+        string SqlStr = String.Format(
+          "SELECT SUM(r.{0}) AS ResVal FROM AccDocumentsRows r WITH (NOLOCK)" +
+          " INNER JOIN AccDocumentsHead d WITH (NOLOCK) ON d.IdNumber = r.IdNumber" +
+          " WHERE r.AccountDebit = @AccountDebit AND r.AccountCredit = @AccountCredit", field);
+        if (code[first] == 'P')
+          SqlStr += " AND d.AccMonth = @AccMonth";
+        else
+          SqlStr += " AND d.AccMonth >= 1 AND d.AccMonth <= @AccMonth";
+        // No matching row, or a NULL sum, gives 0.
+        MsSqlExpr.Result = ValueToDBFLT8(MsSqlExpr.Handle, SqlStr, MsSqlExpr.ExprWord, false,
+          new SqlParameter("@AccountDebit", ConceptTools_StripQuotes(ConceptTools_UpX(MsSqlExpr.GetValues(first)))),
+          new SqlParameter("@AccountCredit", ConceptTools_StripQuotes(ConceptTools_UpX(MsSqlExpr.GetValues(first + 1)))),
+          new SqlParameter("@AccMonth", month));
+      }
+      else
+        if (first == 1)
+          CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(0));
+    }
+
 
     public static void AccountAnalysisValue(TExpression Expr, TParserState ParserState)
     {
       TDBNativeExpression MsSqlExpr = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.psExecuting)
+      if (ParserState == TParserState.psCalculate)
       {
         object Str = String.Empty;
         int ExprIndex = (int)(MsSqlExpr.GetValues(0));
@@ -159,15 +191,15 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtString, MsSqlExpr.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtString, MsSqlExpr.GetExprValueTypes(1));
       }
     }
 
     public static void NonAnalyticAttribute(TExpression Expr, TParserState ParserState)
     {
       TDBNativeExpression MsSqlExpr = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.psExecuting)
+      if (ParserState == TParserState.psCalculate)
       {
         object Str = String.Empty;
 
@@ -195,15 +227,15 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtString, MsSqlExpr.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtString, MsSqlExpr.GetExprValueTypes(1));
       }
     }
 
     public static void ExchangeRateValue(TExpression Expr, TParserState ParserState)
     {
       TDBNativeExpression MsSqlExpr = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.psExecuting)
+      if (ParserState == TParserState.psCalculate)
       {
         int KindRate = (int)(MsSqlExpr.GetValues(3));
 
@@ -260,10 +292,10 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtString, MsSqlExpr.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(1));
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(2));
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(3));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtString, MsSqlExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(2));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(3));
 
         int KindRate = (int)(MsSqlExpr.GetValues(3));
         if (KindRate < 1 || KindRate > 5)
@@ -275,7 +307,7 @@ namespace MSSQLFunc
     public static void CurrencyQuantity(TExpression Expr, TParserState ParserState)
     {
       TDBNativeExpression MsSqlExpr = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.psExecuting)
+      if (ParserState == TParserState.psCalculate)
       {
         {
           int _BankCode = Convert.ToInt32(MsSqlExpr.GetValues(0));
@@ -297,12 +329,12 @@ namespace MSSQLFunc
         }
       }
       else
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(0));
     }
 
     public static void _ASSUM(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psExecuting)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression MsSqlExpr = (TDBNativeExpression)Expr;
 
@@ -361,8 +393,8 @@ namespace MSSQLFunc
     public static void AnalyticNotEmpty(TExpression Expr, TParserState ParserState)
     {
       TDBNativeExpression MsSqlExpr = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.psDeclaring)
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(0));
+      if (ParserState == TParserState.psCheck)
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(0));
       else
         MsSqlExpr.Result = 0;
     }
@@ -396,7 +428,7 @@ namespace MSSQLFunc
         if (ConceptTools_UpStr(MsSqlExpr.ExprWord.Name).Trim() == _Params[i, 0])
           j = i;
 
-      if (ParserState == TParserState.psExecuting)
+      if (ParserState == TParserState.psCalculate)
       {
         int In01 = 0;
         if (j == 2 || j == 3)
@@ -437,14 +469,14 @@ namespace MSSQLFunc
         if (j > 1)
           endPar = 4;
         for (int i = 0; (i <= endPar); i++)
-          CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(i));
+          CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(i));
       }
     }
 
     public static void _GenericGroupM_FAN(TExpression Expr, TParserState ParserState)
     {
       TDBNativeExpression MsSqlExpr = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.psExecuting)
+      if (ParserState == TParserState.psCalculate)
       {
         Check_FAN_Params('h', MsSqlExpr.GetValues(3), null);
         Check_FAN_Params('h', MsSqlExpr.GetValues(4), null);
@@ -470,27 +502,105 @@ namespace MSSQLFunc
             MsSqlExpr.GetValues(1),
             MsSqlExpr.GetValues(2)
           );
-        AddCondition('h', '1', MsSqlExpr.GetValues(3), null, ref SqlStr);
-        AddCondition('h', '2', MsSqlExpr.GetValues(4), null, ref SqlStr);
-        AddCondition('r', '1', MsSqlExpr.GetValues(5), MsSqlExpr.GetValues(8), ref SqlStr);
-        AddCondition('r', '2', MsSqlExpr.GetValues(6), MsSqlExpr.GetValues(7), ref SqlStr);
+        List<SqlParameter> sqlParams = new List<SqlParameter>();
+        AddCondition('h', '1', MsSqlExpr.GetValues(3), null, ref SqlStr, sqlParams);
+        AddCondition('h', '2', MsSqlExpr.GetValues(4), null, ref SqlStr, sqlParams);
+        AddCondition('r', '1', MsSqlExpr.GetValues(5), MsSqlExpr.GetValues(8), ref SqlStr, sqlParams);
+        AddCondition('r', '2', MsSqlExpr.GetValues(6), MsSqlExpr.GetValues(7), ref SqlStr, sqlParams);
 
-        MsSqlExpr.Result = ValueToDBFLT8(MsSqlExpr.Handle, SqlStr, MsSqlExpr.ExprWord, true);
+        MsSqlExpr.Result = ValueToDBFLT8(MsSqlExpr.Handle, SqlStr, MsSqlExpr.ExprWord, true, sqlParams.ToArray());
         if (MsSqlExpr.ExprWord.IsNull)
           MsSqlExpr.Result = 0;
       }
       else
       {
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(1));
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(2));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(2));
       }
+    }
+
+    // FAN filters, after the coordinates of TCA: arguments 3 and 4 pick the group and the head
+    // (CalcAccAnalysesHead h), arguments 5 and 6 the row and the column (CalcAccAnalysesRows r).
+    // NULL or ALL leaves a coordinate free, a number picks one value and a list ([a, b]) any of
+    // its values. A second number for the row (argument 8) or the column (argument 7) makes the
+    // range from the first value to it.
+    private static List<int> FAN_Values(char kind, object value)
+    {
+      if (value == null || ConceptTools_UpX(value) == "ALL")
+        return null;
+      return IntegerValues(value, kind == 'h' ? "група/глава" : "ред/колона", "FAN");
+    }
+
+    private static void Check_FAN_Params(char kind, object value, object value2)
+    {
+      List<int> values = FAN_Values(kind, value);
+      // A range end is one number and needs one start value.
+      if (FAN_Values(kind, value2) != null && (values == null || values.Count != 1 || value2 is object[]))
+        throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, ConceptTools_UpX(value2), "ред/колона", "FAN"));
+    }
+
+    private static void AddCondition(char kind, char n, object value, object value2, ref string sql, List<SqlParameter> sqlParams)
+    {
+      List<int> values = FAN_Values(kind, value);
+      if (values == null)
+        return;
+      string column = kind == 'h' ? (n == '1' ? "h.GroupId" : "h.IdNumber") : (n == '1' ? "r.RowId" : "r.ColumnId");
+      string name = "@" + kind + n;
+      List<int> values2 = FAN_Values(kind, value2);
+      if (values2 != null)
+      {
+        sql += String.Format("\r\n             AND {0} BETWEEN {1}From AND {1}To", column, name);
+        sqlParams.Add(new SqlParameter(name + "From", values[0]));
+        sqlParams.Add(new SqlParameter(name + "To", values2[0]));
+      }
+      else
+        sql += "\r\n             AND " + InCondition(column, name, values, sqlParams);
+    }
+
+    // Reads a filter argument as integers: a number or numeric text gives one value, a list
+    // ([a, b]) or an ANEList result ("@#$5,8") its items. Anything else throws
+    // S_InvalidParamValue with the given label.
+    private static List<int> IntegerValues(object value, string label, string word)
+    {
+      object[] items;
+      string text = value as string;
+      if (value is object[])
+        items = (object[])value;
+      else if (text != null && text.StartsWith("@#$"))
+        items = text.Substring(3).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+      else
+        items = new object[] { value };
+      List<int> values = new List<int>();
+      foreach (object item in items)
+      {
+        string s = item == null ? "NULL" : ConceptTools_StripQuotes(item.ToString());
+        if (!ConceptTools_IsInteger(s))
+          throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, s, label, word));
+        values.Add(int.Parse(s));
+      }
+      return values;
+    }
+
+    // Gives "column IN (@name_0, @name_1, ...)" with one parameter per value. An empty list
+    // matches no row.
+    private static string InCondition(string column, string name, List<int> values, List<SqlParameter> sqlParams)
+    {
+      if (values.Count == 0)
+        return "1 = 0";
+      string[] names = new string[values.Count];
+      for (int i = 0; i < values.Count; i++)
+      {
+        names[i] = name + "_" + i;
+        sqlParams.Add(new SqlParameter(names[i], values[i]));
+      }
+      return String.Format("{0} IN ({1})", column, String.Join(", ", names));
     }
 
     public static void TurnoverRegisterValue(TExpression Expr, TParserState ParserState)
     {
       TDBNativeExpression MsSqlExpr = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.psExecuting)
+      if (ParserState == TParserState.psCalculate)
       {
         string wAccount = ConceptTools_UpX(MsSqlExpr.GetValues(0));
         wAccount = ConceptTools_StripQuotes(wAccount);
@@ -532,16 +642,16 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(1));
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(2));
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(3));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(2));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(3));
       }
     }
 
     public static void LedgerMonthValue(TExpression Expr, TParserState ParserState)
     {
       TDBNativeExpression MsSqlExpr = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.psExecuting)
+      if (ParserState == TParserState.psCalculate)
       {
         string wordName = ConceptTools_UpStr(MsSqlExpr.ExprWord.Name.Trim());
         int _Year = (int)(MsSqlExpr.GetValues(0));
@@ -614,8 +724,8 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.vtInteger, MsSqlExpr.GetExprValueTypes(3));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(MsSqlExpr.ExprWord, TExprValueType.evtInteger, MsSqlExpr.GetExprValueTypes(3));
       }
 
     }

@@ -16,7 +16,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         // The form context holds the group and head codes as its first two tokens; extra tokens
         // are ignored.
@@ -56,8 +56,8 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(1));
       }
     }
 
@@ -67,7 +67,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         List<string> strings = new List<string>();
         object formContext = GetFormContext2(Ne, true);
@@ -116,8 +116,8 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(1));
       }
     }
 
@@ -127,7 +127,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         object formContext = GetFormContext2(Ne, true);
 
@@ -147,7 +147,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         List<string> strings = new List<string>();
         object formContext = GetFormContext2(Ne, true);
@@ -188,7 +188,7 @@ namespace MSSQLFunc
 
         Ne.Result = ValueToDBFLT8(Ne.Handle, stmt, Ne.ExprWord, false);
       }
-      else CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(0));
+      else CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(0));
     }
 
     /// <summary>Функция P_TOPR - елемент по 4 кода от ОПР и код на елемент
@@ -197,7 +197,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         List<string> strings = new List<string>();
         object formContext = GetFormContext2(Expr, true);
@@ -235,7 +235,7 @@ namespace MSSQLFunc
 
         Ne.Result = ValueToDBFLT8(Ne.Handle, stmt, Ne.ExprWord, false);
       }
-      else CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(0));
+      else CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(0));
     }
 
     /// <summary>Функция P_TOPP - елемент по 4 кода от ОПП и код на елемент
@@ -244,7 +244,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         int RowID = (int)Ne.GetValues(0);
         int FormID = (int)Ne.GetValues(1);
@@ -294,8 +294,8 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(1));
       }
     }
 
@@ -305,7 +305,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         int RowID = (int)Ne.GetValues(0);
         int FormID = (int)Ne.GetValues(1);
@@ -353,8 +353,8 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(1));
       }
     }
 
@@ -364,7 +364,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         // Result is preset to 0 so that an empty context, or a column whose text fails
         // decimal.TryParse, still returns 0.
@@ -439,7 +439,7 @@ namespace MSSQLFunc
         if (decimal.TryParse(strings[Col], out d))
           Ne.Result = d;
       }
-      else CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(0));
+      else CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(0));
     }
 
     /// <summary>Функция FOLDERMONTH - месец на Папката, в която е документа
@@ -448,7 +448,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         // The accounting document context must be present and convertible to an integer; a missing
         // or non-numeric value throws here instead of giving 0.
@@ -486,7 +486,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         int docidnum = Convert.ToInt32(GetFormContext0("ACCDOCCONTEXT", Expr, true));
 
@@ -516,7 +516,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
         Ne.Result = 0;
     }
 
@@ -526,7 +526,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
         Ne.Result = 0;
     }
 
@@ -536,7 +536,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         //Движения по кореспонд. сметки спрямо контекста
         object ctx = GetFormContext2(Ne, true);
@@ -579,7 +579,7 @@ namespace MSSQLFunc
       short f = (short)(int)Ne.GetValues(5);
       short m1 = (short)(int)Ne.GetValues(6);
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         //Бюджетни суми по M,FY,ED1,ED2,F,F1
         int fy = (int)Ne.GetValues(0);
@@ -601,13 +601,13 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(1));
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Decimal, Ne.GetExprValueTypes(2));
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Decimal, Ne.GetExprValueTypes(3));
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(4));
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(5));
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(6));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtExtended, Ne.GetExprValueTypes(2));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtExtended, Ne.GetExprValueTypes(3));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(4));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(5));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(6));
 
         // Range checks for M, F and M1 run only at compile time; run time trusts them because the
         // column name is built from m1 and f.
@@ -624,7 +624,7 @@ namespace MSSQLFunc
     /// </summary>
     public static void _BUDMONTH(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
@@ -655,7 +655,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      // This runs in every parser state, not only Mixed, so the result is set even during type
+      // This runs in every parser state, not only psCalculate, so the result is set even during type
       // checking.
       Ne.Result = ConceptTools_Date2Str(DateTime.Today);
     }
@@ -676,7 +676,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.Mixed)
+      if (ParserState == TParserState.psCalculate)
       {
         int month;
         // With no argument the current month is used. Either way the year is always the current
@@ -689,7 +689,7 @@ namespace MSSQLFunc
         Ne.Result = __FirstDate(month, DateTime.Today.Year);
       }
       else if (Ne.Count == 1)
-        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.Int, Ne.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(0));
     }
   }
 }

@@ -11,7 +11,7 @@ namespace MSSQLFunc
         public static void _LASTDATE(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression cExpression = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.psResult)
+            if (ParserState == TParserState.psCalculate)
             {
                 int _month;
                 // With no argument the current month is used, and the year is always the current
@@ -24,7 +24,7 @@ namespace MSSQLFunc
                 cExpression.Result = __LastDate(_month, DateTime.Today.Year);
             }
             else if (cExpression.Count == 1)
-                CommonProcs.CompatibileTypes(cExpression.ExprWord, TExprValueType.vtInt, cExpression.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(cExpression.ExprWord, TExprValueType.evtInteger, cExpression.GetExprValueTypes(0));
         }
 
         public static void _CURYEAR(TExpression Expr, TParserState ParserState)
@@ -69,7 +69,7 @@ namespace MSSQLFunc
             return ExprWordList;
         }
 
-        private static void AddExprWord(TExprWord ExprWord, string Group, int Tag, bool Enabled)
+        private static void AddExprWord(TExprWord ExprWord, string Group, int Tag, bool Enabled = true)
         {
             // Dictionary.Add throws on a duplicate name, so each word can be registered only once.
             ExprWordList.Add(ExprWord.Name, ExprWord);

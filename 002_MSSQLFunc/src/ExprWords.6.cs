@@ -15,7 +15,7 @@ namespace MSSQLFunc
         public static void StoreRowBaseQuantity(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 double quantity = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT Quantity FROM StoreDocumentsRows WITH (NOLOCK)
@@ -43,7 +43,7 @@ namespace MSSQLFunc
         public static void StoreRowSecondBaseQuantity(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 double quantity = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT SecondQuantity FROM StoreDocumentsRows WITH (NOLOCK)
@@ -61,7 +61,7 @@ namespace MSSQLFunc
         public static void _PriceSDR(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 // Rescales the row price from the row's numerator to the material measure's
                 // numerator, e.g. price 10, row numerator 2, measure numerator 4 gives 5. With the
@@ -81,7 +81,7 @@ namespace MSSQLFunc
         public static void _CPriceSDR(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(@"
             SELECT sdr.CurrencyPrice * sdr.Numerator / m.Numerator
@@ -97,7 +97,7 @@ namespace MSSQLFunc
         public static void _SumSDR(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT MaterialSum FROM StoreDocumentsRows WITH (NOLOCK)
@@ -108,7 +108,7 @@ namespace MSSQLFunc
         public static void _CSumSDR(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT CurrencySum FROM StoreDocumentsRows WITH (NOLOCK)
@@ -119,7 +119,7 @@ namespace MSSQLFunc
         public static void StoreHeadExchangeRate(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT RateOfExchnge FROM StoreDocumentsHead WITH (NOLOCK)
@@ -130,7 +130,7 @@ namespace MSSQLFunc
         public static void _SumSDH(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT TotalSum FROM StoreDocumentsHead WITH (NOLOCK)
@@ -141,7 +141,7 @@ namespace MSSQLFunc
         public static void _CSumSDH(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT CurrencySum FROM StoreDocumentsHead WITH (NOLOCK)
@@ -152,7 +152,7 @@ namespace MSSQLFunc
         public static void _UserFD(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 // The column suffix is taken from the word name: the last character selects the
                 // field number, and the sixth character decides between document number fields (D)
@@ -171,7 +171,7 @@ namespace MSSQLFunc
         public static void _UserFD_SDR(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 string wordName = Expr.ExprWord.Name.Trim().ToUpper();
                 string template = "SELECT {0} FROM StoreDocumentsRows WITH (NOLOCK) WHERE StoreDocId = :STOREDOCUMENTSHEADCONTEXT AND NumberRow = :STOREDOCUMENTSROWSCONTEXT";
@@ -189,7 +189,7 @@ namespace MSSQLFunc
         public static void _Price1Inv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT Price1 FROM MaterialStocks WITH (NOLOCK)
@@ -200,7 +200,7 @@ namespace MSSQLFunc
         public static void _Price2Inv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT Price2 FROM MaterialStocks WITH (NOLOCK)
@@ -211,7 +211,7 @@ namespace MSSQLFunc
         public static void _Price3Inv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT Price3 FROM MaterialStocks WITH (NOLOCK)
@@ -222,7 +222,7 @@ namespace MSSQLFunc
         public static void _RabatInv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT Rabat FROM MaterialStocks WITH (NOLOCK)
@@ -233,7 +233,7 @@ namespace MSSQLFunc
         public static void _OvRtInv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT OverRate FROM MaterialStocks WITH (NOLOCK)
@@ -244,7 +244,7 @@ namespace MSSQLFunc
         public static void _MOvRtInv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT MaxOverRate FROM MaterialStocks WITH (NOLOCK)
@@ -255,7 +255,7 @@ namespace MSSQLFunc
         public static void _VATInv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 string query = @"SELECT PercentVAT FROM FiscalGroups WITH (NOLOCK)
                        WHERE Code = (SELECT FiscalGroup FROM ";
@@ -273,7 +273,7 @@ namespace MSSQLFunc
         public static void _PExcInv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 string query = @"SELECT PercentExcises FROM Excises WITH (NOLOCK)
                        WHERE Code = (SELECT ExciseGroup FROM ";
@@ -289,7 +289,7 @@ namespace MSSQLFunc
         public static void _SExcInv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 string query = @"SELECT SumExcises FROM Excises WITH (NOLOCK)
                        WHERE Code = (SELECT ExciseGroup FROM ";
@@ -305,7 +305,7 @@ namespace MSSQLFunc
         public static void _DutyInv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 string query = @"SELECT PercentDuty FROM Duties WITH (NOLOCK)
                        WHERE Code = (SELECT DutyGroup FROM ";
@@ -321,7 +321,7 @@ namespace MSSQLFunc
         public static void _GrWInv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT GrossWeight FROM MaterialStocks WITH (NOLOCK)
@@ -332,7 +332,7 @@ namespace MSSQLFunc
         public static void _NtWInv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT NetWeight FROM MaterialStocks WITH (NOLOCK)
@@ -343,7 +343,7 @@ namespace MSSQLFunc
         public static void _WstInv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT Waste FROM MaterialStocks WITH (NOLOCK)
@@ -354,7 +354,7 @@ namespace MSSQLFunc
         public static void _VolInv(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
                     @"SELECT Volume FROM MaterialStocks WITH (NOLOCK)
@@ -365,7 +365,7 @@ namespace MSSQLFunc
         public static void _CoefM(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 // The measure code argument must convert to a number; it is formatted into the SQL
                 // as an integer.
@@ -375,7 +375,7 @@ namespace MSSQLFunc
             WHERE Code = {0};", measureCode)), Expr.ExprWord, true);
             }
             else
-                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.EChar, Expr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.evtInteger, Expr.GetExprValueTypes(0));
         }
 
         /// <summary>
@@ -402,7 +402,7 @@ namespace MSSQLFunc
             SqlDataAdapter dataAdp;
             DataSet dataSet;
             DataRow dRow;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = false;
                 I           = (int)Expr.GetValues(0);
@@ -470,7 +470,7 @@ namespace MSSQLFunc
                 // text.
                 k           = ValueDBINT(d.Handle, v, Expr.ExprWord, false);
                 // No material found for the context leaves the result false.
-                if (Expr.IsNull)
+                if (Expr.ExprWord.IsNull)
                     return;
                 // ISNULL turns missing codes into empty strings, so the string casts below never
                 // meet DBNull.
@@ -552,9 +552,9 @@ namespace MSSQLFunc
             }
             else
             {
-                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.EChar, Expr.GetExprValueTypes(0));
-                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.EChar, Expr.GetExprValueTypes(1));
-                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.EString, Expr.GetExprValueTypes(2));
+                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.evtInteger, Expr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.evtInteger, Expr.GetExprValueTypes(1));
+                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.evtString, Expr.GetExprValueTypes(2));
             }
         }
 
@@ -563,7 +563,7 @@ namespace MSSQLFunc
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             object[] CurrContext;
-            if (ParserState == TParserState.__Check)
+            if (ParserState == TParserState.psCalculate)
             {
                 // The form context is expected to hold at least three int values; a null or
                 // shorter context throws here rather than returning false.
@@ -576,9 +576,9 @@ namespace MSSQLFunc
             }
             else
             {
-                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.EChar, Expr.GetExprValueTypes(0));
-                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.EChar, Expr.GetExprValueTypes(1));
-                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.EChar, Expr.GetExprValueTypes(2));
+                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.evtInteger, Expr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.evtInteger, Expr.GetExprValueTypes(1));
+                CommonProcs.CompatibileTypes(Expr.ExprWord, TExprValueType.evtInteger, Expr.GetExprValueTypes(2));
             }
         }
     }

@@ -13,7 +13,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression MyExpr = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.psStart)
+      if (ParserState == TParserState.psCalculate)
       {
         // The three characters after the first three of the word pick the column, so the word must
         // be at least six characters long. A code that is not listed leaves CodeName empty and
@@ -77,7 +77,7 @@ namespace MSSQLFunc
   {
     TDBNativeExpression MyExpr = (TDBNativeExpression)Expr;
 
-    if (ParserState == TParserState.psStart )
+    if (ParserState == TParserState.psCalculate )
     {
       string eWord  = MyExpr.ExprWord.Name.Trim().ToUpper();
 
@@ -98,7 +98,7 @@ namespace MSSQLFunc
   {
     TDBNativeExpression MyExpr = (TDBNativeExpression)Expr;
 
-    if (ParserState == TParserState.psStart)
+    if (ParserState == TParserState.psCalculate)
     {
       String[] DataSigns = {"DocumentDate","DateOnStore", "ConfirmFromAccount",
                             "CreatedOn","StoreDocDate1","StoreDocDate2","StoreDocDate3"};
@@ -119,7 +119,7 @@ namespace MSSQLFunc
     //Ценова листа по Партньор
     public static void _CurPriceList(TExpression Expr, TParserState ParserState)
     {
-        if (ParserState == TParserState.psStart)
+        if (ParserState == TParserState.psCalculate)
         {
             TDBNativeExpression MyExpr = (TDBNativeExpression)Expr;
 
@@ -199,7 +199,7 @@ namespace MSSQLFunc
     // Ресторант
     public static void _RestPriceList(TExpression Expr, TParserState ParserState)
     {
-        if (ParserState == TParserState.psStart)
+        if (ParserState == TParserState.psCalculate)
         {
             TDBNativeExpression MyExpr = (TDBNativeExpression)Expr;
 
@@ -251,7 +251,7 @@ namespace MSSQLFunc
     // Код на валута
     public static void _CurCurrency(TExpression Expr, TParserState ParserState)
     {
-        if (ParserState == TParserState.psStart)
+        if (ParserState == TParserState.psCalculate)
         {
             TDBNativeExpression MyExpr = (TDBNativeExpression)Expr;
             Object A = GetFormContext2(Expr, true);
@@ -314,7 +314,7 @@ namespace MSSQLFunc
     {
       TDBNativeExpression MyExpr = (TDBNativeExpression)Expr;
 
-      if (ParserState == TParserState.psStart)
+      if (ParserState == TParserState.psCalculate)
       {
         Object A = GetFormContext2(Expr, true);
         if (A == null)
@@ -380,12 +380,12 @@ namespace MSSQLFunc
         }
       }
       else
-        CommonProcs.CompatibileTypes(MyExpr.ExprWord, TExprValueType.vtInteger, MyExpr.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(MyExpr.ExprWord, TExprValueType.evtInteger, MyExpr.GetExprValueTypes(0));
     }
 
     public static void _DOCDATE(TExpression Expr, TParserState ParserState)
     {
-      if (ParserState == TParserState.psStart)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression MyExpr = (TDBNativeExpression)Expr;
         Object A = GetFormContext2(Expr, true);
@@ -405,7 +405,7 @@ namespace MSSQLFunc
     // функция ОБЕКТ  - НЕ е НУЛЕВ!!!
     public static void _OwnObject(TExpression Expr, TParserState ParserState)
     {
-        if (ParserState == TParserState.psStart)
+        if (ParserState == TParserState.psCalculate)
         {
             TDBNativeExpression MyExpr = (TDBNativeExpression)Expr;
             String[] Tables = { "OfferHead", "ArticleVchHead", "InvoicesHead" };
@@ -436,7 +436,7 @@ namespace MSSQLFunc
     // функции  на мат ц /материали , услуги/
     public static void ResolveItemPriceOrTax(TExpression Expr, TParserState ParserState)
     {
-        if (ParserState == TParserState.psStart)
+        if (ParserState == TParserState.psCalculate)
         {
             TDBNativeExpression MyExpr = (TDBNativeExpression)Expr;
             string W = ConceptTools_UpStr(MyExpr.ExprWord.Name).Trim();
@@ -548,7 +548,7 @@ namespace MSSQLFunc
 
     public static void _MInv(TExpression Expr, TParserState ParserState)
     {
-        if (ParserState == TParserState.psStart)
+        if (ParserState == TParserState.psCalculate)
         {
             TDBNativeExpression MyExpr = (TDBNativeExpression)Expr;
             string W = ConceptTools_UpStr(MyExpr.ExprWord.Name).Trim();
@@ -585,7 +585,7 @@ namespace MSSQLFunc
 
     public static void ResolveServicePrice(TExpression Expr, TParserState ParserState)
     {
-        if (ParserState == TParserState.psStart)
+        if (ParserState == TParserState.psCalculate)
         {
             TDBNativeExpression MyExpr = (TDBNativeExpression)Expr;
 

@@ -24,7 +24,7 @@ namespace MSSQLFunc
             if ((Char.ToUpper(exprWord[0]) == 'D') || (Char.ToUpper(exprWord[0]) == 'F'))
                 hasArgF = true;
 
-            if (ParserState == TParserState.psEvaluate)
+            if (ParserState == TParserState.psCalculate)
             {
                 object FormContextRabatRows = GetFormContext("QUANTITYRABATROWS", Expr, true);
                 if (FormContextRabatRows == null)
@@ -715,7 +715,7 @@ namespace MSSQLFunc
                     sqlStr = sqlStr + " ORDER BY Quantity";
                     D.Result = ValueToDBFLT8(D.Handle, sqlStr, D.ExprWord, false);
                 }
-            } // ParserState == TParserState.psEvaluate
+            } // ParserState == TParserState.psCalculate
             else
             {
 
@@ -728,33 +728,33 @@ namespace MSSQLFunc
                     case "DSUMRAB":
                     case "DQNTRAB":
                     case "DASSORTRAB":
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(0));
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(1));
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(2));
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(3));
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(4));
-                        if (hasArgF) CompatibileTypes(D.ExprWord, TEXP_String, D.GetExprValueTypes(5));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(0));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(1));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(2));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(3));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(4));
+                        if (hasArgF) CompatibileTypes(D.ExprWord, TExprValueType.evtString, D.GetExprValueTypes(5));
                         break;
 
                     case "DSUMINCRAB":
                     case "DQNTINCRAB":
                     case "DSUMPERRAB":
                     case "DQNTPERRAB":
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(0));
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(1));
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(2));
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(3));
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(4));
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(5));
-                        if (hasArgF) CompatibileTypes(D.ExprWord, TEXP_String, D.GetExprValueTypes(6));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(0));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(1));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(2));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(3));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(4));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(5));
+                        if (hasArgF) CompatibileTypes(D.ExprWord, TExprValueType.evtString, D.GetExprValueTypes(6));
                         break;
 
                     case "DCNTOBJRAB":
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(0));
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(1));
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(2));
-                        CompatibileTypes(D.ExprWord, TEXP_Decimal, D.GetExprValueTypes(3));
-                        if (hasArgF) CompatibileTypes(D.ExprWord, TEXP_String, D.GetExprValueTypes(4));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(0));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(1));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(2));
+                        CompatibileTypes(D.ExprWord, TExprValueType.evtInteger, D.GetExprValueTypes(3));
+                        if (hasArgF) CompatibileTypes(D.ExprWord, TExprValueType.evtString, D.GetExprValueTypes(4));
                         break;
                 }
             }

@@ -18,7 +18,7 @@ namespace MSSQLFunc
         public static void _PriceBPL(TExpression Expr, TParserState ParserState)//Цена БПЦ - ниво на ред
         {
             TDBNativeExpression aExpr = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.Retrieve)
+            if (ParserState == TParserState.psCalculate)
             {
                 object datasetID = GetFormContext("BasePriceList", Expr, true);
                 if (datasetID == null)
@@ -72,14 +72,14 @@ namespace MSSQLFunc
             }
             else
             {
-                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.Int, aExpr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.evtInteger, aExpr.GetExprValueTypes(0));
             }
         }
 
         public static void _DPriceBPL(TExpression Expr, TParserState ParserState)//Цена БПЦ - ниво на ред към дата
         {
             TDBNativeExpression aExpr = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.Retrieve)
+            if (ParserState == TParserState.psCalculate)
             {
                 object datasetID = GetFormContext("BasePriceList", Expr, true);
                 if (datasetID == null)
@@ -147,14 +147,14 @@ namespace MSSQLFunc
             }
             else
             {
-                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.Int, aExpr.GetExprValueTypes(0));
-                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.Date, aExpr.GetExprValueTypes(1));
+                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.evtInteger, aExpr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.evtString, aExpr.GetExprValueTypes(1));
             }
         }
         public static void _PricePL(TExpression Expr, TParserState ParserState)//Цена по ценова листа (ниво на ред)
         {
             TDBNativeExpression aExpr = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.Retrieve)
+            if (ParserState == TParserState.psCalculate)
             {
                 object datasetID = GetFormContext("PriceLists", Expr, true);
                 if (datasetID == null)
@@ -206,14 +206,14 @@ namespace MSSQLFunc
             }
             else
             {
-                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.Int, aExpr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.evtInteger, aExpr.GetExprValueTypes(0));
             }
         }
 
         public static void _DPricePL(TExpression Expr, TParserState ParserState)//Цена по ценова листа (ниво на ред) - към дата
         {
             TDBNativeExpression aExpr = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.Retrieve)
+            if (ParserState == TParserState.psCalculate)
             {
                 int ARGA = (int)aExpr.GetValues(0);
                 if (ARGA == 0)
@@ -279,15 +279,15 @@ namespace MSSQLFunc
             }
             else
             {
-                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.Int, aExpr.GetExprValueTypes(0));
-                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.Date, aExpr.GetExprValueTypes(1));
+                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.evtInteger, aExpr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.evtString, aExpr.GetExprValueTypes(1));
             }
         }
 
         public static void StockPrice(TExpression Expr, TParserState ParserState)//Цени в складове - аналог на SDC_
         {
             TDBNativeExpression aExpr = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.Retrieve)
+            if (ParserState == TParserState.psCalculate)
             {
                 int ARGA = (int)aExpr.GetValues(0);
                 if (ARGA <= 0)
@@ -333,10 +333,10 @@ namespace MSSQLFunc
             }
             else
             {
-                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.Int, aExpr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.evtInteger, aExpr.GetExprValueTypes(0));
                 if (ConceptTools_UpStr(aExpr.ExprWord.Name.Trim()) == "SDCM")
                 {
-                    CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.Int, aExpr.GetExprValueTypes(1));
+                    CommonProcs.CompatibileTypes(aExpr.ExprWord, TExprValueType.evtInteger, aExpr.GetExprValueTypes(1));
                     int ARGB = (int)aExpr.GetValues(1);
                     if (ARGB < 1 || ARGB > 12)
                         throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, ARGB, "ARGB", aExpr.ExprWord.Name));
@@ -347,7 +347,7 @@ namespace MSSQLFunc
         #region Количествени отстъпки
         public static void QuantityRebate(TExpression Expr, TParserState ParserState)//Колко е отстъпката за определено количество от мат. запас
         {
-            if (ParserState == TParserState.Retrieve)
+            if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression aExpr = (TDBNativeExpression)Expr;
                 object foundObj = GetFormContext2(Expr, true);
@@ -381,7 +381,7 @@ namespace MSSQLFunc
 
         public static void _KOPL(TExpression Expr, TParserState ParserState)//Цена брутна с количествена отстъпка по номер (ниво на ред)
         {
-            if (ParserState == TParserState.Retrieve)
+            if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression aExpr = (TDBNativeExpression)Expr;
                 object foundObj = GetFormContext2(Expr, true);
@@ -459,7 +459,7 @@ namespace MSSQLFunc
 
         public static void _KOTS(TExpression Expr, TParserState ParserState)//% кол. отстъпка/% над ТС по код от партньори, партн.обекти, търг.умения
         {
-            if (ParserState == TParserState.Retrieve)
+            if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression aExpr = (TDBNativeExpression)Expr;
                 string qExprWord = aExpr.ExprWord.Name.ToUpper().Trim();

@@ -26,7 +26,7 @@ namespace MSSQLFunc
     public static void _ANPRD(TExpression Expr, TParserState ParserState)
     {
       // Формат: Пример: P4=ANPRD({AДИРАНЕПРАВО})
-      if (ParserState != TParserState.Evaluate) return;
+      if (ParserState != TParserState.psCalculate) return;
 
       TDBNativeExpression Expression = (TDBNativeExpression)Expr;
 
@@ -39,7 +39,7 @@ namespace MSSQLFunc
     public static void _ANPRC(TExpression Expr, TParserState ParserState)
     {
       // Формат: Пример: P4=ANPRC({ACИН_ТРУД})
-      if (ParserState != TParserState.Evaluate) return;
+      if (ParserState != TParserState.psCalculate) return;
 
       TDBNativeExpression Expression = (TDBNativeExpression)Expr;
 
@@ -52,7 +52,7 @@ namespace MSSQLFunc
     public static void EvaluateFormContext(TExpression Expr, TParserState ParserState)
     {
       // Процедура за определяне на стойност, като се използват контекстите на екранната форма
-      if (ParserState != TParserState.Evaluate) return;
+      if (ParserState != TParserState.psCalculate) return;
 
       TDBNativeExpression Expression = (TDBNativeExpression)Expr;
       // true is passed through to GetFormContext2 unchanged.
@@ -66,7 +66,7 @@ namespace MSSQLFunc
       // ARG1 = цяло число - номер на атрибута
       // ARG2 = NULL или цяло число - аналитичен номер на елемента
       TDBNativeExpression Expression = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.Evaluate)
+      if (ParserState == TParserState.psCalculate)
       {
         // Проверка на 1-вия параметър: Цяло число от 1 до 10
         int Num = (int)Expression.GetValues(0);
@@ -103,9 +103,9 @@ namespace MSSQLFunc
       {
         // At parse time only argument types are checked, and the second is skipped when it is the
         // NULL symbol.
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.NumString, Expression.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(0));
         if (!IsSpecSymbol(Expression, 1, "NULL"))
-          CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.NumString, Expression.GetExprValueTypes(1)); // Може да бъде и NULL
+          CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(1)); // Може да бъде и NULL
       }
     }
 
@@ -117,7 +117,7 @@ namespace MSSQLFunc
       // ARG2 = NULL или цяло число - аналитичен номер на елемента
       // ARG3 = аналитичен номер на идентиф. номенклатура
       TDBNativeExpression Expression = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.Evaluate)
+      if (ParserState == TParserState.psCalculate)
       {
         // Проверка на 1-вия параметър: Цяло число от 1 до 10
         int Num = (int)Expression.GetValues(0);
@@ -149,11 +149,11 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.NumString, Expression.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(0));
         // Може да бъде и NULL
         if (!IsSpecSymbol(Expression, 1, "NULL"))
-          CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.NumString, Expression.GetExprValueTypes(1));
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.NumString, Expression.GetExprValueTypes(2));
+          CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(2));
       }
     }
 
@@ -165,7 +165,7 @@ namespace MSSQLFunc
       // ARG2 = елемент
       // ARG3 = номер на полето (1 или 2)
       TDBNativeExpression Expression = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.Evaluate)
+      if (ParserState == TParserState.psCalculate)
       {
         int AnNomNom = (int)(Expression.GetValues(0));
         int ElementIdNum = (int)(Expression.GetValues(1));
@@ -197,16 +197,16 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.NumString, Expression.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.NumString, Expression.GetExprValueTypes(1));
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.NumString, Expression.GetExprValueTypes(2));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(2));
       }
     }
 
     public static void _ACCMONTH(TExpression Expr, TParserState ParserState)
     {
       // Процедура за определяне код на текущ месец на работa
-      if (ParserState == TParserState.Evaluate)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
         Expression.Result = GetAccMonth(Expression);
@@ -216,7 +216,7 @@ namespace MSSQLFunc
     public static void _ACCYEAR(TExpression Expr, TParserState ParserState)
     {
       // Процедура за определяне на текущата година на работa
-      if (ParserState == TParserState.Evaluate)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
         Expression.Result = GetCurYear(Expression);
@@ -226,7 +226,7 @@ namespace MSSQLFunc
     public static void AccountingFirstDate(TExpression Expr, TParserState ParserState)
     {
       // Процедура възвръща първия ден на текущия месец за работа
-      if (ParserState == TParserState.Evaluate)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
         int CurYear = GetCurYear(Expression);
@@ -240,7 +240,7 @@ namespace MSSQLFunc
     public static void _ACCLASTDATE(TExpression Expr, TParserState ParserState)
     {
       // Процедура възвръща последния ден на текущия месец за работа
-      if (ParserState == TParserState.Evaluate)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
         int CurYear = GetCurYear(Expression);
@@ -253,7 +253,7 @@ namespace MSSQLFunc
     public static void _AllWONull(TExpression Expr, TParserState ParserState)
     {
       // Процедура за определяне код на всички елементи за дадена номенклатура, без да има присвоен елемент
-      if (ParserState == TParserState.Evaluate)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
         String s = ConceptTools_UpStr(Expression.ExprWord.Name.Trim());
@@ -266,7 +266,7 @@ namespace MSSQLFunc
     public static void _AllWithNull(TExpression Expr, TParserState ParserState)
     {
       // Процедура за определяне код на всички елементи за дадена номенклатура, включително без присвоен елемент
-      if (ParserState == TParserState.Evaluate)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
         String s = ConceptTools_UpStr(Expression.ExprWord.Name.Trim());
@@ -284,7 +284,7 @@ namespace MSSQLFunc
       //                      MGOD | MGOK | MPOD | MPOK | MSLS | MSLD | MSLK | MSND | MSNK   |
       //                      MT 'аналитична номенклатура1'(израз)[,'аналитична номенклатура n(израз)] }"
       // Номенклатурата е по редга всяка на своето място: Br1,...Br11
-      if (ParserState == TParserState.Evaluate)
+      if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
         // The parser is copied onto the expression before DescribeMT and ReallocateEvaluation use
@@ -414,6 +414,7 @@ namespace MSSQLFunc
           SqlDataAdapter SDA = new SqlDataAdapter(Sb.ToString(), Expression.Handle);
           // The account is bound as a string parameter whatever D.Account's type is.
           SDA.SelectCommand.Parameters.AddWithValue("@Account", Convert.ToString((object)D.Account));
+          SDA.SelectCommand.Parameters.AddRange(D.Parameters.ToArray());
           DataSet DS = new DataSet();
           // Only a Closed connection is opened here, unlike the != Open checks elsewhere.
           if (Expression.Handle.State == ConnectionState.Closed) Expression.Handle.Open();
@@ -473,6 +474,89 @@ namespace MSSQLFunc
       }
     }
 
+    // Describes a turnover or balance word of _GroupANC (groups 201, 202) for the query built
+    // there. The G, P and S words take the account and then one argument per analytic position,
+    // in the order of AnNomEl1..7 of AccountingState; the M words take the month before the
+    // account. Fragments use "_X_." for the AccountingState alias and keep their values in
+    // Parameters.
+    private struct MT_Description
+    {
+      public string MT;                       // word name, upper case
+      public string MT_C;                     // column suffix: "", "1" or "2"
+      public string Account;
+      public int AccountKind;                 // Accounts.Kind: 1 debit, 2 credit, 3 either side
+      public int AccMonth;
+      public bool ForSpecifiedMonth;          // false sums months 1 through AccMonth
+      public int KindResult;                  // 0 as summed, 1 debit, 2 credit, 3 the account's side
+      public bool IsNC;                       // ND/NK words: one-sided balances of the analytic rows
+      public int NCGroupByCount;
+      public string[] NCGroupBy;              // 15 slots
+      public string[] JoinClause;             // 7 slots
+      public bool[] FilteringByPrs;           // 15 slots
+      public string[] FilterX;                // 15 slots
+      public List<SqlParameter> Parameters;
+    }
+
+    private static void DescribeMT(TDBNativeExpression Expr, out MT_Description D)
+    {
+      D = new MT_Description();
+      D.MT = ConceptTools_UpStr(Expr.ExprWord.Name.Trim());
+      char last = D.MT[D.MT.Length - 1];
+      D.MT_C = (last == '1' || last == '2') ? last.ToString() : String.Empty;
+      int first = D.MT[0] == 'M' ? 1 : 0;
+      // The name without M and suffix: GNS, GND, GNK, GNND, GNNK, GOD, GOK, the same with P, and
+      // SLS, SLD, SLK, SND, SNK.
+      string core = D.MT.Substring(first, D.MT.Length - first - D.MT_C.Length);
+      // AccountingState has seven analytic columns.
+      int count = Expr.Count - first - 1;
+      if (count > 7)
+        throw new Exception(String.Format(ParseConstants.S_TooManyArgs, Expr.ExprWord.Name));
+      D.Account = ConceptTools_StripQuotes(ConceptTools_UpX(Expr.GetValues(first)));
+      D.AccountKind = GetKindForAcc(Expr, D.Account);
+      // GN* read the opening of the year (month 1) and GO* sum months 1 through the month; the
+      // others read that month alone.
+      D.AccMonth = core.StartsWith("GN") ? 1 : (first == 1 ? (int)(Expr.GetValues(0)) : GetAccMonth(Expr));
+      D.ForSpecifiedMonth = !core.StartsWith("GO");
+      // Turnovers are taken as summed. Balances go by their last letter: D debit, K credit, S the
+      // side of the account.
+      D.KindResult = (core.StartsWith("GO") || core.StartsWith("PO")) ? 0 : " DKS".IndexOf(core[core.Length - 1]);
+      D.IsNC = core == "SND" || core == "SNK" || core.EndsWith("NND") || core.EndsWith("NNK");
+      D.NCGroupBy = new string[15];
+      D.JoinClause = new string[7];
+      D.FilteringByPrs = new bool[15];
+      D.FilterX = new string[15];
+      D.Parameters = new List<SqlParameter>();
+      for (int I = 0; I < 15; I++)
+      {
+        // The ND/NK words group by the seven analytic columns, so every analytic row counts with
+        // its own balance.
+        D.NCGroupBy[I] = (D.IsNC && I < 7) ? String.Format("_X_.AnNomEl{0}", I + 1) : String.Empty;
+        D.FilterX[I] = String.Empty;
+      }
+      D.NCGroupByCount = D.IsNC ? 7 : 0;
+      // The filters need no joins.
+      for (int I = 0; I < 7; I++)
+        D.JoinClause[I] = String.Empty;
+      // An analytic argument of NULL means no element; ALL and AV any element, AVWN any assigned
+      // element; a number, a list or an ANEList result those elements.
+      for (int I = 0; I < count; I++)
+      {
+        object value = Expr.GetValues(first + 1 + I);
+        string column = String.Format("_X_.AnNomEl{0}", I + 1);
+        string text = value is string ? ConceptTools_UpStr((string)value) : null;
+        if (text == "ALL" || text == "&")
+          continue;
+        if (value == null)
+          D.FilterX[I] = column + " IS NULL";
+        else if (text == "!")
+          D.FilterX[I] = column + " IS NOT NULL";
+        else
+          D.FilterX[I] = InCondition(column, "@AnNomEl" + (I + 1),
+            IntegerValues(value, String.Format("ARG{0}", first + 2 + I), Expr.ExprWord.Name), D.Parameters);
+        D.FilteringByPrs[I] = true;
+      }
+    }
+
     public static void _GroupA1(TExpression Expr, TParserState ParserState)
     {
       // Процедура за групово изчисляване на обороти и салда
@@ -480,7 +564,7 @@ namespace MSSQLFunc
       // Номенклатурата е по редга всяка на своето място: Br1,...Br11
       TDBNativeExpression Expression = (TDBNativeExpression)Expr;
       String s = ConceptTools_UpStr(Expression.ExprWord.Name.Trim());
-      if (ParserState == TParserState.Evaluate)
+      if (ParserState == TParserState.psCalculate)
       {
         // Проверка на 1-вия параметър: Цяло число от 1 до 10
         int Num = (int)(Expression.GetValues(0));
@@ -560,8 +644,8 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.NumString, Expression.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.NumString, Expression.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(1));
       }
     }
 
@@ -574,7 +658,7 @@ namespace MSSQLFunc
       // Номенклатурата е по редга всяка на своето място: Br1,...Br11
       TDBNativeExpression Expression = (TDBNativeExpression)Expr;
       String s = ConceptTools_UpStr(Expression.ExprWord.Name.Trim());
-      if (ParserState == TParserState.Evaluate)
+      if (ParserState == TParserState.psCalculate)
       {
         // Проверка на 1-вия параметър: Цяло число от 1 до 12
         int AccMonthNum = (int)Expression.GetValues(0);
@@ -646,9 +730,9 @@ namespace MSSQLFunc
       }
       else
       {
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.NumString, Expression.GetExprValueTypes(0));
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.NumString, Expression.GetExprValueTypes(1));
-        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.NumString, Expression.GetExprValueTypes(2));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(0));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(1));
+        CommonProcs.CompatibileTypes(Expression.ExprWord, TExprValueType.evtInteger, Expression.GetExprValueTypes(2));
       }
     }
 
@@ -656,7 +740,7 @@ namespace MSSQLFunc
     {
       // Процедура връща името на думата с главни букви
       TDBNativeExpression Expression = (TDBNativeExpression)Expr;
-      if (ParserState == TParserState.Evaluate)
+      if (ParserState == TParserState.psCalculate)
       {
         Expression.Result = ConceptTools_UpStr(Expression.ExprWord.Name.Trim());
       }

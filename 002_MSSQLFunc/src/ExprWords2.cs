@@ -130,9 +130,9 @@ namespace MSSQLFunc
                                                         /*110*/{"NCAFN", "E#1#StateNCA#NCAFreeNom"},
                                                         /*111*/{"NCAFLT", "E#1#StateNCA#NCANum"},
                                                         /*112*/{"NCADATE", "D#1#StateNCA#NCADate"}};
-            if (ParserState == TParserState.psExecute)
+            if (ParserState == TParserState.psCalculate)
             {
-                #region psExecute
+                #region psCalculate
                 TDBNativeExpression WordExpr = (TDBNativeExpression)Expr;
 
                 string Conceptz = ((TExpression)WordExpr).ExprWord.Name.ToUpper();
@@ -253,11 +253,11 @@ namespace MSSQLFunc
             }
             else
             {
-                #region psCompile
+                #region psCheck
                 TDBNativeExpression WordExpr = (TDBNativeExpression)Expr;
                 // The range check runs only when the first argument is a parameter value known at
                 // compile time. Other argument kinds are checked only by the execution path.
-                if ((((TExpression)WordExpr).Count > 0) && (((TExpression)WordExpr).GetArguments(0).ExprWord.ExprType == TExprType.ntParamValue))
+                if ((((TExpression)WordExpr).Count > 0) && (((TExpression)WordExpr).GetArguments(0).ExprWord.ExprType == TExprType.etConstant))
                 {
                     string Conceptz = ((TExpression)WordExpr).ExprWord.Name.ToUpper();
                     // These are exactly the words whose masks use category 1, plus the three NCAF
@@ -270,7 +270,7 @@ namespace MSSQLFunc
                         (Conceptz == "NCADATE")
                     )
                     {
-                        CommonProcs.CompatibileTypes(((TExpression)WordExpr).ExprWord, TExprValueType.vtInteger,
+                        CommonProcs.CompatibileTypes(((TExpression)WordExpr).ExprWord, TExprValueType.evtInteger,
                             ((TExpression)WordExpr).GetExprValueTypes(0));
                         // The value is narrowed to byte before the range check, matching the byte
                         // used when the word executes.
@@ -374,7 +374,7 @@ namespace MSSQLFunc
             TDBNativeExpression WordExpr = (TDBNativeExpression)Expr;
             int Arga = 0;
             string Conceptz = ((TExpression)WordExpr).ExprWord.Name;
-            if (ParserState == TParserState.psExecute)
+            if (ParserState == TParserState.psCalculate)
             {
                 // Each value has one ';'-separated slot per document family, in this order: bank,
                 // cash, currency revaluation, offsets, provised invoices, creation, transfer,
@@ -492,7 +492,7 @@ namespace MSSQLFunc
                     Conceptz.Equals("PRDOFRT", StringComparison.OrdinalIgnoreCase)
                 )
                 {
-                    CommonProcs.CompatibileTypes(((TExpression)WordExpr).ExprWord, TExprValueType.vtInteger,
+                    CommonProcs.CompatibileTypes(((TExpression)WordExpr).ExprWord, TExprValueType.evtInteger,
                         ((TExpression)WordExpr).GetExprValueTypes(0));
                     Arga = (int)((TExpression)WordExpr).GetValues(0);
                     if (!ExprWords.IsValueInInterval(Arga, 1, 2))
@@ -514,7 +514,7 @@ namespace MSSQLFunc
         {
             TDBNativeExpression WordExpr = (TDBNativeExpression)Expr;
 
-            if (ParserState == TParserState.psExecute)
+            if (ParserState == TParserState.psCalculate)
             {
                 string KeyValueString = @"
           PRIDSMO=SumWithoutVAT,
@@ -555,7 +555,7 @@ namespace MSSQLFunc
         public static void _PayRec_Group904(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression WordExpr = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.psExecute)
+            if (ParserState == TParserState.psCalculate)
             {
                 string KeyValueString = @"
           PRISSMO=SumWithoutVAT,

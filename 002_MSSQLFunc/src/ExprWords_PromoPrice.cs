@@ -23,7 +23,7 @@ namespace MSSQLFunc
         {
             TDBNativeExpression DBExpr = (TDBNativeExpression)Expr;
 
-            if (ParserState == TParserState.esExecute)
+            if (ParserState == TParserState.psCalculate)
             {
 
                 object WordContext;
@@ -160,7 +160,7 @@ namespace MSSQLFunc
 
             }
             else
-                CommonProcs.CompatibileTypes(DBExpr.ExprWord, TExprValueType.vtObject, DBExpr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(DBExpr.ExprWord, TExprValueType.evtString, DBExpr.GetExprValueTypes(0));
 
           
 
@@ -178,7 +178,7 @@ namespace MSSQLFunc
         public static void _BPLCOL(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression DBExpr = (TDBNativeExpression)Expr;
-            if (ParserState == TParserState.esExecute)
+            if (ParserState == TParserState.psCalculate)
             {
 
                 int int_poz = (int)(DBExpr.GetValues(0));
@@ -245,7 +245,7 @@ namespace MSSQLFunc
 
             }
             else
-                CommonProcs.CompatibileTypes(DBExpr.ExprWord, TExprValueType.vtDouble, DBExpr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(DBExpr.ExprWord, TExprValueType.evtInteger, DBExpr.GetExprValueTypes(0));
         }
 
         #endregion

@@ -1,0 +1,26 @@
+// Stand-in for SQL Server, used only to run the project here:
+//   mono SqlServerStandIn.exe <port> <seed.sql> [<database name>]
+// serves the seed script's database on 127.0.0.1:<port> until killed.
+using System;
+using System.IO;
+using System.Threading;
+
+namespace SqlServerStandIn
+{
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            if (args.Length < 2)
+            {
+                Console.Error.WriteLine("usage: mono SqlServerStandIn.exe <port> <seed.sql> [<database name>]");
+                return 2;
+            }
+            var server = new Server(File.ReadAllText(args[1]), args.Length > 2 ? args[2] : "StandIn");
+            server.Start(int.Parse(args[0]));
+            Console.WriteLine("listening on 127.0.0.1," + server.Port);
+            Thread.Sleep(Timeout.Infinite);
+            return 0;
+        }
+    }
+}
