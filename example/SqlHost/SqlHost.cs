@@ -1,7 +1,7 @@
 // Example host: plays SQL Server's part for one call. It finds the public static procedure named on the
 // command line, turns the remaining arguments into its parameter types, calls it and prints the return
 // value, every out value, and for a table-valued function each row through <name>_FillRow.
-//   SqlHost.exe <procedure> [arguments]     an object parameter takes "int:4", "decimal:1.5", "money:..",
+//   SqlHost.exe <procedure> [arguments]     missing trailing arguments are null; an object parameter takes "int:4", "decimal:1.5", "money:..",
 //                                            "float:..", "string:..", "bit:1", "datetime:2024-01-31" or "null"
 using System;
 using System.Collections;
@@ -13,7 +13,7 @@ using System.Reflection;
 static class SqlHost
 {
     // The procedure classes the host can call; add one type here to reach another assembly.
-    static readonly Type[] Procedures = { typeof(xp_DalsaZaellaneous.DalsaZaProcedures) };
+    static readonly Type[] Procedures = { typeof(xp_parser.CLR_Procedures), typeof(xp_DalsaZaellaneous.DalsaZaProcedures) };
 
     static readonly Type[] ObjectTypes = { typeof(SqlInt32), typeof(SqlDecimal), typeof(SqlMoney), typeof(SqlDouble), typeof(SqlString), typeof(SqlBoolean), typeof(SqlDateTime) };
     static readonly string[] ObjectNames = { "int", "decimal", "money", "float", "string", "bit", "datetime" };
@@ -26,8 +26,10 @@ static class SqlHost
         object[] values = new object[ps.Length];
         int next = 1;
         for (int i = 0; i < ps.Length; i++)
-            if (!ps[i].IsOut) values[i] = Convert(ps[i].ParameterType, args[next++]);
-        object result = m.Invoke(null, values);
+            if (!ps[i].IsOut && next < args.Length) values[i] = Convert(ps[i].ParameterType, args[next++]);
+        object result;
+        try { result = m.Invoke(null, values); }
+        catch (TargetInvocationException e) { Console.Error.WriteLine("error: " + e.InnerException.Message); return 1; }
         if (result is IEnumerable && !(result is string))
         {
             MethodInfo fill = m.DeclaringType.GetMethod(m.Name + "_FillRow");
