@@ -145,9 +145,11 @@ namespace SqlServerStandIn
                 cmd.CommandText = sql;
                 if (pars != null)
                     foreach (var p in pars) cmd.Parameters.Add(new SqliteParameter(p.Key, ToSqlite(p.Value)));
+                pending = null;
                 using (SqliteDataReader r = cmd.ExecuteReader())
                 {
                     if (first == "CREATE" || first == "DROP" || first == "ALTER") schema = null;
+                    if (pending != null) throw pending;
                     if (r.FieldCount == 0)
                         return new Result { Count = first == "INSERT" || first == "UPDATE" || first == "DELETE" ? r.RecordsAffected : (long?)null };
                     var res = new Result { Columns = new List<Col>(), Rows = new List<object[]>() };
@@ -157,6 +159,7 @@ namespace SqlServerStandIn
                         r.GetValues(row);
                         res.Rows.Add(row);
                     }
+                    if (pending != null) throw pending;
                     for (int i = 0; i < r.FieldCount; i++)
                     {
                         Col c = Col.Parse(r.GetDataTypeName(i)) ?? (hints != null && i < hints.Count ? hints[i] : null) ?? RuntimeType(res.Rows, i);
@@ -513,33 +516,47 @@ namespace SqlServerStandIn
 
         // ---- functions SQLite lacks ----
 
+        // An exception must not cross SQLite's native frames (it leaves the statement locked):
+        // the first error is kept and thrown once the statement is done.
+        [ThreadStatic] static SqlError pending;
+
+        abstract class Function : SqliteFunction
+        {
+            protected abstract object Call(object[] a);
+            public override object Invoke(object[] a)
+            {
+                try { return Call(a); }
+                catch (Exception e) { pending = pending ?? e as SqlError ?? new SqlError(50000, e.Message); return DBNull.Value; }
+            }
+        }
+
         [SqliteFunction(Name = "DB_NAME", Arguments = 0, FuncType = FunctionType.Scalar)]
-        class FDbName : SqliteFunction { public override object Invoke(object[] a) { return Session.Current.Database; } }
+        class FDbName : Function { protected override object Call(object[] a) { return Session.Current.Database; } }
 
         [SqliteFunction(Name = "GETDATE", Arguments = 0, FuncType = FunctionType.Scalar)]
-        class FGetDate : SqliteFunction { public override object Invoke(object[] a) { return Stored(DateTime.Now); } }
+        class FGetDate : Function { protected override object Call(object[] a) { return Stored(DateTime.Now); } }
 
         [SqliteFunction(Name = "YEAR", Arguments = 1, FuncType = FunctionType.Scalar)]
-        class FYear : SqliteFunction { public override object Invoke(object[] a) { return a[0] is DBNull ? a[0] : ToDate(a[0], Session.Current.DateFormat).Year; } }
+        class FYear : Function { protected override object Call(object[] a) { return a[0] is DBNull ? a[0] : ToDate(a[0], Session.Current.DateFormat).Year; } }
 
         [SqliteFunction(Name = "MONTH", Arguments = 1, FuncType = FunctionType.Scalar)]
-        class FMonth : SqliteFunction { public override object Invoke(object[] a) { return a[0] is DBNull ? a[0] : ToDate(a[0], Session.Current.DateFormat).Month; } }
+        class FMonth : Function { protected override object Call(object[] a) { return a[0] is DBNull ? a[0] : ToDate(a[0], Session.Current.DateFormat).Month; } }
 
         [SqliteFunction(Name = "DAY", Arguments = 1, FuncType = FunctionType.Scalar)]
-        class FDay : SqliteFunction { public override object Invoke(object[] a) { return a[0] is DBNull ? a[0] : ToDate(a[0], Session.Current.DateFormat).Day; } }
+        class FDay : Function { protected override object Call(object[] a) { return a[0] is DBNull ? a[0] : ToDate(a[0], Session.Current.DateFormat).Day; } }
 
         [SqliteFunction(Name = "LEN", Arguments = 1, FuncType = FunctionType.Scalar)]
-        class FLen : SqliteFunction { public override object Invoke(object[] a) { return a[0] is DBNull ? a[0] : Convert.ToString(a[0], Inv).TrimEnd(' ').Length; } }
+        class FLen : Function { protected override object Call(object[] a) { return a[0] is DBNull ? a[0] : Convert.ToString(a[0], Inv).TrimEnd(' ').Length; } }
 
         // CAST/CONVERT to datetime: date texts in the session's order (or the style's), numbers as days since 1900.
         [SqliteFunction(Name = "TODATETIME", Arguments = 2, FuncType = FunctionType.Scalar)]
-        class FToDateTime : SqliteFunction { public override object Invoke(object[] a) { return a[0] is DBNull ? a[0] : Stored(ToDate(a[0], StyleOrder(a[1]))); } }
+        class FToDateTime : Function { protected override object Call(object[] a) { return a[0] is DBNull ? a[0] : Stored(ToDate(a[0], StyleOrder(a[1]))); } }
 
         // CONVERT(varchar, x, style): dates are written in the style, other values as text.
         [SqliteFunction(Name = "TOSTR", Arguments = 2, FuncType = FunctionType.Scalar)]
-        class FToStr : SqliteFunction
+        class FToStr : Function
         {
-            public override object Invoke(object[] a)
+            protected override object Call(object[] a)
             {
                 DateTime d;
                 string f;
@@ -554,9 +571,9 @@ namespace SqlServerStandIn
         // year, which is the last four characters of the 20-character database name (else this year),
         // but no later than the limit date of the second argument.
         [SqliteFunction(Name = "GetLimitDateInMonthYear", Arguments = 2, FuncType = FunctionType.Scalar)]
-        class FLimitDate : SqliteFunction
+        class FLimitDate : Function
         {
-            public override object Invoke(object[] a)
+            protected override object Call(object[] a)
             {
                 if (a[0] is DBNull) return a[0];
                 string name = Session.Current.Database ?? "";
