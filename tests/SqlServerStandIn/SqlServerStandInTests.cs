@@ -48,6 +48,13 @@ public class SqlServerStandInTests
     }
 
     [Fact]
+    public void FormulaWordReadsTheSampleRows()
+    {
+        using (var db = new StandInDatabase("stubs/SqlServerStandIn/sample.sql"))
+            Assert.Equal("250.5", db.Evaluate("SumSDH", "502", "PSDH5BIdNumber", new System.Data.SqlTypes.SqlInt32(1001)));
+    }
+
+    [Fact]
     public void FailingQueryThrowsSqlException()
     {
         using (var s = new Server(Seed, "Test"))
