@@ -137,9 +137,9 @@ namespace MSSQLFunc
             }
             else
             {
-                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(0));
-                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(1));
-                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(2));
+                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtInteger, xExpr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtInteger, xExpr.GetExprValueTypes(1));
+                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtInteger, xExpr.GetExprValueTypes(2));
 
                 if (s == "DMOOTS")
                     CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(3));
@@ -358,9 +358,9 @@ namespace MSSQLFunc
             }
             else
             {
-                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(0));
-                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(1));
-                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(2));
+                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtInteger, xExpr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtInteger, xExpr.GetExprValueTypes(1));
+                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtInteger, xExpr.GetExprValueTypes(2));
 
                 if (s == "DSOPL")
                     CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(3));
@@ -416,7 +416,7 @@ namespace MSSQLFunc
                 xExpr.Result = ValueToDBFLT8(xExpr.Handle, SQL, xExpr.ExprWord, false);
             }
             else
-                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtString, xExpr.GetExprValueTypes(0));
+                CommonProcs.CompatibileTypes(xExpr.ExprWord, TExprValueType.evtInteger, xExpr.GetExprValueTypes(0));
         } // _IOTS
 
 

@@ -1,0 +1,61 @@
+using System.Data.SqlTypes;
+using System.Reflection;
+using DBNativeParser;
+using Xunit;
+
+// The price, rebate and sales words (groups 600-641) through xp_evaluate against the stand-in.
+public class PricesTests
+{
+  const string Seed = "stubs/SqlServerStandIn/seeds/prices.sql";
+
+  [Fact]
+  public void PriceRebateAndSalesWordsReadTheSeededRows()
+  {
+    using (var db = new StandInDatabase(Seed))
+    {
+      Assert.Equal("12.5", db.Evaluate("MFC", "601", "MATERIALSTOCKSCONTEXT", new SqlInt32(77)));
+      Assert.Equal("1200", db.Evaluate("IHSP", "619", "INVOICESHEADCONTEXT", new SqlInt32(900)));
+      // Price2 9 * NUMERATOR 4 / measure numerator 2.
+      Assert.Equal("18", db.Evaluate("PriceBPL(2)", "1;605", "BASEPRICELISTCONTEXT", new SqlInt32(7), "NUMERATOR", new SqlInt32(4)));
+      // 10 March 2024 (dmy): the price of 1 March, 12 / 2.
+      Assert.Equal("6", db.Evaluate("DPriceBPL(1, '10.03.2024')", "1;606", "BASEPRICELISTCONTEXT", new SqlInt32(7)));
+      // This month's sum without VAT of partner 300 is 45; the first step above it (50) gives 3.
+      Assert.Equal("3", db.Evaluate("SumRab(5, 1, 0, 1, 0)", "1;621", "QUANTITYRABATROWSCONTEXT", new SqlInt32(300)));
+      // Quantity 60 reaches the step of 100, price column 3: 8 * 4 / 2.
+      Assert.Equal("16", db.Evaluate("KOPL", "612", "KOPLCONTEXT", new SqlString("[60, 5, 7]"), "NUMERATOR", new SqlInt32(4)));
+      // The second turnover, 3000, falls in the band up to 5000.
+      Assert.Equal("4", db.Evaluate("TOOTS(1)", "1;635", "TOOTSCONTEXT", new SqlString("[100, 3000, 7000]")));
+      // Partner 300's own list in March, the list for all partners in May.
+      Assert.Equal("8.5", db.Evaluate("PromoPrice('15.03.2024')", "1;625", "PROMOPRICECONTEXT", new SqlString("[7, 300]")));
+      Assert.Equal("9.5", db.Evaluate("PromoPrice('15.05.2024')", "1;625", "PROMOPRICECONTEXT", new SqlString("[7, 300]")));
+      Assert.Equal("True", db.Evaluate("PAVIH", "637", "INVOICESHEADCONTEXT", new SqlInt32(900)));
+      // Integer arguments; this month's rebated turnover 42 in the 1 March band up to 100.
+      Assert.Equal("4", db.Evaluate("MODOTS(0, 1, 0)", "1;613", "MODOTSCONTEXT", new SqlInt32(300),
+        "DOCDATECONTEXT", new SqlString("15.03.2024")));
+    }
+  }
+
+  [Fact]
+  public void DateBeforeTheFirstPriceGivesNoPrice()
+  {
+    using (var db = new StandInDatabase(Seed))
+      Assert.Equal("0", db.Evaluate("DPriceBPL(1, '15.01.2024')", "1;606", "BASEPRICELISTCONTEXT", new SqlInt32(7)));
+  }
+
+  [Fact]
+  public void QuantityBelowTheFirstStepTakesTheFirstStep()
+  {
+    using (var db = new StandInDatabase(Seed))
+      Assert.Equal("1", db.Evaluate("MKO", "612", "MKOCONTEXT", new SqlString("[77, 4]")));
+  }
+
+  [Fact]
+  public void MissingTurnoverContextIsRefused()
+  {
+    using (var db = new StandInDatabase(Seed))
+    {
+      var e = Assert.Throws<TargetInvocationException>(() => db.Evaluate("TOOTS(1)", "1;635"));
+      Assert.Equal(string.Format(ParseConstants.S_InvalidVar, "", "TOOTSCONTEXT", "TOOTSCONTEXT"), e.InnerException.Message);
+    }
+  }
+}
