@@ -353,10 +353,9 @@ namespace MSSQLFunc
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
 
         int StateNCANumber = (Int32)GetFormContext0("StateNCANumber", Expr, true);
-        // The value is unboxed as Int32 first, because a boxed integer cannot be unboxed directly
-        // to Int16. A value of 1 means the state table is read, and any other value means the
-        // document table is read.
-        Int16 SetParam = (Int16)(Int32)GetFormContext0("FromStateNCA", Expr, true);
+        // The value is unboxed as the byte (tinyint) that _NCAConcept reads too. A value of 1 means
+        // the state table is read, and any other value means the document table is read.
+        Int16 SetParam = (Int16)(byte)GetFormContext0("FromStateNCA", Expr, true);
 
         string FromTable = SetParam == 1 ? "StateNCA" : "DocumentsNCA";
 
@@ -375,7 +374,7 @@ namespace MSSQLFunc
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
 
         int StateNCANumber = (Int32)GetFormContext0("StateNCANumber", Expr, true);
-        Int16 SetParam = (Int16)(Int32)GetFormContext0("FromStateNCA", Expr, true);
+        Int16 SetParam = (Int16)(byte)GetFormContext0("FromStateNCA", Expr, true);
 
         // This is the currency counterpart of _AmSum, with the same choice between the state and
         // document tables.
@@ -393,7 +392,7 @@ namespace MSSQLFunc
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
 
         int StateNCANumber = (Int32)GetFormContext0("StateNCANumber", Expr, true);
-        Int16 SetParam = (Int16)(Int32)GetFormContext0("FromStateNCA", Expr, true);
+        Int16 SetParam = (Int16)(byte)GetFormContext0("FromStateNCA", Expr, true);
 
         string FromTable = SetParam == 1 ? "StateNCA" : "DocumentsNCA";
 

@@ -2,7 +2,7 @@
 // command line, turns the remaining arguments into its parameter types, calls it and prints the return
 // value, every out value, and for a table-valued function each row through <name>_FillRow.
 //   SqlHost.exe <procedure> [arguments]     missing trailing arguments are null; an object parameter takes "int:4", "decimal:1.5", "money:..",
-//                                            "float:..", "string:..", "bit:1", "datetime:2024-01-31" or "null"
+//                                            "float:..", "string:..", "bit:1", "datetime:2024-01-31", "tinyint:1" or "null"
 using System;
 using System.Collections;
 using System.Data.SqlTypes;
@@ -15,8 +15,8 @@ static class SqlHost
     // The procedure classes the host can call; add one type here to reach another assembly.
     static readonly Type[] Procedures = { typeof(xp_parser.CLR_Procedures), typeof(xp_DalsaZaellaneous.DalsaZaProcedures) };
 
-    static readonly Type[] ObjectTypes = { typeof(SqlInt32), typeof(SqlDecimal), typeof(SqlMoney), typeof(SqlDouble), typeof(SqlString), typeof(SqlBoolean), typeof(SqlDateTime) };
-    static readonly string[] ObjectNames = { "int", "decimal", "money", "float", "string", "bit", "datetime" };
+    static readonly Type[] ObjectTypes = { typeof(SqlInt32), typeof(SqlDecimal), typeof(SqlMoney), typeof(SqlDouble), typeof(SqlString), typeof(SqlBoolean), typeof(SqlDateTime), typeof(SqlByte) };
+    static readonly string[] ObjectNames = { "int", "decimal", "money", "float", "string", "bit", "datetime", "tinyint" };
 
     static int Main(string[] args)
     {
