@@ -1,0 +1,54 @@
+using System;
+using System.Data.SqlTypes;
+using System.Reflection;
+using DBNativeParser;
+using Xunit;
+
+// The accounting words (groups 200-234) through xp_evaluate against the stand-in with the rows of
+// seeds/accounting.sql: accounting month 3, account 411 (either side) with elements 7 and 8.
+public class AccountingTests
+{
+  const string Seed = "stubs/SqlServerStandIn/seeds/accounting.sql";
+
+  [Fact]
+  public void AccountingWordsReadTheSeededRows()
+  {
+    using (var db = new StandInDatabase(Seed))
+    {
+      Assert.Equal("3", db.Evaluate("DOCMONTH", "221", "ACCDOCCONTEXT", new SqlInt32(555)));
+      Assert.Equal("0", db.Evaluate("DOCMONTH", "221", "ACCDOCCONTEXT", DBNull.Value));
+      Assert.Equal("150", db.Evaluate("ASSUM(NULL, S)", "1;208", "DOCUMENTNUMBER", new SqlInt32(555)));
+      Assert.Equal("3", db.Evaluate("ACCMONTH", "200"));
+      Assert.Equal("2024", db.Evaluate("ACCYEAR", "200"));
+      Assert.Equal("1.95", db.Evaluate("VK('2024-03-05', 3, 36, 1)", "1;207"));
+      Assert.Equal("100", db.Evaluate("GNS(411, 7)", "1;201"));
+      Assert.Equal("5", db.Evaluate("PKOR1C(411, 702)", "1;203"));
+      Assert.Equal("70", db.Evaluate("MPKOR(2, 411, 702)", "1;204"));
+      Assert.Equal("100", db.Evaluate("FAN(2024, 3, 1, NULL, NULL, 1, 1, NULL, NULL)", "1;210"));
+      Assert.Equal("30", db.Evaluate("TCA(2, 1)", "1;213", "TCACONTEXT", new SqlString("[10, 20]")));
+      Assert.Equal("0", db.Evaluate("TCA(2, 1)", "1;213", "TCACONTEXT", DBNull.Value));
+    }
+  }
+
+  [Fact]
+  public void TurnoversAndBalancesFollowSideMonthAndElement()
+  {
+    using (var db = new StandInDatabase(Seed))
+    {
+      // Element 8 has a credit opening balance of 60; all of 411 nets to a debit of 40.
+      Assert.Equal("0", db.Evaluate("GND(411, 8)", "1;201"));
+      Assert.Equal("60", db.Evaluate("GNK(411, 8)", "1;201"));
+      Assert.Equal("40", db.Evaluate("GNS(411)", "1;201"));
+      Assert.Equal("60", db.Evaluate("GNNK(411)", "1;201"));
+      // The month alone against months 1 through it.
+      Assert.Equal("30", db.Evaluate("POD(411)", "1;201"));
+      Assert.Equal("95", db.Evaluate("GOD(411)", "1;201"));
+      Assert.Equal("65", db.Evaluate("MGOD(2, 411)", "1;202"));
+      Assert.Equal("7", db.Evaluate("GKOR1C(411, 702)", "1;203"));
+      // FAN: rows 1 through 2 of column 1; a range end needs one start value.
+      Assert.Equal("130", db.Evaluate("FAN(2024, 3, 1, 10, 20, 1, 1, NULL, 2)", "1;210"));
+      Exception e = Assert.Throws<TargetInvocationException>(() => db.Evaluate("FAN(2024, 3, 1, NULL, NULL, NULL, 1, NULL, 2)", "1;210"));
+      Assert.Equal(string.Format(ParseConstants.S_InvalidParamValue, 2, "ред/колона", "FAN"), e.InnerException.Message);
+    }
+  }
+}
