@@ -3,9 +3,8 @@
 CREATE TABLE Parameters (InModule int NOT NULL, Number int NOT NULL, Value nvarchar(50));
 INSERT INTO Parameters VALUES (2, 1, '3');
 
-CREATE TABLE Accounts (Account nvarchar(20) NOT NULL PRIMARY KEY, Kind int, InOrder nvarchar(15));
-INSERT INTO Accounts VALUES ('411', 3, '1');
-INSERT INTO Accounts VALUES ('702', 2, NULL);
+CREATE TABLE Accounts (Account nvarchar(20) NOT NULL PRIMARY KEY, Kind int);
+INSERT INTO Accounts VALUES ('411', 3);
 
 -- Account 411 with the analytic element in AnNomEl1: 7 and 8.
 CREATE TABLE AccountingState (IdNumber int NOT NULL PRIMARY KEY, Account nvarchar(20),
@@ -34,7 +33,6 @@ INSERT INTO AccDocumentsRows VALUES (556, NULL, '411', '702', 70, 2);
 
 CREATE TABLE RatesOfExchange (BANK int, KindCurrency int, RateDate datetime, CurrencyRate1 float, ForQuantity int);
 INSERT INTO RatesOfExchange VALUES (3, 36, '2024-03-05', 3.9, 2);
-INSERT INTO RatesOfExchange VALUES (NULL, 36, '2024-03-05', 2.5, 1);
 
 CREATE TABLE CalcGroupAccAnalysis (IdNumber int NOT NULL PRIMARY KEY, Final bit);
 INSERT INTO CalcGroupAccAnalysis VALUES (10, 1);
