@@ -323,9 +323,9 @@ namespace MSSQLFunc
               // and J = 9 (the comma after "GNS"). The substring then starts at 0 + 4 + 2 = 6 with
               // length 9 - 0 - 4 - 2 = 3, which gives "GNS". The leading and trailing commas make
               // every entry match as ",NAME=", so "MSLS" never matches inside "MSLS1".
-              I = ",MSLS=GNS,MSLD=GND,MSLK=GNK,MSND=GNND,MSNK=GNNK,MSLS1=GNS1,MSLD1=GNND1,MSLK1=GNK1,MSND1=GNND1,MSNK1=GNNK1,MSLS2=GNS2,MSLD2=GND2,MSLK2=GNK2,MSND2=GNND2,MSNK2=GNNK2,".IndexOf(String.Format(",{0}=", s));
-              J = ",MSLS=GNS,MSLD=GND,MSLK=GNK,MSND=GNND,MSNK=GNNK,MSLS1=GNS1,MSLD1=GNND1,MSLK1=GNK1,MSND1=GNND1,MSNK1=GNNK1,MSLS2=GNS2,MSLD2=GND2,MSLK2=GNK2,MSND2=GNND2,MSNK2=GNNK2,".IndexOf(',', I + 1);
-              String RealExpr = ",MSLS=GNS,MSLD=GND,MSLK=GNK,MSND=GNND,MSNK=GNNK,MSLS1=GNS1,MSLD1=GNND1,MSLK1=GNK1,MSND1=GNND1,MSNK1=GNNK1,MSLS2=GNS2,MSLD2=GND2,MSLK2=GNK2,MSND2=GNND2,MSNK2=GNNK2,".Substring(I + s.Length + 2, J - I - s.Length - 2);
+              I = ",MSLS=GNS,MSLD=GND,MSLK=GNK,MSND=GNND,MSNK=GNNK,MSLS1=GNS1,MSLD1=GND1,MSLK1=GNK1,MSND1=GNND1,MSNK1=GNNK1,MSLS2=GNS2,MSLD2=GND2,MSLK2=GNK2,MSND2=GNND2,MSNK2=GNNK2,".IndexOf(String.Format(",{0}=", s));
+              J = ",MSLS=GNS,MSLD=GND,MSLK=GNK,MSND=GNND,MSNK=GNNK,MSLS1=GNS1,MSLD1=GND1,MSLK1=GNK1,MSND1=GNND1,MSNK1=GNNK1,MSLS2=GNS2,MSLD2=GND2,MSLK2=GNK2,MSND2=GNND2,MSNK2=GNNK2,".IndexOf(',', I + 1);
+              String RealExpr = ",MSLS=GNS,MSLD=GND,MSLK=GNK,MSND=GNND,MSNK=GNNK,MSLS1=GNS1,MSLD1=GND1,MSLK1=GNK1,MSND1=GNND1,MSNK1=GNNK1,MSLS2=GNS2,MSLD2=GND2,MSLK2=GNK2,MSND2=GNND2,MSNK2=GNNK2,".Substring(I + s.Length + 2, J - I - s.Length - 2);
               // If the target is found, the balance is re-evaluated under the mapped name with the
               // same parameters. Otherwise the result stays 0.
               if (!String.IsNullOrEmpty(RealExpr)) Expression.Result = ReallocateEvaluation(RealExpr, Expression, AllPars, new TEvaluateProc(_GroupANC));

@@ -40,6 +40,10 @@ public class AccountingTests
       Assert.Equal("60", db.Evaluate("GNK(411, 8)", "1;201"));
       Assert.Equal("40", db.Evaluate("GNS(411)", "1;201"));
       Assert.Equal("60", db.Evaluate("GNNK(411)", "1;201"));
+      // With month 0, MSLD1 is the debit balance GND1 (24 - 15), not the analytic GNND1 (24).
+      Assert.Equal("9", db.Evaluate("GND1(411)", "1;201"));
+      Assert.Equal("24", db.Evaluate("GNND1(411)", "1;201"));
+      Assert.Equal("9", db.Evaluate("MSLD1(0, 411)", "1;202"));
       // The month alone against months 1 through it.
       Assert.Equal("30", db.Evaluate("POD(411)", "1;201"));
       Assert.Equal("95", db.Evaluate("GOD(411)", "1;201"));

@@ -13,12 +13,12 @@ INSERT INTO AccountingState VALUES (1, '411', 7, NULL, NULL, NULL, NULL, NULL, N
 INSERT INTO AccountingState VALUES (2, '411', 8, NULL, NULL, NULL, NULL, NULL, NULL);
 
 CREATE TABLE AccountingStateMonth (IdNumber int NOT NULL, AccMonth int NOT NULL,
-  PND decimal(15,2), PNK decimal(15,2), MPOD decimal(15,2), MPOK decimal(15,2));
-INSERT INTO AccountingStateMonth VALUES (1, 1, 100, 0, 40, 10);
-INSERT INTO AccountingStateMonth VALUES (1, 2, 130, 0, 20, 5);
-INSERT INTO AccountingStateMonth VALUES (1, 3, 145, 0, 30, 25);
-INSERT INTO AccountingStateMonth VALUES (2, 1, 0, 60, 5, 15);
-INSERT INTO AccountingStateMonth VALUES (2, 3, 0, 80, 0, 10);
+  PND decimal(15,2), PNK decimal(15,2), MPOD decimal(15,2), MPOK decimal(15,2), PND1 decimal(15,2), PNK1 decimal(15,2));
+INSERT INTO AccountingStateMonth VALUES (1, 1, 100, 0, 40, 10, 24, 0);
+INSERT INTO AccountingStateMonth VALUES (1, 2, 130, 0, 20, 5, 0, 0);
+INSERT INTO AccountingStateMonth VALUES (1, 3, 145, 0, 30, 25, 0, 0);
+INSERT INTO AccountingStateMonth VALUES (2, 1, 0, 60, 5, 15, 0, 15);
+INSERT INTO AccountingStateMonth VALUES (2, 3, 0, 80, 0, 10, 0, 0);
 
 CREATE TABLE AccDocumentsHead (IdNumber int NOT NULL PRIMARY KEY, AccMonth int);
 INSERT INTO AccDocumentsHead VALUES (555, 3);
