@@ -79,7 +79,7 @@ namespace xp_DalsaZaellaneous
             {
                 string binValue = value.Substring(0, 8).ToString();
                 int bitValue = Convert.ToInt32(binValue, 2);
-                cc = Convert.ToChar(bitValue);
+                cc = Encoding.GetEncoding(1251).GetChars(new byte[] { (byte)bitValue })[0];
                 resultValue = resultValue + cc.ToString();
                 value = value.Remove(0, 8);
             }

@@ -90,5 +90,8 @@ public class DalsaZaTests
     {
         string encoded = Encoding.GetEncoding(1251).GetString(new byte[] { 0x96, 0xAD, 0xE2, 0xB9, 0xF4, 0x77, 0xB7, 0x02, 0x27, 0x0E });
         Assert.Equal("secret", DalsaZaProcedures.fn_DecodePass("ADMIN", encoded));
+        // Decoded bytes above 127 are read back as code page 1251, the letters the text was stored in.
+        encoded = Encoding.GetEncoding(1251).GetString(new byte[] { 0x7C, 0x59, 0x5F, 0x64, 0x5B, 0x86, 0xB6, 0x9B, 0x91, 0xB6 });
+        Assert.Equal("квота7", DalsaZaProcedures.fn_DecodePass("GEORGI", encoded));
     }
 }
