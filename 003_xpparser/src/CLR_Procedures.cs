@@ -116,17 +116,23 @@ namespace xp_parser
     public static int xp_getparser(int SPID, string DBName, out int Parser)
     {
       Parser = 0;
+      SqlConnection DBProxy = null;
       try
       {
-        SqlConnection DBProxy = new SqlConnection("context connection=true");
+        DBProxy = new SqlConnection("context connection=true");
         TDBNativeExprParser DBNativeExprParser = new TDBNativeExprParser(DBProxy);
         // The hash code serves as the dictionary key, so Add throws if two live parsers share one.
-        // That exception, like any other failure here, is swallowed.
+        // That exception, like any other failure here, is swallowed: the connection is disposed
+        // and Parser is set back to 0.
         Parser = DBNativeExprParser.GetHashCode();
-        ParsersList.Add(Parser, new SPID_DBNativeExprParser_Pair(SPID, DBNativeExprParser));
+        lock (ParsersList)
+          ParsersList.Add(Parser, new SPID_DBNativeExprParser_Pair(SPID, DBNativeExprParser));
       }
       catch (Exception e)
       {
+        if (DBProxy != null)
+          DBProxy.Dispose();
+        Parser = 0;
       }
       // Always returns 0. Callers detect failure only through Parser still being 0.
       return 0;
@@ -141,31 +147,35 @@ namespace xp_parser
     {
       try
       {
-        if (Parser != 0)
+        // Sessions share ParsersList, so every use of it holds its lock.
+        lock (ParsersList)
         {
-          TDBNativeExprParser DBNativeExprParser = ParsersList[Parser].DBNativeExprParser;
-          // The entry is removed before Handle is disposed, so the handle is gone from the list
-          // even if Dispose throws.
-          ParsersList.Remove(Parser);
-          DBNativeExprParser.Handle.Dispose();
-        }
-        else
-        {
-          // Keys are gathered first and removed after the loop, because removing from a Dictionary
-          // while enumerating it throws InvalidOperationException.
-          List<int> ParserList = new List<int>();
-          foreach (KeyValuePair<int, SPID_DBNativeExprParser_Pair> kvp in ParsersList)
+          if (Parser != 0)
           {
-            if (kvp.Value.SPID == SPID)
-            {
-              ParserList.Add(kvp.Key);
-              TDBNativeExprParser DBNativeExprParser = kvp.Value.DBNativeExprParser;
-              DBNativeExprParser.Handle.Dispose();
-            }
+            TDBNativeExprParser DBNativeExprParser = ParsersList[Parser].DBNativeExprParser;
+            // The entry is removed before Handle is disposed, so the handle is gone from the list
+            // even if Dispose throws.
+            ParsersList.Remove(Parser);
+            DBNativeExprParser.Handle.Dispose();
           }
-          foreach (int KeyParser in ParserList)
+          else
           {
-            ParsersList.Remove(KeyParser);
+            // Keys are gathered first and removed after the loop, because removing from a Dictionary
+            // while enumerating it throws InvalidOperationException.
+            List<int> ParserList = new List<int>();
+            foreach (KeyValuePair<int, SPID_DBNativeExprParser_Pair> kvp in ParsersList)
+            {
+              if (kvp.Value.SPID == SPID)
+              {
+                ParserList.Add(kvp.Key);
+                TDBNativeExprParser DBNativeExprParser = kvp.Value.DBNativeExprParser;
+                DBNativeExprParser.Handle.Dispose();
+              }
+            }
+            foreach (int KeyParser in ParserList)
+            {
+              ParsersList.Remove(KeyParser);
+            }
           }
         }
       }
@@ -365,9 +375,16 @@ namespace xp_parser
       catch (EEndOfContextsList)
       { }
       // The expression is set only after every parameter is registered, and reading GetAsString
-      // then produces the result text.
-      DBNativeExprParser.Expression = formula;
-      formula_result = DBNativeExprParser.GetAsString;
+      // then produces the result text. The parser is not cached, so its connection is disposed.
+      try
+      {
+        DBNativeExprParser.Expression = formula;
+        formula_result = DBNativeExprParser.GetAsString;
+      }
+      finally
+      {
+        DBProxy.Dispose();
+      }
       return 0;
     }
 
@@ -399,7 +416,9 @@ namespace xp_parser
       formula_result = string.Empty;
       // An unknown or freed handle throws KeyNotFoundException here. It is not caught, so it
       // aborts the call.
-      TDBNativeExprParser DBNativeExprParser = ParsersList[parser].DBNativeExprParser;
+      TDBNativeExprParser DBNativeExprParser;
+      lock (ParsersList)
+        DBNativeExprParser = ParsersList[parser].DBNativeExprParser;
       // Separator, groups and word list are set again on every call, so values from an earlier
       // call on this parser do not carry over.
       DBNativeExprParser.GroupSeparator = ';';
