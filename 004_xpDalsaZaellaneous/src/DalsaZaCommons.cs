@@ -71,7 +71,7 @@ namespace xp_DalsaZaellaneous
             else if (c == '9') t = "деветстотин"; //000001 001
             else Fl = false;
 
-            if (Fl) if (B[1] != '0' && B[2] == '0') t = t + " и "; else if (B[1] != '0' || B[2] != '0') t = t + " ";
+            if (Fl) if (B[1] == '1' || (B[1] == '0') != (B[2] == '0')) t = t + " и "; else if (B[1] != '0' || B[2] != '0') t = t + " ";
 
             if (B[1] != '1')
             {
@@ -146,7 +146,14 @@ namespace xp_DalsaZaellaneous
                 {
                     Valor = Form(L, 2);
                     if (Valor == "001") comm.Append("хиляда");
-                    else if (Valor != "000") comm.Append(Sto2Txt(Form(L, 2)) + " хиляди");
+                    else if (Valor != "000")
+                    {
+                        // хиляди is feminine: една, две
+                        Valor = Sto2Txt(Valor);
+                        if (Valor.EndsWith("един")) Valor = Valor.Remove(Valor.Length - 2) + "на";
+                        else if (Valor.EndsWith("два")) Valor = Valor.Remove(Valor.Length - 1) + "е";
+                        comm.Append(Valor + " хиляди");
+                    }
                     if (Form(L, 3) != "000") comm.Append(" ");
                 }
 
@@ -187,7 +194,7 @@ namespace xp_DalsaZaellaneous
                 c = B[1];
                 if (c == '2') StoVal = StoVal + "twenty"; //000000 010
                 else if (c == '3') StoVal = StoVal + "thirty"; //000000 011
-                else if (c == '4') StoVal = StoVal + "fourty"; //000000 100
+                else if (c == '4') StoVal = StoVal + "forty"; //000000 100
                 else if (c == '5') StoVal = StoVal + "fifty"; //000000 101
                 else if (c == '6') StoVal = StoVal + "sixty"; //000000 110
                 else if (c == '7') StoVal = StoVal + "seventy"; //000000 111
@@ -327,6 +334,8 @@ namespace xp_DalsaZaellaneous
             s = s.Trim();
             if (s == string.Empty || s == "0")
                 return true;
+            if (s.Length < 10)
+                return false;
 
             int i, j;
             byte[] ArtWeights;
@@ -494,7 +503,7 @@ namespace xp_DalsaZaellaneous
         /// <returns></returns>
         public static bool CheckIDCountry(string _ID)
         {
-            _ID = _ID.Trim();
+            _ID = _ID.Trim().ToUpper();
             if (_ID.Length < 2) return false;
             string str1 = _ID.Substring(0, 2);
 
@@ -756,7 +765,7 @@ namespace xp_DalsaZaellaneous
                     writer.Flush();
                     System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create();
 
-                    result = md5.ComputeHash(stream.GetBuffer());
+                    result = md5.ComputeHash(stream.ToArray());
                 }
             }
             return result;

@@ -78,11 +78,13 @@ namespace xp_DalsaZaellaneous
 
 			double SumaDouble = 0;
 
-			// Only money, float and int sums are converted; any other SQL type, including decimal,
-			// is written in words as zero.
+			// Only money, float, decimal, int and bigint sums are converted; any other SQL type is
+			// written in words as zero.
 			if (Suma is SqlMoney) SumaDouble = ((SqlMoney)Suma).ToDouble();
 			else if (Suma is SqlDouble) SumaDouble = ((SqlDouble)Suma).Value;
+			else if (Suma is SqlDecimal) SumaDouble = ((SqlDecimal)Suma).ToDouble();
 			else if (Suma is SqlInt32) SumaDouble = ((SqlInt32)Suma).Value;
+			else if (Suma is SqlInt64) SumaDouble = ((SqlInt64)Suma).Value;
 			else SumaDouble = 0;
 
 			try
@@ -107,7 +109,9 @@ namespace xp_DalsaZaellaneous
 			// reach the caller.
 			if (Suma is SqlMoney) SumaDouble = ((SqlMoney)Suma).ToDouble();
 			else if (Suma is SqlDouble) SumaDouble = ((SqlDouble)Suma).Value;
+			else if (Suma is SqlDecimal) SumaDouble = ((SqlDecimal)Suma).ToDouble();
 			else if (Suma is SqlInt32) SumaDouble = ((SqlInt32)Suma).Value;
+			else if (Suma is SqlInt64) SumaDouble = ((SqlInt64)Suma).Value;
 			else SumaDouble = 0;
 			resval = DalsaZaCommons.Slovom(Language, SumaDouble, CurrencyCode);
 
@@ -179,10 +183,11 @@ namespace xp_DalsaZaellaneous
 		{
 			int resval = 0;
 			MessagesLogged = String.Empty;
+			EventLog log = null;
 
 			try
 			{
-				EventLog log = new EventLog("Application");
+				log = new EventLog("Application");
 				log.Source = "MSSQL$SQL2005";
 
 				EventLogEntryCollection entries = log.Entries;
@@ -225,6 +230,10 @@ namespace xp_DalsaZaellaneous
 			{
 				resval = 1;
 			}
+			finally
+			{
+				if (log != null) log.Dispose();
+			}
 
 			return resval;
 		}
@@ -235,6 +244,8 @@ namespace xp_DalsaZaellaneous
 		{
 			// ErrMessage collects step markers, so on failure it shows how far the procedure got.
 			ErrMessage = "step 1";
+			MailMessage msg = null;
+			SmtpClient smtpclient = null;
 			try
 			{
 				// Email parameters are read from session table: #SMTPParams
@@ -289,11 +300,10 @@ namespace xp_DalsaZaellaneous
 					ErrMessage += "; step 5";
 
 					SMTPHost = (string)dr["SMTPHost"];
-					// The cast requires SMTPPort to be a non-null int column; the port is read but
-					// never given to the client.
+					// The cast requires SMTPPort to be a non-null int column.
 					SMTPPort = (int)dr["SMTPPort"];
-					SMTPUser = (string)dr["SMTPUser"];
-					SMTPPassword = (string)dr["SMTPPassword"];
+					SMTPUser = Convert.ToString(dr["SMTPUser"]);
+					SMTPPassword = Convert.ToString(dr["SMTPPassword"]);
 					SenderEmail = (string)dr["SenderEmail"];
 
 					ErrMessage += "; step 6";
@@ -354,7 +364,7 @@ namespace xp_DalsaZaellaneous
 				}
 
 				// Message creation
-				MailMessage msg = new MailMessage();
+				msg = new MailMessage();
 				msg.From = new MailAddress(SenderEmail);
 				msg.To.Add(new MailAddress((string)ReceiverMailAddress));
 
@@ -379,8 +389,9 @@ namespace xp_DalsaZaellaneous
 				ErrMessage += "; step 7";
 
 				// Email sending
-				SmtpClient smtpclient = new SmtpClient();
+				smtpclient = new SmtpClient();
 				smtpclient.Host = SMTPHost;
+				smtpclient.Port = SMTPPort;
 
 				try
 				{
@@ -422,6 +433,11 @@ namespace xp_DalsaZaellaneous
 
 				return 0;
 			}
+			finally
+			{
+				if (msg != null) msg.Dispose();
+				if (smtpclient != null) smtpclient.Dispose();
+			}
 		}
 
 		[Microsoft.SqlServer.Server.SqlProcedure]
@@ -431,8 +447,8 @@ namespace xp_DalsaZaellaneous
 
 			// Parse vaucher numbers
 			List<decimal> vchnumbers = new List<decimal>();
-			// Numbers and values are parsed separately and entries that fail to parse are dropped,
-			// so the two arrays can end up different lengths or misaligned.
+			// Numbers and values are parsed separately; an entry that fails to parse ends the call
+			// with 1 and names it in res, so the two arrays can differ in length but not shift.
 			string[] vchnums = ArtVchNumbers.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
 
 			decimal val;
@@ -440,6 +456,7 @@ namespace xp_DalsaZaellaneous
 			foreach (string vchnumber in vchnums)
 			{
 				if (Decimal.TryParse(vchnumber, out val)) vchnumbers.Add(val);
+				else { res = "Invalid voucher number: " + vchnumber; return 1; }
 			}
 
 
@@ -450,6 +467,7 @@ namespace xp_DalsaZaellaneous
 			foreach (string vchvalue in vchvals)
 			{
 				if (Decimal.TryParse(vchvalue, out val)) vchvalues.Add(val);
+				else { res = "Invalid voucher value: " + vchvalue; return 1; }
 			}
 
 

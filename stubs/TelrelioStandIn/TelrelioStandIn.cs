@@ -1,6 +1,7 @@
 // A stand-in for the Telrelio web service (not the real service): a SOAP 1.1 endpoint on 127.0.0.1
 // that answers Validate from the request it gets. It accepts an invoice whose voucher numbers and
-// values pair up and whose HASH is an MD5 (16 bytes), with an empty ValidateResult; otherwise it
+// values pair up and whose HASH is the MD5 of the text the client signs (a fixed prefix, then the
+// invoice number, voucher numbers and values as sent), with an empty ValidateResult; otherwise it
 // answers with a SOAP Fault. Start it in-process with Start(port) (0 = a free port), or as a
 // program: TelrelioStandIn.exe [port] (default 8731).
 using System;
@@ -54,10 +55,14 @@ public class TelrelioStandIn
                 int numbers = v.SelectNodes("t:ArtVchNumbers/t:decimal", m).Count;
                 int values = v.SelectNodes("t:ArtVchValues/t:decimal", m).Count;
                 XmlNode hash = v.SelectSingleNode("t:HASH", m);
-                decimal.Parse(v.SelectSingleNode("t:InvoiceNumber", m).InnerText, System.Globalization.CultureInfo.InvariantCulture);
+                string invoice = v.SelectSingleNode("t:InvoiceNumber", m).InnerText;
+                decimal.Parse(invoice, System.Globalization.CultureInfo.InvariantCulture);
+                string signed = "<HASH_SECRET>" + invoice;
+                foreach (XmlNode d in v.SelectNodes("t:ArtVchNumbers/t:decimal | t:ArtVchValues/t:decimal", m))
+                    signed += d.InnerText;
                 if (numbers != values)
                     fault = numbers + " voucher numbers but " + values + " values";
-                else if (hash == null || Convert.FromBase64String(hash.InnerText).Length != 16)
+                else if (hash == null || hash.InnerText != Convert.ToBase64String(System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.ASCII.GetBytes(signed))))
                     fault = "Invalid HASH";
             }
             catch (Exception e) { fault = "Bad request: " + e.Message; }

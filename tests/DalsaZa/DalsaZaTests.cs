@@ -13,6 +13,12 @@ public class DalsaZaTests
     {
         Assert.Equal("One thousand two hundred thirty four EUR and 56", DalsaZaProcedures.fn_slovom(2, new SqlMoney(1234.56m), "EUR"));
         Assert.Equal("Хиляда сто двадесет и един BGN", DalsaZaProcedures.fn_slovom(1, new SqlInt32(1121), "BGN"));
+        // decimal, numeric and bigint sums are converted too
+        Assert.Equal("Twelve EUR and 50", DalsaZaProcedures.fn_slovom(2, new SqlDecimal(12.5m), "EUR"));
+        Assert.Equal("Twelve EUR Only", DalsaZaProcedures.fn_slovom(2, new SqlInt64(12), "EUR"));
+        string words;
+        Assert.Equal(0, DalsaZaProcedures.xp_slovom(2, new SqlDecimal(12.5m), "EUR", out words));
+        Assert.Equal("Twelve EUR and 50", words);
     }
 
     [Theory]
@@ -30,10 +36,11 @@ public class DalsaZaTests
     [InlineData("1750624010002", true)]
     [InlineData("175062402", false)]
     [InlineData("", false)]
-    public void Bulstat(string number, bool correct)
+    [InlineData("750101001", false, true)]
+    public void Bulstat(string number, bool correct, bool physical = false)
     {
         bool ok;
-        Assert.Equal(0, DalsaZaProcedures.xp_CheckBulstat(number, false, false, out ok));
+        Assert.Equal(0, DalsaZaProcedures.xp_CheckBulstat(number, false, physical, out ok));
         Assert.Equal(correct, ok);
     }
 
@@ -66,6 +73,9 @@ public class DalsaZaTests
         Assert.Equal(0, DalsaZaProcedures.xp_SendTelrelioInvoice(1001, "5,6", "10.50,20", out res));
         Assert.Equal(1, DalsaZaProcedures.xp_SendTelrelioInvoice(1001, "5,6", "10.50", out res));
         Assert.Equal("2 voucher numbers but 1 values", res);
+        // an entry that does not parse is reported, not dropped
+        Assert.Equal(1, DalsaZaProcedures.xp_SendTelrelioInvoice(1001, "5,6,7x", "10,2o,30", out res));
+        Assert.Equal("Invalid voucher number: 7x", res);
         service.Stop();
         Assert.Equal(1, DalsaZaProcedures.xp_SendTelrelioInvoice(1001, "5,6", "10.50,20", out res));
         Assert.Contains("ConnectFailure", res);
