@@ -460,11 +460,18 @@ namespace DBNativeParser
               Expr.Result = !(argA.Equals(argB));
             }
             else
-            {
-              decimal argA = Convert.ToDecimal(Arg0);
-              decimal argB = Convert.ToDecimal(Arg1);
-              Expr.Result = !(argA.Equals(argB));
-            }
+              if (Arg0 is char || Arg0 is string || Arg1 is char || Arg1 is string)
+              {
+                string argA = Arg0.ToString();
+                string argB = Arg1.ToString();
+                Expr.Result = !(argA.Equals(argB, StringComparison.OrdinalIgnoreCase));
+              }
+              else
+              {
+                decimal argA = Convert.ToDecimal(Arg0);
+                decimal argB = Convert.ToDecimal(Arg1);
+                Expr.Result = !(argA.Equals(argB));
+              }
         }
         else
         {
@@ -744,11 +751,14 @@ namespace DBNativeParser
       {
         if (AParserState == TParserState.psCalculate)
         {
-          // The condition must be a boxed bool. Only the selected branch value is read here.
+          // The condition must be a boxed bool. Only the selected branch value is read here. With
+          // no else-branch a false condition gives null.
           if ((bool)Expr.GetValues(0))
             Expr.Result = Expr.GetValues(1);
-          else
+          else if (Expr.Count == 3)
             Expr.Result = Expr.GetValues(2);
+          else
+            Expr.Result = null;
         }
         else
         {

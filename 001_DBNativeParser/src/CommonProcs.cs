@@ -95,12 +95,12 @@ namespace DBNativeParser
 
         public static bool IsVarArrayValue(object Value)
         {
-            return (Value == null);
+            return (Value is Array);
         }
 
         public static bool IsVariantValue(object Value)
         {
-            return (Value is Array);
+            return (Value == null);
         }
 
         public static bool IsValidIdent(string AName)
@@ -376,8 +376,8 @@ namespace DBNativeParser
                     // A LessChar or GreaterChar may be joined by a second LessChar, GreaterChar or
                     // EqualChar, forming two-character operators.
                     if (i < l) i++;
-                    if ((s[i] == ParseConstants.LessChar) || (s[i] == ParseConstants.GreaterChar) ||
-                        (s[i] == ParseConstants.EqualChar))
+                    if ((i < l) && ((s[i] == ParseConstants.LessChar) || (s[i] == ParseConstants.GreaterChar) ||
+                        (s[i] == ParseConstants.EqualChar)))
                         i++;
                 }
                 else
@@ -689,6 +689,9 @@ namespace DBNativeParser
             while (StartPos < l)
             {
                 SWord = ReadWord(s, ref StartPos, ref IsConstant);
+                // Trailing spaces give an empty word, which adds nothing.
+                if (SWord == string.Empty)
+                    continue;
                 // Define TExprWord
                 if (IsConstant)
                 {
@@ -763,7 +766,8 @@ namespace DBNativeParser
                 if (s[i] == ParseConstants.StrChar)
                 {
                     // A lone quote inside the literal ends the scan and makes the string invalid.
-                    Good = (i + 1 < l) && (s[i + 1] == ParseConstants.StrChar);
+                    // The i + 2 < l test keeps a doubled quote from using up the closing quote.
+                    Good = (i + 2 < l) && (s[i + 1] == ParseConstants.StrChar);
                     if (Good)
                         i++;
                 }

@@ -81,7 +81,7 @@ namespace DBNativeParser
       Add(new TExtendedFunction("Abs", BasicExprWords._Abs, 1, null));
       Add(new TIntegerFunction("Ceil", BasicExprWords._Ceil, 1, null));
       Add(new TIntegerFunction("Floor", BasicExprWords._Floor, 1, null));
-      Add(new TIntegerFunction("Frac", BasicExprWords._Frac, 1, null));
+      Add(new TExtendedFunction("Frac", BasicExprWords._Frac, 1, null));
       Add(new TVariantFunction("IfThen", BasicExprWords._IfThen, -1, BasicExprWords._ParamIfThen));
       Add(new TBooleanFunction("InRange", BasicExprWords._InRange, 3, null));
       Add(new TIntegerFunction("Int", BasicExprWords._Int, 1, null));

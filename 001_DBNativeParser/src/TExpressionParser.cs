@@ -36,10 +36,10 @@ namespace DBNativeParser
       char[] list;
       char[] sa;
 
-      // An empty string means no group restriction and skips validation. Only the trimmed text is
-      // stored.
-      if (value == String.Empty)
-        return value;
+      // An empty or blank string means no group restriction and skips validation. Only the trimmed
+      // text is stored.
+      if (value.Trim() == String.Empty)
+        return String.Empty;
 
       found = false;
       sList = value.Trim().ToCharArray();
@@ -392,6 +392,10 @@ namespace DBNativeParser
             ExprList.RemoveAt(I);
             N--;
           }
+
+          // A removed even run leaves the following word at I, which is checked in turn.
+          if (ExprList[I].Name != "not")
+            continue;
         }
 
         // процесс контроля выражения

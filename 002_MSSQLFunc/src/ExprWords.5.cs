@@ -732,7 +732,7 @@ namespace MSSQLFunc
 
             AddExprWord(new DBNativeParser.TIntegerFunction("Floor", new DBNativeParser.TEvaluateProc(BasicExprWords._Floor), 1), "2", 103);
 
-            AddExprWord(new DBNativeParser.TIntegerFunction("Frac", new DBNativeParser.TEvaluateProc(BasicExprWords._Frac), 1), "2", 104);
+            AddExprWord(new DBNativeParser.TExtendedFunction("Frac", new DBNativeParser.TEvaluateProc(BasicExprWords._Frac), 1), "2", 104);
 
             // IfThen is the only word given an argument-evaluation callback (_ParamIfThen) as well
             // as its evaluate procedure.

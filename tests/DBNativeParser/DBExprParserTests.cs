@@ -46,6 +46,8 @@ public class DBExprParserTests
     Assert.Equal("SELECT 5, 1.25, 'it''s', ':N', '20240131 00:00:00.000', NULL, :UNKNOWN FROM X WHERE Id IN (1, 2)",
       parser.GetAsString);
     Assert.Equal(new object[] { 1, 2 }, ids);
+    Assert.True(CommonProcs.IsVarArrayValue(ids));
+    Assert.True(CommonProcs.IsVariantValue(null));
   }
 
   [Fact]

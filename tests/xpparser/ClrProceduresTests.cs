@@ -28,6 +28,8 @@ public class ClrProceduresTests
     Assert.Equal("10", Evaluate("", "Max(4, CNT * 2.5)", "", "CNT", new SqlInt32(4)));
     Assert.Equal("yes", Evaluate("", "IfThen(Copy(CODE, 1, 2) = 'ab', 'yes', 'no')", "1;2",
       "CODE", new SqlString("abcd"), "EMPTY", DBNull.Value));
+    Assert.Equal("[1, 2]", Evaluate("", "IDS", "", "IDS", new SqlString("[1, 2] ")));
+    Assert.Equal("[1] <", Evaluate("", "IDS", "", "IDS", new SqlString("[1] <")));
   }
 
   [Fact]
@@ -55,5 +57,6 @@ public class ClrProceduresTests
     Assert.DoesNotContain(rows, r => (string)r[0] == "VarArrayOf");
     object[] copy = rows.Single(r => (string)r[0] == "Copy");
     Assert.Equal(new object[] { "Copy", "2", "Copy(x1, x2, x3)", (int)TExprType.etFunction, (int)TExprValueType.evtString, 113 }, copy);
+    Assert.Equal((int)TExprValueType.evtExtended, rows.Single(r => (string)r[0] == "Frac")[4]);
   }
 }
