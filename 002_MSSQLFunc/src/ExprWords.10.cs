@@ -111,11 +111,11 @@ namespace MSSQLFunc
                 if (s == "MOOTS")
                     SQL = SQL + " SELECT TOP 1 Rabat FROM " +
                                   " RabatOnMakedTurnOver  WITH (NOLOCK)" +
-                                  " WHERE ToValue >= " + SumWithRbOrWithoutRb.ToString().Trim();
+                                  " WHERE ToValue >= " + SumWithRbOrWithoutRb.ToString(System.Globalization.CultureInfo.InvariantCulture).Trim() + " ORDER BY ToValue ";
                 else
                     SQL = SQL + " SELECT TOP 1 Rabat FROM " +
                                   " RabatOMTurnoverDates  WITH (NOLOCK)" +
-                                  " WHERE ToValue >= " + SumWithRbOrWithoutRb.ToString().Trim();
+                                  " WHERE ToValue >= " + SumWithRbOrWithoutRb.ToString(System.Globalization.CultureInfo.InvariantCulture).Trim();
 
 
                 if (s == "MODOTS")
@@ -124,7 +124,7 @@ namespace MSSQLFunc
                                   " AvailableFromDate FROM" +
                                   " RabatOMTurnoverDates WITH (NOLOCK) " +
                                   " WHERE AvailableFromDate <= '" + ValueChoosedFrom + "' " +
-                                  " ORDER BY AvailableFromDate DESC) ";
+                                  " ORDER BY AvailableFromDate DESC) ORDER BY ToValue ";
                 }
                 else
 
@@ -296,11 +296,11 @@ namespace MSSQLFunc
                 if (s == "SOPL")
                     SQL = SQL + " SELECT TOP 1 ColumnInPriceList FROM " +
                                   " RabatOnMakedTurnOver  WITH (NOLOCK)" +
-                                  " WHERE ToValue >= " + SumWithRbOrWithoutRb.ToString().Trim();
+                                  " WHERE ToValue >= " + SumWithRbOrWithoutRb.ToString(System.Globalization.CultureInfo.InvariantCulture).Trim() + " ORDER BY ToValue ";
                 else
                     SQL = SQL + " SELECT TOP 1 ColumnInPriceList FROM " +
                                   " RabatOMTurnoverDates  WITH (NOLOCK)" +
-                                  " WHERE ToValue >= " + SumWithRbOrWithoutRb.ToString().Trim();
+                                  " WHERE ToValue >= " + SumWithRbOrWithoutRb.ToString(System.Globalization.CultureInfo.InvariantCulture).Trim();
 
 
                 if (s == "SODPL")
@@ -309,7 +309,7 @@ namespace MSSQLFunc
                                   " AvailableFromDate FROM" +
                                   " RabatOMTurnoverDates WITH (NOLOCK) " +
                                   " WHERE AvailableFromDate <= '" + ValueChoosedFrom + "' " +
-                                  " ORDER BY AvailableFromDate DESC) ";
+                                  " ORDER BY AvailableFromDate DESC) ORDER BY ToValue ";
                 }
                 else
 
@@ -337,7 +337,7 @@ namespace MSSQLFunc
                       " WHERE SerialNumber = " + vars[1].Trim() + " AND" +
                       " DatePriceList = (SELECT TOP 1" +
                       " DatePriceList FROM BasePriceListDates WITH (NOLOCK) " +
-                      " WHERE DatePriceList <= '" + ValueChoosedFrom + "' " +
+                      " WHERE SerialNumber = " + vars[1].Trim() + " AND DatePriceList <= '" + ValueChoosedFrom + "' " +
                       " ORDER BY DatePriceList DESC) ";
                         break;
 
@@ -408,10 +408,10 @@ namespace MSSQLFunc
 
                 if (ARGA == 0)
                     SQL = SQL + "SumWithoutVAT - SumNetRabat) FROM InvoicesHead WITH (NOLOCK)" +
-                      " WHERE IdNumber = " + IdNumber.Trim() + ")";
+                      " WHERE IdNumber = " + IdNumber.Trim() + ") ORDER BY ToValue";
                 else
                     SQL = SQL + "SumWithVAT - SumGrossRabat) FROM InvoicesHead WITH (NOLOCK)" +
-                      " WHERE IdNumber = " + IdNumber.Trim() + ")";
+                      " WHERE IdNumber = " + IdNumber.Trim() + ") ORDER BY ToValue";
 
                 xExpr.Result = ValueToDBFLT8(xExpr.Handle, SQL, xExpr.ExprWord, false);
             }

@@ -67,8 +67,8 @@ namespace MSSQLFunc
 						else
 						if(SName == "DTOOTS")
 							SQL += " SELECT TOP 1 Rabat FROM RabatOMTurnoverDates WITH (NOLOCK) WHERE ToValue >= " + TOOTS_TAG + " AND AvailableFromDate = "
-									+ "(SELECT MAX(AvailableFromDate) FROM PObjRabatDates WITH (NOLOCK) WHERE "
-							        + " AvailableFromDate <= '"+DtFiltr.Replace("'", "''")+"' )" + " ORDER BY AvailableFromDate DESC"; 
+									+ "(SELECT MAX(AvailableFromDate) FROM RabatOMTurnoverDates WITH (NOLOCK) WHERE "
+							        + " AvailableFromDate <= '"+DtFiltr.Replace("'", "''")+"' )" + " ORDER BY ToValue "; 
 						else
 							SQL += " SELECT TOP 1 Rabat FROM RabatOMTurnoverDates WITH (NOLOCK) WHERE ToValue >= " + TOOTS_TAG + " AND AvailableFromDate = CAST(" + 
 							ConceptTools_Qx(_Expr.GetValues(0)) + " AS DATETIME) " + "  ORDER BY ToValue ";
@@ -591,13 +591,13 @@ namespace MSSQLFunc
 						// short range wrap.
 						short FilterRab = (short)(int)_Expr.GetValues(0);
 						// The quantity is parsed with the current culture, then formatted into the
-						// SQL with the current culture as well.
+						// SQL with a '.' decimal separator.
 						double Quan = double.Parse(_Expr.GetValues(1).ToString());
 																		
 						// This picks the smallest quantity threshold at or above the given
 						// quantity, e.g. thresholds 10 and 50 with a quantity of 20 give the rate
 						// for 50.
-						string SQL = String.Format("SELECT TOP 1 Rabat FROM QuantityRabatsRows WHERE QuantityRabat = {0} AND Quantity >= {1}  ORDER BY Quantity ", FilterRab, Quan);
+						string SQL = String.Format(System.Globalization.CultureInfo.InvariantCulture, "SELECT TOP 1 Rabat FROM QuantityRabatsRows WHERE QuantityRabat = {0} AND Quantity >= {1}  ORDER BY Quantity ", FilterRab, Quan);
 						_Expr.Result = ValueToDBFLT8(_Expr.Handle, SQL, _Expr.ExprWord, true);;													
 					}					
 				}

@@ -131,8 +131,8 @@ namespace MSSQLFunc
                 switch (Char.ToUpper(wordName[0]))
                 {
                     case 'D':
-                        strSQL = strSQL + string.Format(" in (select MAX(DatePriceList) from  BasePriceListDates where DatePriceList <= '{0}')",
-                            SqlDateLiteralText(aExpr.GetValues(1)))
+                        strSQL = strSQL + string.Format(" in (select MAX(DatePriceList) from  BasePriceListDates where SerialNumber = {1} and DatePriceList <= '{0}')",
+                            SqlDateLiteralText(aExpr.GetValues(1)), strDataSetID)
                             + "  ORDER BY DatePriceList DESC ";
                         break;
                     case 'F':
@@ -262,8 +262,8 @@ namespace MSSQLFunc
                 switch (Char.ToUpper(wordName[0]))
                 {
                     case 'D':
-                        strSQL = strSQL + string.Format(" in ( select  max(DatePriceList) from PriceListsDates  where PriceListsDates.DatePriceList <= '{0}' and  PriceListsDates.KindPriceList = {1} ) ",
-                            SqlDateLiteralText(aExpr.GetValues(1)), ARGA.ToString())
+                        strSQL = strSQL + string.Format(" in ( select  max(DatePriceList) from PriceListsDates  where PriceListsDates.DatePriceList <= '{0}' and  PriceListsDates.KindPriceList = {1} and PriceListsDates.SerialNumber = {2} ) ",
+                            SqlDateLiteralText(aExpr.GetValues(1)), ARGA.ToString(), strDataSetID)
                             + " ORDER BY DatePriceList DESC ";
                         break;
                     case 'F':
@@ -304,7 +304,7 @@ namespace MSSQLFunc
                 }
                 if (!ConceptTools_IsInteger(foundObj.ToString().Trim()))
                     throw new Exception(string.Format(ParseConstants.S_InvalidVar, foundObj, "Inventory", GetFormContext2Name(Expr)));
-                int CommonID = (int)foundObj;
+                int CommonID = int.Parse(foundObj.ToString().Trim());
                 int x = 0;
                 string strSQL = "";
                 if (ConceptTools_UpStr(aExpr.ExprWord.Name.Trim()) == "SDCM")//Цена по склад
@@ -408,8 +408,8 @@ namespace MSSQLFunc
                 List<string> foundParams = new List<string>();
                 char ARGSep = ' ';
                 int paramCount = __DecodeANPRxOutput(foundObj, ref ARGSep, ref foundParams);
-                if (paramCount < 2)
-                    throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContext2Name(Expr), 2, paramCount));
+                if (paramCount < 3)
+                    throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContext2Name(Expr), 3, paramCount));
                 if (!ConceptTools_IsNumeric(foundParams[0].Trim()))
                     throw new Exception(string.Format(ParseConstants.S_InvalidVar, foundParams[0], "Количество", GetFormContext2Name(Expr)));
                 if (!ConceptTools_IsNumeric(foundParams[1].Trim()))
@@ -425,7 +425,7 @@ namespace MSSQLFunc
                 if (mDenominator == 0)
                     mDenominator = 1;
 
-                strSQL = " SELECT TOP 1 ColumnInPriceList FROM QuantityRabatsRows WITH (NOLOCK) WHERE QuantityRabat = " + foundParams[1] + " AND Quantity >= " + foundParams[0];
+                strSQL = " SELECT TOP 1 ColumnInPriceList FROM QuantityRabatsRows WITH (NOLOCK) WHERE QuantityRabat = " + foundParams[1] + " AND Quantity >= " + foundParams[0] + " ORDER BY Quantity";
                 int mColumn = 0;
                 SqlDataAdapter da = new SqlDataAdapter(strSQL, aExpr.Handle);
                 DataSet ds = new DataSet();

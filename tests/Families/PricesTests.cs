@@ -19,10 +19,16 @@ public class PricesTests
       Assert.Equal("18", db.Evaluate("PriceBPL(2)", "1;605", "BASEPRICELISTCONTEXT", new SqlInt32(7), "NUMERATOR", new SqlInt32(4)));
       // 10 March 2024 (dmy): the price of 1 March, 12 / 2.
       Assert.Equal("6", db.Evaluate("DPriceBPL(1, '10.03.2024')", "1;606", "BASEPRICELISTCONTEXT", new SqlInt32(7)));
+      // Serial number 8 has a later date (20 March); 7 keeps its price of 1 March.
+      Assert.Equal("6", db.Evaluate("DPriceBPL(1, '25.03.2024')", "1;606", "BASEPRICELISTCONTEXT", new SqlInt32(7)));
+      Assert.Equal("7", db.Evaluate("DPricePL(1, '25.03.2024')", "1;609", "PRICELISTSDATESCONTEXT", new SqlInt32(7)));
+      Assert.Equal("4.5", db.Evaluate("SMDC(1)", "1;611", "SDCMCONTEXT", new SqlString("77")));
       // This month's sum without VAT of partner 300 is 45; the first step above it (50) gives 3.
       Assert.Equal("3", db.Evaluate("SumRab(5, 1, 0, 1, 0)", "1;621", "QUANTITYRABATROWSCONTEXT", new SqlInt32(300)));
       // Quantity 60 reaches the step of 100, price column 3: 8 * 4 / 2.
       Assert.Equal("16", db.Evaluate("KOPL", "612", "KOPLCONTEXT", new SqlString("[60, 5, 7]"), "NUMERATOR", new SqlInt32(4)));
+      // Quantity 60 of rebate 6 reaches the step of 80 (column 2), not the one of 200 listed first.
+      Assert.Equal("4.5", db.Evaluate("KOPL", "612", "KOPLCONTEXT", new SqlString("[60, 6, 7]")));
       // The second turnover, 3000, falls in the band up to 5000.
       Assert.Equal("4", db.Evaluate("TOOTS(1)", "1;635", "TOOTSCONTEXT", new SqlString("[100, 3000, 7000]")));
       // Partner 300's own list in March, the list for all partners in May.
@@ -32,6 +38,17 @@ public class PricesTests
       // Integer arguments; this month's rebated turnover 42 in the 1 March band up to 100.
       Assert.Equal("4", db.Evaluate("MODOTS(0, 1, 0)", "1;613", "MODOTSCONTEXT", new SqlInt32(300),
         "DOCDATECONTEXT", new SqlString("15.03.2024")));
+      // The second turnover, 42, in the same band.
+      Assert.Equal("4", db.Evaluate("DTOOTS(1)", "1;635", "DTOOTSCONTEXT", new SqlString("[100, 42, 7000]"),
+        "DOCDATECONTEXT", new SqlString("15.03.2024")));
+      // Invoice 901's 50 falls in the band up to 1000.
+      Assert.Equal("2", db.Evaluate("IOTS(0)", "1;627", "IOTSCONTEXT", new SqlInt32(901)));
+      // Partner 302's turnover 32.5: the band up to 1000 (column 1, 10 / 2), and the 1 March band
+      // up to 40 with serial number 7's price of 1 March (12 / 2).
+      Assert.Equal("2", db.Evaluate("MOOTS(0, 1, 0)", "1;627", "MOOTSCONTEXT", new SqlInt32(302)));
+      Assert.Equal("5", db.Evaluate("SOPL(0, 1, 0)", "1;612", "SOPLCONTEXT", new SqlString("[302, 7]")));
+      Assert.Equal("6", db.Evaluate("SODPL(0, 1, 0)", "1;613", "SODPLCONTEXT", new SqlString("[302, 7]"),
+        "DOCDATECONTEXT", new SqlString("25.03.2024")));
     }
   }
 
@@ -56,6 +73,9 @@ public class PricesTests
     {
       var e = Assert.Throws<TargetInvocationException>(() => db.Evaluate("TOOTS(1)", "1;635"));
       Assert.Equal(string.Format(ParseConstants.S_InvalidVar, "", "TOOTSCONTEXT", "TOOTSCONTEXT"), e.InnerException.Message);
+      // KOPL needs quantity, rebate and serial number.
+      e = Assert.Throws<TargetInvocationException>(() => db.Evaluate("KOPL", "612", "KOPLCONTEXT", new SqlString("[60, 5]")));
+      Assert.Equal(string.Format(ParseConstants.S_VarCountErr, "KOPLCONTEXT", 3, 2), e.InnerException.Message);
     }
   }
 }
