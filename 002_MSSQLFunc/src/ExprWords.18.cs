@@ -472,11 +472,11 @@ namespace MSSQLFunc
 
         private static bool ConceptTools_IsNumeric(string s)
         {
-            // Commas become dots before parsing, so "1,5" and "1.5" are both accepted; parsing
-            // still follows the current culture.
+            // Commas become dots before parsing, so "1,5" and "1.5" are both accepted in any
+            // culture.
             string text = s.Trim().Replace(',', '.');
             double result;
-            return double.TryParse(text, out result);
+            return double.TryParse(text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result);
         }
 
         private static int ConceptTools_Hexen2Int(char ch)

@@ -150,7 +150,7 @@ namespace MSSQLFunc
         string v = ConceptTools_UpX(MsSqlExpr.GetValues(1));
         if (v == "DT")
         {
-          IdAcc = GetFormContext0("ACCOUNTDEBIT", Expr, true).ToString().Trim();
+          IdAcc = Convert.ToString(GetFormContext0("ACCOUNTDEBIT", Expr, true)).Trim();
           Str = GetFormContext0("APD", Expr, false);
           if (IdAcc == String.Empty || IdAcc == "NULL")
           {
@@ -161,7 +161,7 @@ namespace MSSQLFunc
         }
         else
         {
-          IdAcc = GetFormContext0("ACCOUNTCREDIT", Expr, true).ToString().Trim();
+          IdAcc = Convert.ToString(GetFormContext0("ACCOUNTCREDIT", Expr, true)).Trim();
           Str = GetFormContext0("APC", Expr, false);
           if (IdAcc == String.Empty || IdAcc == "NULL")
           {
@@ -180,7 +180,7 @@ namespace MSSQLFunc
         else
         {
           int apIndex = ConceptTools_Hexen2Int(ReqdInOrderParser[ExprIndex - 1]);
-          if (apIndex < 1)
+          if (apIndex < 1 || apIndex > _Values.Count)
             MsSqlExpr.Result = null;
           else
             if (_Values[apIndex - 1] == "NULL")

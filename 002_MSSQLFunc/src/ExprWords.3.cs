@@ -85,11 +85,11 @@ namespace MSSQLFunc
           if (!ConceptTools_IsNumeric(strings[i]))
             throw new Exception(String.Format(ParseConstants.S_InvalidVar, strings[i], String.Format("колона #{0}", i), GetFormContext2Name(Ne)));
 
-        // Columns are 1-based for the formula author. Only the upper bound against the context
-        // count is checked here; the loop below subtracts one to index the list. Example: context
-        // "10 20 30", RSUM(2,3) sums indexes 1..2, giving 50.
+        // Columns are 1-based for the formula author, from 1 to the context count; the loop below
+        // subtracts one to index the list. Example: context "10 20 30", RSUM(2,3) sums indexes
+        // 1..2, giving 50.
         int colIni = (int)Ne.GetValues(0);
-        if (colIni > strings.Count)
+        if (colIni < 1 || colIni > strings.Count)
           throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, colIni, "начална колона", Ne.ExprWord.Name));
 
         int colFin = (int)Ne.GetValues(1);
@@ -106,9 +106,9 @@ namespace MSSQLFunc
         double Row = 0;
         for (int i = bIni; i <= bFin; i++)
         {
-          // Every entry already passed ConceptTools_IsNumeric above, so double.Parse is expected
-          // to succeed here.
-          Row = double.Parse(strings[i]);
+          // Every entry already passed ConceptTools_IsNumeric above, so double.Parse of the same
+          // text (a comma read as a dot) is expected to succeed here.
+          Row = double.Parse(strings[i].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
           rsum += Row;
         }
 
@@ -436,7 +436,7 @@ namespace MSSQLFunc
         decimal d;
         // Parsed as decimal, unlike the float or double parsing elsewhere. Text that fails parsing
         // leaves the preset 0.
-        if (decimal.TryParse(strings[Col], out d))
+        if (decimal.TryParse(strings[Col].Replace(',', '.'), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out d))
           Ne.Result = d;
       }
       else CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(0));
@@ -563,7 +563,7 @@ namespace MSSQLFunc
         if (Expr.ExprWord is TIntegerFunction)
           Ne.Result = int.Parse(strColNum);
         else
-          Ne.Result = float.Parse(strColNum);
+          Ne.Result = float.Parse(strColNum.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
       }
     }
 

@@ -909,7 +909,7 @@ namespace MSSQLFunc
 
             AddExprWord(new DBNativeParser.TVariantFunction("SDHDDL", new DBNativeParser.TEvaluateProc(_InvGroup_J)), "507", 5215);
 
-            AddExprWord(new DBNativeParser.TVariantFunction("SDHDCS", new DBNativeParser.TEvaluateProc(_InvGroup_J)), "507", 5215);
+            AddExprWord(new DBNativeParser.TVariantFunction("SDHDCS", new DBNativeParser.TEvaluateProc(_InvGroup_J)), "507", 5216);
 
             AddExprWord(new DBNativeParser.TVariantFunction("SDHDEM", new DBNativeParser.TEvaluateProc(_InvGroup_J)), "507", 5217);
 

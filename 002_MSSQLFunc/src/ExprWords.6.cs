@@ -533,9 +533,8 @@ namespace MSSQLFunc
                 {
                     case 2:
                         k   = code.Length;
-                        // If the given code is longer than the stored symbol code, Substring
-                        // throws ArgumentOutOfRangeException instead of returning false.
-                        if (code.Equals(symbolCode.Substring(0, k), StringComparison.OrdinalIgnoreCase))
+                        // A given code longer than the stored symbol code leaves the result false.
+                        if (k <= symbolCode.Length && code.Equals(symbolCode.Substring(0, k), StringComparison.OrdinalIgnoreCase))
                             Expr.Result = true;
                         break;
                     case 1:
@@ -545,7 +544,7 @@ namespace MSSQLFunc
                         // count negative and the string constructor throws.
                         digitCode = new string('0', l - digitCode.Length) + digitCode;
                         k   = code.Length;
-                        if (code.Equals(digitCode.Substring(0, k), StringComparison.OrdinalIgnoreCase))
+                        if (k <= digitCode.Length && code.Equals(digitCode.Substring(0, k), StringComparison.OrdinalIgnoreCase))
                             Expr.Result = true;
                         break;
                 }
@@ -565,12 +564,13 @@ namespace MSSQLFunc
             object[] CurrContext;
             if (ParserState == TParserState.psCalculate)
             {
-                // The form context is expected to hold at least three int values; a null or
-                // shorter context throws here rather than returning false.
+                // The form context is expected to hold at least three int values; no context
+                // gives false, a shorter context throws here.
                 CurrContext = (object[])GetFormContext2(d, true);
                 // True only when all three arguments equal the three context values in order:
                 // document, document flow and state code.
-                Expr.Result = ((int)Expr.GetValues(0) == (int)CurrContext[0]) &&
+                Expr.Result = CurrContext != null &&
+                              ((int)Expr.GetValues(0) == (int)CurrContext[0]) &&
                               ((int)Expr.GetValues(1) == (int)CurrContext[1]) &&
                               ((int)Expr.GetValues(2) == (int)CurrContext[2]);
             }

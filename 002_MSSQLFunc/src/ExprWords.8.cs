@@ -229,7 +229,8 @@ namespace MSSQLFunc
                             throw new Exception(String.Format(S_InvalidParamValue, ArgA, "\"брой месеци назад в интервала\" (ARGC)", D.ExprWord.Name));
 
                         ArgA = (int)D.GetValues(3);
-                        if ((ArgA < 1) || (ArgA > 4))
+                        // Bases 2 and 4 compare with price lists of a date, which only the D and F forms take.
+                        if ((ArgA < 1) || (ArgA > 4) || (!hasArgF && (ArgA == 2 || ArgA == 4)))
                             throw new Exception(String.Format(S_InvalidParamValue, ArgA, "\"база за сравнение\" (ARGD)", D.ExprWord.Name));
 
                         ArgA = (int)D.GetValues(4);
@@ -509,7 +510,7 @@ namespace MSSQLFunc
                                 sqlStr = sqlStr + " Customer IN (SELECT Partner FROM Partners WITH (NOLOCK) WHERE ElFrNomNumber" + ArgA + " = " + sPartner + ") ";
                                 break;
                             case 11:
-                                sqlStr = sqlStr + " Customer IN (SELECT Partner FROM Partners WITH (NOLOCK) WHERE PrimaryOffice= " + sPartner + " OR Partner=PrimaryOffice) ";
+                                sqlStr = sqlStr + " CustomerHeadOffice IN (SELECT PrimaryInvoiceOffice FROM WPartnersCodeLevels WITH (NOLOCK) WHERE WPartner= " + sPartner + " ) ";
                                 break;
                         }
 
@@ -560,7 +561,7 @@ namespace MSSQLFunc
                                 sqlStr = sqlStr + " Customer IN (SELECT Partner FROM Partners WITH (NOLOCK) WHERE ElFrNomNumber" + ArgA + " = " + sPartner + ") ";
                                 break;
                             case 11:
-                                sqlStr = sqlStr + " Customer IN (SELECT Partner FROM Partners WITH (NOLOCK) WHERE PrimaryOffice= " + sPartner + " OR Partner=PrimaryOffice) ";
+                                sqlStr = sqlStr + " CustomerHeadOffice IN (SELECT PrimaryInvoiceOffice FROM WPartnersCodeLevels WITH (NOLOCK) WHERE WPartner= " + sPartner + " ) ";
                                 break;
                         }
 

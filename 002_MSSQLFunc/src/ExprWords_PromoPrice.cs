@@ -183,8 +183,8 @@ namespace MSSQLFunc
 
                 int int_poz = (int)(DBExpr.GetValues(0));
 
-                // The accepted range is 0 to 10 inclusive. Position n reads Variables[n - 1].
-                if (int_poz < 0 || int_poz > 10)
+                // The accepted range is 1 to 10 inclusive. Position n reads Variables[n - 1].
+                if (int_poz < 1 || int_poz > 10)
                 {
                     throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, int_poz, "ARGA", DBExpr.ExprWord.Name));
                 }
@@ -222,11 +222,11 @@ namespace MSSQLFunc
 
                     string varValue = Variables[int_poz - 1].Trim();
                     // A decimal comma is turned into a dot before parsing. The parse uses the
-                    // current culture.
+                    // invariant culture.
                     varValue = varValue.Replace(",", ".");
 
                     double value = 0;
-                    if (!double.TryParse(varValue, out value))
+                    if (!double.TryParse(varValue, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                     {
                         string text = " стойност номер " + int_poz;
                         throw new Exception(string.Format(ParseConstants.S_InvalidVar, Variables[int_poz - 1], text, GetFormContext2Name(Expr)));

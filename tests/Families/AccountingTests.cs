@@ -18,6 +18,10 @@ public class AccountingTests
       Assert.Equal("3", db.Evaluate("DOCMONTH", "221", "ACCDOCCONTEXT", new SqlInt32(555)));
       Assert.Equal("0", db.Evaluate("DOCMONTH", "221", "ACCDOCCONTEXT", DBNull.Value));
       Assert.Equal("150", db.Evaluate("ASSUM(NULL, S)", "1;208", "DOCUMENTNUMBER", new SqlInt32(555)));
+      // InOrder '12' of 411: position 2 is value 2, which a one-value context lacks; no account gives no value.
+      Assert.Equal("5", db.Evaluate("AP(1, 'DT')", "1;205", "ACCOUNTDEBIT", new SqlString("411"), "APD", new SqlString("[5]")));
+      Assert.Null(db.Evaluate("AP(2, 'DT')", "1;205", "ACCOUNTDEBIT", new SqlString("411"), "APD", new SqlString("[5]")));
+      Assert.Null(db.Evaluate("AP(1, 'DT')", "1;205", "ACCOUNTDEBIT", DBNull.Value, "APD", new SqlString("[5]")));
       Assert.Equal("3", db.Evaluate("ACCMONTH", "200"));
       Assert.Equal("2024", db.Evaluate("ACCYEAR", "200"));
       Assert.Equal("1.95", db.Evaluate("VK('2024-03-05', 3, 36, 1)", "1;207"));
@@ -27,6 +31,9 @@ public class AccountingTests
       Assert.Equal("100", db.Evaluate("FAN(2024, 3, 1, NULL, NULL, 1, 1, NULL, NULL)", "1;210"));
       Assert.Equal("30", db.Evaluate("TCA(2, 1)", "1;213", "TCACONTEXT", new SqlString("[10, 20]")));
       Assert.Equal("0", db.Evaluate("TCA(2, 1)", "1;213", "TCACONTEXT", DBNull.Value));
+      // Context values written with a decimal comma.
+      Assert.Equal("3.5", db.Evaluate("SUM(1, 2)", "1;214", "SUMCONTEXT", new SqlString("['2,5', '1']")));
+      Assert.Equal("2.5", db.Evaluate("TKOL(1)", "1;220", "TKOLCONTEXT", new SqlString("[2, '2,5']")));
     }
   }
 

@@ -1,4 +1,6 @@
+using System;
 using System.Data.SqlTypes;
+using System.Globalization;
 using System.Reflection;
 using DBNativeParser;
 using Xunit;
@@ -21,6 +23,12 @@ public class PricesTests
       Assert.Equal("6", db.Evaluate("DPriceBPL(1, '10.03.2024')", "1;606", "BASEPRICELISTCONTEXT", new SqlInt32(7)));
       // This month's sum without VAT of partner 300 is 45; the first step above it (50) gives 3.
       Assert.Equal("3", db.Evaluate("SumRab(5, 1, 0, 1, 0)", "1;621", "QUANTITYRABATROWSCONTEXT", new SqlInt32(300)));
+      // Head office 300 with its branch: 545 this month against 500 a year ago, growth 45; quantity 80 against 20.
+      Assert.Equal("3", db.Evaluate("SumIncRab(5, 1, 0, 1, -12, 11)", "1;621", "QUANTITYRABATROWSCONTEXT", new SqlInt32(300)));
+      Assert.Equal("5", db.Evaluate("QntIncRab(5, 1, 0, 1, -12, 11)", "1;621", "QUANTITYRABATROWSCONTEXT", new SqlInt32(300)));
+      // Without a date, AssortRab has no price lists of a date to compare with.
+      Exception e = Assert.Throws<TargetInvocationException>(() => db.Evaluate("AssortRab(5, 0, 1, 2, 0)", "1;621", "QUANTITYRABATROWSCONTEXT", new SqlInt32(300)));
+      Assert.Equal(string.Format(ParseConstants.S_InvalidParamValue, 2, "\"база за сравнение\" (ARGD)", "AssortRab"), e.InnerException.Message);
       // Quantity 60 reaches the step of 100, price column 3: 8 * 4 / 2.
       Assert.Equal("16", db.Evaluate("KOPL", "612", "KOPLCONTEXT", new SqlString("[60, 5, 7]"), "NUMERATOR", new SqlInt32(4)));
       // The second turnover, 3000, falls in the band up to 5000.
@@ -29,9 +37,21 @@ public class PricesTests
       Assert.Equal("8.5", db.Evaluate("PromoPrice('15.03.2024')", "1;625", "PROMOPRICECONTEXT", new SqlString("[7, 300]")));
       Assert.Equal("9.5", db.Evaluate("PromoPrice('15.05.2024')", "1;625", "PROMOPRICECONTEXT", new SqlString("[7, 300]")));
       Assert.Equal("True", db.Evaluate("PAVIH", "637", "INVOICESHEADCONTEXT", new SqlInt32(900)));
+      Assert.Equal("2.5", db.Evaluate("SumWithoutVAT", "628", "SUMWITHOUTVATCONTEXT", new SqlString("2,5")));
       // Integer arguments; this month's rebated turnover 42 in the 1 March band up to 100.
       Assert.Equal("4", db.Evaluate("MODOTS(0, 1, 0)", "1;613", "MODOTSCONTEXT", new SqlInt32(300),
         "DOCDATECONTEXT", new SqlString("15.03.2024")));
+      // A thread whose culture writes decimals with a comma reads 2,5 (and prints it so).
+      CultureInfo culture = CultureInfo.CurrentCulture;
+      CultureInfo.CurrentCulture = new CultureInfo("bg-BG");
+      try
+      {
+        Assert.Equal("2,5", db.Evaluate("BPLCol(2)", "1;626", "BPLCOLCONTEXT", new SqlString("['1', '2,5', '3', '4', '5', '6', '7', '8', '9', '10']")));
+      }
+      finally
+      {
+        CultureInfo.CurrentCulture = culture;
+      }
     }
   }
 

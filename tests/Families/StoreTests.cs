@@ -20,6 +20,8 @@ public class StoreTests
       Assert.Equal("3", db.Evaluate("SDHFST", "507", "STOREDOCUMENTSHEADCONTEXT", Doc));
       // Digit code 42 padded to 6 digits is 000042, which starts with 0000.
       Assert.Equal("True", db.Evaluate("CMS(2, 901, '0000')", "1;506", "CMSCONTEXT", new SqlString("[1001, 1]")));
+      // Row 2's material is of nomenclature 902, by symbol code: ABDX is longer than its ABD.
+      Assert.Equal("False", db.Evaluate("CMS(2, 902, 'ABDX')", "1;506", "CMSCONTEXT", new SqlString("[1001, 2]")));
       Assert.Equal("True", db.Evaluate("DAR(1, 2, 3)", "1;510", "DARCONTEXT", new SqlString("[1, 2, 3]")));
       // The row's material 501 has ElStatNumber 7.
       Assert.Equal("True", db.Evaluate("FNE(8, 1, [5, 7])", "1;505", "PSDH5DStoreDocId", Doc, "PSDH5DNumberRow", Row1));

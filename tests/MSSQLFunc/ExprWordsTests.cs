@@ -15,6 +15,7 @@ public class ExprWordsTests
     Assert.False(words["VarArrayOf"].Enabled);
     Assert.True(words["MGKOR2D"].Enabled);
     Assert.Equal("204", words["MGKOR2D"].Group);
+    Assert.Equal(5216, words["SDHDCS"].Tag);
   }
 
   // One formula of every group code; each is checked (not calculated) with its group and group "1".

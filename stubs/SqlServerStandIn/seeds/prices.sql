@@ -22,11 +22,19 @@ INSERT INTO BasePriceListDates VALUES (7, '2024-02-01', 11);
 INSERT INTO BasePriceListDates VALUES (7, '2024-03-01', 12);
 INSERT INTO BasePriceListDates VALUES (7, '2024-04-01', 13);
 
-CREATE TABLE StatisticInvoices (Customer int, FromYear int, FromMonth int, SumWithoutVAT float, SumWithoutVATRb float);
-INSERT INTO StatisticInvoices VALUES (300, YEAR(GETDATE()), MONTH(GETDATE()), 30, 28);
-INSERT INTO StatisticInvoices VALUES (300, YEAR(GETDATE()), MONTH(GETDATE()), 15, 14);
-INSERT INTO StatisticInvoices VALUES (300, YEAR(GETDATE()) - 1, MONTH(GETDATE()), 500, 500);
-INSERT INTO StatisticInvoices VALUES (301, YEAR(GETDATE()), MONTH(GETDATE()), 500, 500);
+-- Partner 301 is a branch of head office 300.
+CREATE TABLE StatisticInvoices (Customer int, FromYear int, FromMonth int, SumWithoutVAT float, SumWithoutVATRb float, CustomerHeadOffice int);
+INSERT INTO StatisticInvoices VALUES (300, YEAR(GETDATE()), MONTH(GETDATE()), 30, 28, 300);
+INSERT INTO StatisticInvoices VALUES (300, YEAR(GETDATE()), MONTH(GETDATE()), 15, 14, 300);
+INSERT INTO StatisticInvoices VALUES (300, YEAR(GETDATE()) - 1, MONTH(GETDATE()), 500, 500, 300);
+INSERT INTO StatisticInvoices VALUES (301, YEAR(GETDATE()), MONTH(GETDATE()), 500, 500, 300);
+
+CREATE TABLE StatisticInvServ (Customer int, ForYear int, ForMonth int, CalcQuantity float, CustomerHeadOffice int);
+INSERT INTO StatisticInvServ VALUES (300, YEAR(GETDATE()), MONTH(GETDATE()), 80, 300);
+INSERT INTO StatisticInvServ VALUES (300, YEAR(GETDATE()) - 1, MONTH(GETDATE()), 20, 300);
+
+CREATE TABLE WPartnersCodeLevels (WPartner int NOT NULL, PrimaryInvoiceOffice int);
+INSERT INTO WPartnersCodeLevels VALUES (300, 300);
 
 CREATE TABLE QuantityRabatsRows (QuantityRabat int NOT NULL, Quantity float NOT NULL, Rabat float, ColumnInPriceList int);
 INSERT INTO QuantityRabatsRows VALUES (5, 10, 1, 1);

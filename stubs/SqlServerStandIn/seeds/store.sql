@@ -1,5 +1,5 @@
 -- Seed for the SQL Server stand-in, store-document words (groups 501-510): two rows of one store
--- document, their materials, measures, fiscal group and nomenclature.
+-- document, their materials, measures, fiscal group and nomenclatures.
 CREATE TABLE StoreDocumentsHead (
   IdNumber int NOT NULL PRIMARY KEY,
   TotalSum decimal(15,2),
@@ -28,7 +28,7 @@ CREATE TABLE MaterialStocks (
   ElStatNumber int
 );
 INSERT INTO MaterialStocks VALUES (501, 1, 2, 901, 42, 'ABC', 7);
-INSERT INTO MaterialStocks VALUES (502, 2, 2, 901, 43, 'ABD', 8);
+INSERT INTO MaterialStocks VALUES (502, 2, 2, 902, 43, 'ABD', 8);
 
 CREATE TABLE Measures (Code int NOT NULL PRIMARY KEY, Numerator int);
 INSERT INTO Measures VALUES (1, 4);
@@ -39,3 +39,4 @@ INSERT INTO FiscalGroups VALUES (2, 20.00);
 
 CREATE TABLE ListOfNomenclatures (Nomenclature smallint NOT NULL PRIMARY KEY, KindCode tinyint, MaxCodeLength tinyint);
 INSERT INTO ListOfNomenclatures VALUES (901, 1, 6);
+INSERT INTO ListOfNomenclatures VALUES (902, 2, 6);
