@@ -177,10 +177,13 @@ namespace MSSQLFunc
             if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr;
-                // Starts as false, so a missing or non-array KROW context returns false.
+                // Starts as false, so a missing KINDDOC or a missing or non-array KROW context
+                // returns false.
                 Expr.Result = (bool)false;
 
-                int DocKind = int.Parse(GetFormContext("KINDDOC", Expr, true).ToString());
+                object KindDoc = GetFormContext("KINDDOC", Expr, true);
+                if (KindDoc == null) return;
+                int DocKind = int.Parse(KindDoc.ToString());
                 byte Kind = (byte)(int)Expr.GetValues(0);
 
                 string sql = string.Empty;
@@ -305,6 +308,7 @@ namespace MSSQLFunc
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr;
                 byte Numer = (byte)(int)Expr.GetValues(0);
                 object[] ThreeVals = (object[])GetFormContext0("INVDIGITSIGNCONTEXT", Expr, true);
+                if (ThreeVals == null) { Expr.Result = (0); return; }
 
                 int DocIdNumber = (int)ThreeVals[0];
                 int DocRowNumber = (int)ThreeVals[1];
@@ -404,6 +408,7 @@ namespace MSSQLFunc
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr;
                 byte Numer = (byte)(int)Expr.GetValues(0);
                 object[] ThreeVals = (object[])GetFormContext0("INVDATESIGNCONTEXT", Expr, true);
+                if (ThreeVals == null) { Expr.Result = (""); return; }
 
                 int DocIdNumber = (int)ThreeVals[0];
                 bool IfInvF = (int)ThreeVals[1] == 1;

@@ -751,7 +751,7 @@ namespace MSSQLFunc
                     if (argA == 701 || argA == 711 || argA == 721 || argA == 731 || argA == 741 || argA == 751 || argA == 761 || argA == 771) isValidArgB = !IsValueInInterval(argB, 61, 65);
                     else if (argA == 702 || argA == 712 || argA == 732 || argA == 742 || argA == 752 || argA == 762 || argA == 772) isValidArgB = !IsValueInInterval(argB, 41, 45);
                     else if (argA == 703 || argA == 713 || argA == 733 || argA == 743 || argA == 753 || argA == 763 || argA == 773) isValidArgB = !IsValueInInterval(argB, 1, 4) && !IsValueInInterval(argB, 46, 51) && !IsValueInInterval(argB, 211, 220);
-                    else if (argA == 704 || argA == 714 || argA == 754 || argA == 764 || argA == 774) isValidArgB = !IsValueInInterval(argB, 5, 14) && !IsValueInInterval(argB, 201, 210);
+                    else if (argA == 704 || argA == 714 || argA == 744 || argA == 754 || argA == 764 || argA == 774) isValidArgB = !IsValueInInterval(argB, 5, 14) && !IsValueInInterval(argB, 201, 210);
                     else if (argA == 705 || argA == 715 || argA == 755 || argA == 765 || argA == 775) isValidArgB = !IsValueInInterval(argB, 5, 14) && !IsValueInInterval(argB, 201, 210);
                     else if (argA == 706 || argA == 707 || argA == 716 || argA == 717) isValidArgB = !IsValueInInterval(argB, 5, 14) && !IsValueInInterval(argB, 201, 210);
                     else if (argA == 708 || argA == 718 || argA == 768 || argA == 778) isValidArgB = !IsValueInInterval(argB, 61, 65);

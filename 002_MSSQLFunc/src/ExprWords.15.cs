@@ -481,14 +481,14 @@ namespace MSSQLFunc
             string sTableNme = sTableName[nPayRecTable - 1];
 			
 			// Partner and accountable person are read from the linked PayRecInvoices row for
-			// context values 4 and 7, and the document id is replaced by that row's id. The id
-			// itself is always looked up in ProvisedInvoices.
+			// context values 4 and 7, and the document id is replaced by that row's id, looked
+			// up in the document's own table (ProvisedInvoices or CurrencyRevaluation).
 			if ((nPayRecTable == 4 || nPayRecTable == 7)
 					&& (dexpr.ExprWord.Name.Equals("PRPartHO", StringComparison.OrdinalIgnoreCase)
 							|| dexpr.ExprWord.Name.Equals("PRPartner", StringComparison.OrdinalIgnoreCase)
 							|| dexpr.ExprWord.Name.Equals("PRAccPers", StringComparison.OrdinalIgnoreCase)))
 			{
-				string sQueryStrx = "SELECT PayRecInvId FROM ProvisedInvoices WITH (NOLOCK) WHERE IdNumber = " + nPayRecDoc;
+				string sQueryStrx = "SELECT PayRecInvId FROM " + sTableNme + " WITH (NOLOCK) WHERE IdNumber = " + nPayRecDoc;
 				nPayRecDoc = ValueDBINT(dexpr.Handle, sQueryStrx, dexpr.ExprWord, true);	
 				sTableNme = "PayRecInvoices";					
 			}

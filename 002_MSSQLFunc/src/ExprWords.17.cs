@@ -586,7 +586,7 @@ namespace MSSQLFunc
 
         if (_GroupEIdNumberCONTEXT == null || _GroupERowNumberCONTEXT == null)
         {
-          parent.Result = 0;
+          parent.Result = false;
         }
         else
         {

@@ -473,10 +473,10 @@ namespace MSSQLFunc
         private static bool ConceptTools_IsNumeric(string s)
         {
             // Commas become dots before parsing, so "1,5" and "1.5" are both accepted; parsing
-            // still follows the current culture.
+            // uses the invariant culture.
             string text = s.Trim().Replace(',', '.');
             double result;
-            return double.TryParse(text, out result);
+            return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
         }
 
         private static int ConceptTools_Hexen2Int(char ch)
@@ -791,9 +791,9 @@ namespace MSSQLFunc
                 {
                     if (!Uri.IsHexDigit(inOrder[i]))
                         throw new Exception(string.Format(ParseConstants.S_InvalidIno, i, account, Expr.ExprWord.Name));
-                    if (!IsSpecSymbol(Expr, i + 1 + offset, "ALL") && !IsSpecSymbol(Expr, i + offset, "NULL")
-                        && !IsSpecSymbol(Expr, i + 1 + offset, "AN1") && !IsSpecSymbol(Expr, i + offset, "AN2")
-                        && i + 1 <= Expr.Count - 1)
+                    if (!IsSpecSymbol(Expr, i + 1 + offset, "ALL") && !IsSpecSymbol(Expr, i + 1 + offset, "NULL")
+                        && !IsSpecSymbol(Expr, i + 1 + offset, "AN1") && !IsSpecSymbol(Expr, i + 1 + offset, "AN2")
+                        && i + 1 + offset <= Expr.Count - 1)
                     {
                         int argIndex = i + 1 + offset;
                         object value = Expr.GetValues(argIndex);
@@ -833,7 +833,7 @@ namespace MSSQLFunc
                 // numbered from 2 to match how they are written. The original exception is kept as
                 // the inner one.
                 string message = string.Format(ex.Message + ".\r\n Сметка No {0}', InOrder = {1}", account, inOrder);
-                for (int i = 0; i < inOrder.Length; i++)
+                for (int i = 0; i < inOrder.Length && i + 1 + offset < Expr.Count; i++)
                     message += string.Format(", Параметър{0} = {1}", i + 2, Expr.GetValues(i + 1 + offset));
                 throw new Exception(message, ex);
             }

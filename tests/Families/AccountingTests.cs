@@ -27,6 +27,8 @@ public class AccountingTests
       Assert.Equal("100", db.Evaluate("FAN(2024, 3, 1, NULL, NULL, 1, 1, NULL, NULL)", "1;210"));
       Assert.Equal("30", db.Evaluate("TCA(2, 1)", "1;213", "TCACONTEXT", new SqlString("[10, 20]")));
       Assert.Equal("0", db.Evaluate("TCA(2, 1)", "1;213", "TCACONTEXT", DBNull.Value));
+      // The AN2 marker skips the InOrder check of its position (411's one position is an integer).
+      Assert.Equal("D411|AN2", db.Evaluate("ANPRD(411, AN2)", "1;200", "AN2CONTEXT", new SqlString("X")));
     }
   }
 

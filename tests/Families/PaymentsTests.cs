@@ -24,6 +24,10 @@ public class PaymentsTests
       // Cash document 300 has FreeNom2 = 15 and ElFreeNom2 = 7.
       Assert.Equal("True", db.Evaluate("PayRecFNE(711, 2, 15, [5, 7])", "1;911", "FNEPAYABLERECEIVABLECONTEXT", new SqlInt32(300)));
       Assert.Equal("False", db.Evaluate("PayRecFNE(711, 2, 15, [5])", "1;911", "FNEPAYABLERECEIVABLECONTEXT", new SqlInt32(300)));
+      // 744: provised invoice 400 links invoice 51, whose partner 901 has ElFrNomNumber1 = 7.
+      Assert.Equal("True", db.Evaluate("FNE(744, 5, [7])", "1;505", "FNEPAYABLERECEIVABLECONTEXT", new SqlInt32(400)));
+      // Table 7 is the currency revaluation 400, linked to invoice 50 with partner 900.
+      Assert.Equal("900", db.Evaluate("PRPartner", "907", "PAYRECDOCCONTEXT", new SqlInt32(400), "PAYRECTABLECONTEXT", new SqlInt32(7)));
     }
   }
 

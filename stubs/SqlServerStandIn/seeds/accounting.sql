@@ -3,8 +3,8 @@
 CREATE TABLE Parameters (InModule int NOT NULL, Number int NOT NULL, Value nvarchar(50));
 INSERT INTO Parameters VALUES (2, 1, '3');
 
-CREATE TABLE Accounts (Account nvarchar(20) NOT NULL PRIMARY KEY, Kind int);
-INSERT INTO Accounts VALUES ('411', 3);
+CREATE TABLE Accounts (Account nvarchar(20) NOT NULL PRIMARY KEY, Kind int, InOrder nvarchar(20));
+INSERT INTO Accounts VALUES ('411', 3, '9');
 
 -- Account 411 with the analytic element in AnNomEl1: 7 and 8.
 CREATE TABLE AccountingState (IdNumber int NOT NULL PRIMARY KEY, Account nvarchar(20),

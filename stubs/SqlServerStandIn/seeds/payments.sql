@@ -14,9 +14,18 @@ INSERT INTO CashDocuments VALUES (301, 60.00, NULL, '2024-01-20', 10, 2, NULL, N
 INSERT INTO CashDocuments VALUES (302, 400.00, NULL, '2024-04-02', 10, 1, NULL, NULL);
 INSERT INTO CashDocuments VALUES (303, 77.00, NULL, '2024-02-10', 11, 1, NULL, NULL);
 
-CREATE TABLE PayRecInvoices (IdNumber int NOT NULL PRIMARY KEY, InvoiceNumber int);
-INSERT INTO PayRecInvoices VALUES (50, 7001);
-INSERT INTO PayRecInvoices VALUES (51, 7002);
+CREATE TABLE PayRecInvoices (IdNumber int NOT NULL PRIMARY KEY, InvoiceNumber int, Partner int);
+INSERT INTO PayRecInvoices VALUES (50, 7001, 900);
+INSERT INTO PayRecInvoices VALUES (51, 7002, 901);
+
+-- A currency revaluation and a provised invoice, both 400, linked to different invoices.
+CREATE TABLE CurrencyRevaluation (IdNumber int NOT NULL PRIMARY KEY, PayRecInvId int);
+INSERT INTO CurrencyRevaluation VALUES (400, 50);
+CREATE TABLE ProvisedInvoices (IdNumber int NOT NULL PRIMARY KEY, PayRecInvId int);
+INSERT INTO ProvisedInvoices VALUES (400, 51);
+
+CREATE TABLE Partners (Partner int NOT NULL PRIMARY KEY, ElFrNomNumber1 int);
+INSERT INTO Partners VALUES (901, 7);
 
 CREATE TABLE PayRecInvDetails (
   AccountsId int NOT NULL,
