@@ -34,6 +34,8 @@ public class AccountingTests
       // Context values written with a decimal comma.
       Assert.Equal("3.5", db.Evaluate("SUM(1, 2)", "1;214", "SUMCONTEXT", new SqlString("['2,5', '1']")));
       Assert.Equal("2.5", db.Evaluate("TKOL(1)", "1;220", "TKOLCONTEXT", new SqlString("[2, '2,5']")));
+      // The AN2 marker skips the InOrder check of its position (411's first position is a number).
+      Assert.Equal("D411|AN2", db.Evaluate("ANPRD(411, AN2)", "1;200", "AN2CONTEXT", new SqlString("X")));
     }
   }
 
