@@ -28,7 +28,7 @@ namespace xp_DalsaZaellaneous
             Array.Copy(source, 4 * (number_of_int - 1), GetIntTemp, 0, 4);
             int result = 0;
             for (int i = 0; i <= 3; i++)
-                result = result + (int)GetIntTemp[i] * (int)Math.Pow(256, (double)i);
+                result = result + GetIntTemp[i] * (int)Math.Pow(256, i);
             return result;
         }
 

@@ -224,7 +224,7 @@ namespace xp_DalsaZaellaneous
 				MessagesLogged = sb.ToString();
 
 				//Signal SQL Server that the last generated messages were received by .NET procedure
-				log.WriteEntry(SQLMessage, EventLogEntryType.Information, (int)17063, (short)2);
+				log.WriteEntry(SQLMessage, EventLogEntryType.Information, 17063, (short)2);
 			}
 			catch (Exception)
 			{

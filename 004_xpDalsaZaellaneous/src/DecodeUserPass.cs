@@ -77,7 +77,7 @@ namespace xp_DalsaZaellaneous
 
             while (!value.Equals(string.Empty))
             {
-                string binValue = value.Substring(0, 8).ToString();
+                string binValue = value.Substring(0, 8);
                 int bitValue = Convert.ToInt32(binValue, 2);
                 cc = Encoding.GetEncoding(1251).GetChars(new byte[] { (byte)bitValue })[0];
                 resultValue = resultValue + cc.ToString();
