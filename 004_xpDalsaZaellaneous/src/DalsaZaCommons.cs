@@ -741,8 +741,7 @@ namespace xp_DalsaZaellaneous
                 decimal pInvoiceNumber = InvoiceNumber.IsNull ? 0 : InvoiceNumber.Value;
                 byte[] pHASH = CalcHASH(pInvoiceNumber, ArtVchNumbers, ArtVchValues);
 
-                string result = ser.Validate(pInvoiceNumber, ArtVchNumbers, ArtVchValues, pHASH);
-                return result;
+                return ser.Validate(pInvoiceNumber, ArtVchNumbers, ArtVchValues, pHASH);
             }
         }
 

@@ -102,8 +102,6 @@ namespace xp_DalsaZaellaneous
 		[Microsoft.SqlServer.Server.SqlFunction(DataAccess = DataAccessKind.Read, IsDeterministic=true)]
 		public static string fn_slovom(int Language, Object Suma, string CurrencyCode)
 		{
-			string resval = String.Empty;
-
 			double SumaDouble = 0;
 			// Same conversion as xp_slovom; unlike it, errors from Slovom are not caught here and
 			// reach the caller.
@@ -113,9 +111,7 @@ namespace xp_DalsaZaellaneous
 			else if (Suma is SqlInt32) SumaDouble = ((SqlInt32)Suma).Value;
 			else if (Suma is SqlInt64) SumaDouble = ((SqlInt64)Suma).Value;
 			else SumaDouble = 0;
-			resval = DalsaZaCommons.Slovom(Language, SumaDouble, CurrencyCode);
-
-			return resval;
+			return DalsaZaCommons.Slovom(Language, SumaDouble, CurrencyCode);
 		}
 
 		[Microsoft.SqlServer.Server.SqlFunction]
