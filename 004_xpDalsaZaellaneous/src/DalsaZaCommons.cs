@@ -10,16 +10,16 @@ namespace xp_DalsaZaellaneous
 {
     class DalsaZaCommons
     {
-        public static string ParamToStr(ValueType analytic_value)
+        public static string ParamToStr(ValueType param_value)
         {
-            if (((INullable)(analytic_value)).IsNull)
+            if (((INullable)(param_value)).IsNull)
                 return "/";
 
-            else if (analytic_value is SqlDateTime)
-                return ((SqlDateTime)(analytic_value)).Value.ToString("dd.MM.yyyy") + "/";
+            else if (param_value is SqlDateTime)
+                return ((SqlDateTime)(param_value)).Value.ToString("dd.MM.yyyy") + "/";
 
             else
-                return analytic_value.ToString() + "/";
+                return param_value.ToString() + "/";
         }
 
         public static int GetInt(byte[] source, int number_of_int)
@@ -275,8 +275,8 @@ namespace xp_DalsaZaellaneous
 
         public static string Slovom(int Language, double Suma, string CurrencyCode)
         {
-            int LeevatsByte = (int)Math.Truncate(Suma);
-            int stotinki = (int)Math.Round(Math.Round(Math.Abs(Suma - LeevatsByte), 2) * 100);
+            int leva = (int)Math.Truncate(Suma);
+            int stotinki = (int)Math.Round(Math.Round(Math.Abs(Suma - leva), 2) * 100);
 
             if (Language == 1) // BG
             {
@@ -297,17 +297,17 @@ namespace xp_DalsaZaellaneous
                             CurrCodeSlovom = Convert.ToString(ds.Tables[0].Rows[0]["Shortening"]);
                     } //using
                     if (CurrCodeSlovom.Equals(CurrencyCode, StringComparison.OrdinalIgnoreCase))
-                        return Dec2Txt(LeevatsByte) + " " + CurrencyCode + " " + "и" + " " + stotinki.ToString("00") + " " + "ст.";
+                        return Dec2Txt(leva) + " " + CurrencyCode + " " + "и" + " " + stotinki.ToString("00") + " " + "ст.";
                     else
-                        return Dec2Txt(LeevatsByte) + " " + CurrencyCode + " " + "и" + " " + stotinki.ToString("00");
+                        return Dec2Txt(leva) + " " + CurrencyCode + " " + "и" + " " + stotinki.ToString("00");
                 }//if Stotinki
-                else return Dec2Txt(LeevatsByte) + " " + CurrencyCode;
+                else return Dec2Txt(leva) + " " + CurrencyCode;
             }
             else // ENG
             {
                 if (stotinki > 0)
-                    return Dec2Txt_eng(LeevatsByte) + " " + CurrencyCode + " and " + stotinki.ToString("00");
-                else return Dec2Txt_eng(LeevatsByte) + " " + CurrencyCode + " Only";
+                    return Dec2Txt_eng(leva) + " " + CurrencyCode + " and " + stotinki.ToString("00");
+                else return Dec2Txt_eng(leva) + " " + CurrencyCode + " Only";
             }// if LANGUAGE
 
         }//Slovom
@@ -338,7 +338,7 @@ namespace xp_DalsaZaellaneous
                 return false;
 
             int i, j;
-            byte[] ArtWeights;
+            byte[] Weights;
             if (EGN)
             {
                 if (!int.TryParse(s.Substring(2, 2), out i))
@@ -353,15 +353,15 @@ namespace xp_DalsaZaellaneous
                 if ((i < 1) || (i > 31))
                     return false;
 
-                ArtWeights = new byte[] { 2, 4, 8, 5, 10, 9, 7, 3, 6 };
+                Weights = new byte[] { 2, 4, 8, 5, 10, 9, 7, 3, 6 };
             }
             else
-                ArtWeights = new byte[] { 4, 3, 2, 7, 6, 5, 4, 3, 2 };
+                Weights = new byte[] { 4, 3, 2, 7, 6, 5, 4, 3, 2 };
 
             i = 0;
             for (j = 0; j <= 8; j++)
                 if (char.IsDigit(s[j]))
-                    i = i + ((s[j] - 48) * ArtWeights[j]);
+                    i = i + ((s[j] - 48) * Weights[j]);
                 else
                     return false;
 
@@ -505,13 +505,13 @@ namespace xp_DalsaZaellaneous
         {
             _ID = _ID.Trim().ToUpper();
             if (_ID.Length < 2) return false;
-            string str1 = _ID.Substring(0, 2);
+            string CountryID = _ID.Substring(0, 2);
 
             //State is in the EC
             bool found = false;
             int j = 0;
             for (int i = 0; i < cEUCountryIDs.Length; i++) //Determine the country
-                if (cEUCountryIDs[i] == str1)
+                if (cEUCountryIDs[i] == CountryID)
                 { found = true; j = i; break; }
 
             if (!found) return true; //Country is not in the EO, enough to have an ID
