@@ -699,7 +699,7 @@ namespace xp_DalsaZaellaneous
             return true;
         }//CheckIDCountry()
 
-        #region xp_xp_DalsaZaLog
+        #region xp_readeventlog
 
         public static bool ExtractLogMessage(string raw_message, Int32 SPID, string terminating_search_Str, out string message, out bool search_terminated)
         {
@@ -733,7 +733,7 @@ namespace xp_DalsaZaellaneous
 
 
 
-        #region tvq_TelrelioInvoice
+        #region xp_SendTelrelioInvoice
         public static string SendTelrelioInvoice(SqlDecimal InvoiceNumber, decimal[] ArtVchNumbers, decimal[] ArtVchValues)
         {
             using (TelrelioService.ServiceRegister ser = new TelrelioService.ServiceRegister())
