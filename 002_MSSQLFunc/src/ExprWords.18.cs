@@ -13,10 +13,10 @@ namespace MSSQLFunc
         {
             if (ParserState == TParserState.psCalculate)
             {
-                TDBNativeExpression nexpr = (TDBNativeExpression)(object)Expr;
+                TDBNativeExpression nexpr = (TDBNativeExpression)Expr;
                 // The first argument selects which field to read; any value outside 1..21 throws
                 // with the parameter-name text shown in the default branch.
-                byte P1 = (byte)(int)((TExpression)nexpr).GetValues(0);  // 1=Фактура, 2=Пар.фактура, 3=Артикулна разп., 4=Оферта, 5=Договор, 6-10=ТипДок1-5, 11-15=ТипДок1-5, 16-17=Склад/Дирекция, 18=Поръчка, 19=Заявка, 20=%ДДС, 21=Начин на доставка
+                byte P1 = (byte)(int)nexpr.GetValues(0);  // 1=Фактура, 2=Пар.фактура, 3=Артикулна разп., 4=Оферта, 5=Договор, 6-10=ТипДок1-5, 11-15=ТипДок1-5, 16-17=Склад/Дирекция, 18=Поръчка, 19=Заявка, 20=%ДДС, 21=Начин на доставка
                 // Context items are used as id, row number and document kind (1 = invoice,
                 // anything else = article voucher). With NullIfAnyIsNull a null item makes the
                 // whole context null, so the casts below throw.
@@ -39,7 +39,7 @@ namespace MSSQLFunc
                             // below. A voucher without an invoice row raises because RaiseExcept
                             // is true.
                             sql = string.Format(@" SELECT TOP 1 InvoiceId FROM SupplyArtVchHead WITH (NOLOCK) WHERE IdNumber = {0}", id);   // за АРВ показваме номера на Фактурата
-                            id = ValueDBINT(nexpr.Handle, sql, ((TExpression)nexpr).ExprWord, true);
+                            id = ValueDBINT(nexpr.Handle, sql, nexpr.ExprWord, true);
                         }
                         fieldname = (P1 == 1) ? "InvoiceNumber" : "ProformaInvNumber";
                         sql = string.Format("SELECT {0} FROM SupplyInvoiceHead WITH (NOLOCK) WHERE IdNumber = {1}", fieldname, id);
@@ -56,7 +56,7 @@ namespace MSSQLFunc
                         sql = string.Format(@" SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2} ", fieldname, tablename, id);
                         // RaiseExcept is false here, so a missing head row or a NULL link yields 0
                         // and the offer query is skipped instead of failing.
-                        id = ValueDBINT(nexpr.Handle, sql, ((TExpression)nexpr).ExprWord, false);
+                        id = ValueDBINT(nexpr.Handle, sql, nexpr.ExprWord, false);
                         sql = (id == 0) ? "" : " SELECT OfferNumber FROM OfferHead WITH (NOLOCK) WHERE IdNumber = " + id.ToString();
                         break;
                     case 5:   // Договор
@@ -129,9 +129,9 @@ namespace MSSQLFunc
                 // An empty query means there is nothing to look up for this document kind; the
                 // function returns 0 without touching the database.
                 if (sql.Trim() == "")
-                    ((TExpression)nexpr).Result = 0;
+                    nexpr.Result = 0;
                 else
-                    ((TExpression)nexpr).Result = ValueToDBFLT8(nexpr.Handle, sql, ((TExpression)nexpr).ExprWord, true);
+                    nexpr.Result = ValueToDBFLT8(nexpr.Handle, sql, nexpr.ExprWord, true);
             }
         }
 
@@ -139,8 +139,8 @@ namespace MSSQLFunc
         {
             if (ParserState == TParserState.psCalculate)
             {
-                TDBNativeExpression nexpr = (TDBNativeExpression)(object)Expr;
-                byte P1 = (byte)(int)((TExpression)nexpr).GetValues(0);  // 1=ДатаНаФактура, 2=ДатаНаПФ, 3=ДатаНаАРВ, 4=ДатаНаОфертата, 5=Маturity (+ 6-10=ДатаДок1-5/ArtVch)
+                TDBNativeExpression nexpr = (TDBNativeExpression)Expr;
+                byte P1 = (byte)(int)nexpr.GetValues(0);  // 1=ДатаНаФактура, 2=ДатаНаПФ, 3=ДатаНаАРВ, 4=ДатаНаОфертата, 5=Маturity (+ 6-10=ДатаДок1-5/ArtVch)
                 object[] ctx = (object[])GetFormContext0("SUPPINVDIGITSIGNCONTEXT", Expr, true);
                 int id = (int)ctx[0];
                 bool IsInvoice = ((int)ctx[2] == 1);
@@ -154,7 +154,7 @@ namespace MSSQLFunc
                         if (!IsInvoice)
                         {
                             sql = string.Format("SELECT TOP 1 InvoiceId FROM SupplyArtVchHead WITH (NOLOCK) WHERE IdNumber = {0}", id);   // за АРВ показваме ДатаНаФактурата
-                            id = ValueDBINT(nexpr.Handle, sql, ((TExpression)nexpr).ExprWord, true);
+                            id = ValueDBINT(nexpr.Handle, sql, nexpr.ExprWord, true);
                         }
                         fieldname = (P1 == 1) ? "InvoiceDate" : "ProformaInvDate";
                         sql = string.Format("SELECT {0} FROM SupplyInvoiceHead WITH (NOLOCK) WHERE IdNumber = {1}", fieldname, id);
@@ -167,7 +167,7 @@ namespace MSSQLFunc
                         tablename = (IsInvoice) ? "SupplyInvoiceHead" : "SupplyArtVchHead";
                         fieldname = (IsInvoice) ? "OfferId" : "SupplyOffersId";
                         sql = string.Format(@" SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2} ", fieldname, tablename, id);
-                        id = ValueDBINT(nexpr.Handle, sql, ((TExpression)nexpr).ExprWord, false);
+                        id = ValueDBINT(nexpr.Handle, sql, nexpr.ExprWord, false);
                         sql = (id == 0) ? "" : " SELECT OfferDate FROM OfferHead WITH (NOLOCK) WHERE IdNumber = " + id.ToString();
                         break;
                     case 5:   // Маturity
@@ -188,13 +188,13 @@ namespace MSSQLFunc
                 // With no query, as for an invoice asked for its voucher date, the result is an
                 // empty string, not a date.
                 if (sql.Trim() == "")
-                    ((TExpression)nexpr).Result = "";
+                    nexpr.Result = "";
                 else
                 {
-                    ((TExpression)nexpr).Result = ValueDBDate(nexpr.Handle, sql, ((TExpression)nexpr).ExprWord, true).ToString("dd.MM.yyyy");
+                    nexpr.Result = ValueDBDate(nexpr.Handle, sql, nexpr.ExprWord, true).ToString("dd.MM.yyyy");
                     // A NULL date returns DateTime.MinValue with IsNull set; this line replaces
                     // its formatted text with an empty string.
-                    if (((TExpression)nexpr).ExprWord.IsNull) ((TExpression)nexpr).Result = string.Empty;
+                    if (nexpr.ExprWord.IsNull) nexpr.Result = string.Empty;
                 }
             }
         }
@@ -847,7 +847,7 @@ namespace MSSQLFunc
         /// </summary>
         private static object ReallocateEvaluation(string NewExpressionName, TDBNativeExpression OldExpression, byte[] ParamNumbersToPass, TEvaluateProc NewEvaluateProc)
         {
-            TDBNativeExpression newExpr = new TDBNativeExpression((TExpression)null, OldExpression.Parser);
+            TDBNativeExpression newExpr = new TDBNativeExpression(null, OldExpression.Parser);
             newExpr.Handle = OldExpression.Handle;
             newExpr.ExprWord = new TExprWord(NewExpressionName);
             newExpr.ClearArguments();
