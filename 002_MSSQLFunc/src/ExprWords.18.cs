@@ -691,15 +691,13 @@ namespace MSSQLFunc
         {
             // Single quotes are doubled so the account number stays one SQL string literal.
             string sql = string.Format("SELECT Kind FROM Accounts WITH (NOLOCK) WHERE Account = '{0}'", (account ?? string.Empty).Replace("'", "''"));
-            int kind = ValueDBINT(NExpr.Handle, sql, NExpr.ExprWord, true);
-            return kind;
+            return ValueDBINT(NExpr.Handle, sql, NExpr.ExprWord, true);
         }
 
         private static string GetInOrderForAcc(TDBNativeExpression NExpr, string account)
         {
             string sql = string.Format("SELECT InOrder FROM Accounts WITH (NOLOCK) WHERE Account = '{0}'", (account ?? string.Empty).Replace("'", "''"));
-            string inOrder = ValuePDBCHAR(NExpr.Handle, sql, NExpr.ExprWord, true);
-            return inOrder;
+            return ValuePDBCHAR(NExpr.Handle, sql, NExpr.ExprWord, true);
         }
 
         private static string BuildPipeKey(char kind, TDBNativeExpression Expr)
