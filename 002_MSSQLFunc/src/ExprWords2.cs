@@ -135,7 +135,7 @@ namespace MSSQLFunc
                 #region psCalculate
                 TDBNativeExpression WordExpr = (TDBNativeExpression)Expr;
 
-                string Conceptz = ((TExpression)WordExpr).ExprWord.Name.ToUpper();
+                string Conceptz = WordExpr.ExprWord.Name.ToUpper();
                 int StateNCANumberColumn = (int)GetFormContext0("StateNCANumber", Expr, true);
                 byte FromStateNCA = (byte)GetFormContext0("FromStateNCA", Expr, true);
                 string SourceTableOrMask = "";
@@ -163,10 +163,7 @@ namespace MSSQLFunc
                 if (ArgCatIsConstant)
                     ArgCatValue = Convert.ToByte(ParamValue(WordExpr.Handle, 4, 1));
                 else if (ArgCat[0] == '1')
-                {
-                    int valDummy = (int)((TExpression)WordExpr).GetValues(0);
-                    ArgCatValue = (byte)valDummy;
-                }
+                    ArgCatValue = (byte)(int)WordExpr.GetValues(0);
                 bool ArgCatNeedsMinus1 = false;
                 // "C-1M" is the only category with "-1" at positions 1 and 2. It uses one period
                 // less than the constant, so "AMRBM" with a constant of 4 sums periods 1 to 3.
@@ -210,7 +207,7 @@ namespace MSSQLFunc
                     // A constant equal to ORCount yields 0 without querying the database.
                     if (ArgCatIsConstant && (ArgCatValue == ORCount))
                     {
-                        ((TExpression)WordExpr).Result = 0;
+                        WordExpr.Result = 0;
                         return;
                     }
                     // Month categories sum the numbered columns from 1 up to the value. For 3,
@@ -230,20 +227,20 @@ namespace MSSQLFunc
                 switch (FieldType)
                 {
                     case 'B':
-                        ((TExpression)WordExpr).Result = ValueDBBIT(WordExpr.Handle, FullSqlExpression, ((TExpression)WordExpr).ExprWord, true);
+                        WordExpr.Result = ValueDBBIT(WordExpr.Handle, FullSqlExpression, WordExpr.ExprWord, true);
                         break;
                     case 'I':
-                        ((TExpression)WordExpr).Result = ValueDBINT(WordExpr.Handle, FullSqlExpression, ((TExpression)WordExpr).ExprWord, true);
+                        WordExpr.Result = ValueDBINT(WordExpr.Handle, FullSqlExpression, WordExpr.ExprWord, true);
                         break;
                     case 'E':
-                        ((TExpression)WordExpr).Result = ValueToDBFLT8(WordExpr.Handle, FullSqlExpression, ((TExpression)WordExpr).ExprWord, true);
+                        WordExpr.Result = ValueToDBFLT8(WordExpr.Handle, FullSqlExpression, WordExpr.ExprWord, true);
                         break;
                     // Dates are returned as "dd.MM.yyyy" text, or an empty string when the column
                     // is NULL, so date words yield strings rather than numbers.
                     case 'D':
-                        ((TExpression)WordExpr).Result = ValueDBDate(WordExpr.Handle, FullSqlExpression, ((TExpression)WordExpr).ExprWord, true).ToString("dd.MM.yyyy");
-                        if (((TExpression)WordExpr).ExprWord.IsNull)
-                            ((TExpression)WordExpr).Result = string.Empty;
+                        WordExpr.Result = ValueDBDate(WordExpr.Handle, FullSqlExpression, WordExpr.ExprWord, true).ToString("dd.MM.yyyy");
+                        if (WordExpr.ExprWord.IsNull)
+                            WordExpr.Result = string.Empty;
                         break;
                     // No mask uses type C, so this case leaves Result untouched.
                     case 'C':
@@ -257,9 +254,9 @@ namespace MSSQLFunc
                 TDBNativeExpression WordExpr = (TDBNativeExpression)Expr;
                 // The range check runs only when the first argument is a parameter value known at
                 // compile time. Other argument kinds are checked only by the execution path.
-                if ((((TExpression)WordExpr).Count > 0) && (((TExpression)WordExpr).GetArguments(0).ExprWord.ExprType == TExprType.etConstant))
+                if ((WordExpr.Count > 0) && (WordExpr.GetArguments(0).ExprWord.ExprType == TExprType.etConstant))
                 {
-                    string Conceptz = ((TExpression)WordExpr).ExprWord.Name.ToUpper();
+                    string Conceptz = WordExpr.ExprWord.Name.ToUpper();
                     // These are exactly the words whose masks use category 1, plus the three NCAF
                     // words, all of which take a period argument.
                     if ((Conceptz == "AMR") || (Conceptz == "RUN") || (Conceptz == "RENT") ||
@@ -270,11 +267,11 @@ namespace MSSQLFunc
                         (Conceptz == "NCADATE")
                     )
                     {
-                        CommonProcs.CompatibileTypes(((TExpression)WordExpr).ExprWord, TExprValueType.evtInteger,
-                            ((TExpression)WordExpr).GetExprValueTypes(0));
+                        CommonProcs.CompatibileTypes(WordExpr.ExprWord, TExprValueType.evtInteger,
+                            WordExpr.GetExprValueTypes(0));
                         // The value is narrowed to byte before the range check, matching the byte
                         // used when the word executes.
-                        byte ValueARGA = (byte)(int)((TExpression)WordExpr).GetValues(0);
+                        byte ValueARGA = (byte)(int)WordExpr.GetValues(0);
                         if ((Conceptz == "NCAFN") || (Conceptz == "NCAFLT") || (Conceptz == "NCADATE"))
                         {
                             // The NCAF words accept periods 1 to 5. The amortization, run and rent
@@ -284,7 +281,7 @@ namespace MSSQLFunc
                                     DBNativeParser.ParseConstants.S_InvalidParamValue,
                                     ValueARGA,
                                     "ARGA",
-                                    ((TExpression)WordExpr).ExprWord.Name
+                                    WordExpr.ExprWord.Name
                                 ));
                         }
                         else
@@ -293,7 +290,7 @@ namespace MSSQLFunc
                                     DBNativeParser.ParseConstants.S_InvalidParamValue,
                                     ValueARGA,
                                     "ARGA",
-                                    ((TExpression)WordExpr).ExprWord.Name
+                                    WordExpr.ExprWord.Name
                                 ));
                     }
                 }
@@ -308,7 +305,7 @@ namespace MSSQLFunc
         /// </summary>
         internal static string GetNextWord(ref string s)
         {
-            int i = s.ToString().IndexOf("#");
+            int i = s.IndexOf("#");
             string Result;
             if (i == -1)
             {
@@ -373,7 +370,7 @@ namespace MSSQLFunc
         {
             TDBNativeExpression WordExpr = (TDBNativeExpression)Expr;
             int Arga = 0;
-            string Conceptz = ((TExpression)WordExpr).ExprWord.Name;
+            string Conceptz = WordExpr.ExprWord.Name;
             if (ParserState == TParserState.psCalculate)
             {
                 // Each value has one ';'-separated slot per document family, in this order: bank,
@@ -415,7 +412,7 @@ namespace MSSQLFunc
                 byte PayDocKind = Convert.ToByte(GetFormContext0("KINDPAYDOCCONTEXT", WordExpr, true));
                 // PRDOCKPD returns the document kind itself and needs no query.
                 if (Conceptz.Equals("PRDOCKPD", StringComparison.OrdinalIgnoreCase))
-                    ((TExpression)WordExpr).Result = PayDocKind;
+                    WordExpr.Result = PayDocKind;
                 else
                 {
                     int PayRecDocContext = (int)GetFormContext0("PAYRECDOCCONTEXT", WordExpr, true);
@@ -448,7 +445,7 @@ namespace MSSQLFunc
                             Conceptz.Equals("PRDOFRT", StringComparison.OrdinalIgnoreCase)
                         )
                         {
-                            Arga = (int)((TExpression)WordExpr).GetValues(0);
+                            Arga = (int)WordExpr.GetValues(0);
                             FieldStr0 = GetField(FieldStr0, (byte)Arga, '/');
                         }
                         TableName0 = "PayRecOffsets";
@@ -471,14 +468,14 @@ namespace MSSQLFunc
                     }
                     // An empty column name would produce invalid SQL, so 0 is returned instead.
                     if (FieldStr0 == string.Empty)
-                        ((TExpression)WordExpr).Result = 0;
+                        WordExpr.Result = 0;
                     else
                     {
                         string FullSqlExpression =
                             String.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2}",
                             FieldStr0, TableName0, PayRecDocContext);
 
-                        ((TExpression)WordExpr).Result = ValueToDBFLT8(WordExpr.Handle, FullSqlExpression, ((TExpression)WordExpr).ExprWord, true);
+                        WordExpr.Result = ValueToDBFLT8(WordExpr.Handle, FullSqlExpression, WordExpr.ExprWord, true);
                     }
                 }
             }
@@ -492,15 +489,15 @@ namespace MSSQLFunc
                     Conceptz.Equals("PRDOFRT", StringComparison.OrdinalIgnoreCase)
                 )
                 {
-                    CommonProcs.CompatibileTypes(((TExpression)WordExpr).ExprWord, TExprValueType.evtInteger,
-                        ((TExpression)WordExpr).GetExprValueTypes(0));
-                    Arga = (int)((TExpression)WordExpr).GetValues(0);
+                    CommonProcs.CompatibileTypes(WordExpr.ExprWord, TExprValueType.evtInteger,
+                        WordExpr.GetExprValueTypes(0));
+                    Arga = (int)WordExpr.GetValues(0);
                     if (!ExprWords.IsValueInInterval(Arga, 1, 2))
                         throw new Exception(String.Format(
                             DBNativeParser.ParseConstants.S_InvalidParamValue,
                             Arga,
                             "ARGA",
-                            ((TExpression)WordExpr).ExprWord.Name
+                            WordExpr.ExprWord.Name
                         ));
                 }
             }
@@ -527,7 +524,7 @@ namespace MSSQLFunc
 
                 int AccountsId = Convert.ToInt32(GetFormContext0("PAYRECINVDETACCOUNTSIDCONTEXT", WordExpr, true));
                 int RowNumber = Convert.ToInt32(GetFormContext0("PAYRECINVDETROWNUMBERCONTEXT", WordExpr, true));
-                string Field0 = GetValueFromKeyValueString(KeyValueString, ((TExpression)WordExpr).ExprWord.Name, 0);
+                string Field0 = GetValueFromKeyValueString(KeyValueString, WordExpr.ExprWord.Name, 0);
 
                 // The value is negated only for status-1 details whose payment document kind is on
                 // the opposite side from the invoice kind: kind 2 against the first list of
@@ -544,7 +541,7 @@ namespace MSSQLFunc
                 FieldSign = String.Format(FieldSign,
                     Field0,
                     AccountsId, RowNumber);
-                ((TExpression)WordExpr).Result = ValueToDBFLT8(WordExpr.Handle, FieldSign, ((TExpression)WordExpr).ExprWord, true);
+                WordExpr.Result = ValueToDBFLT8(WordExpr.Handle, FieldSign, WordExpr.ExprWord, true);
             }
         }
 
@@ -568,13 +565,13 @@ namespace MSSQLFunc
                 int PayRecInvoicesRowsId = (int)GetFormContext0("PAYRECINVROWDETROWSIDCONTEXT", WordExpr, true);
                 int AccountsId = (int)GetFormContext0("PAYRECINVROWDETACCOUNTSIDCONTEXT", WordExpr, true);
                 int RowNumber = (int)GetFormContext0("PAYRECINVROWDETROWNUMCONTEXT", WordExpr, true);
-                string Field0 = GetValueFromKeyValueString(KeyValueString, ((TExpression)WordExpr).ExprWord.Name, 0);
+                string Field0 = GetValueFromKeyValueString(KeyValueString, WordExpr.ExprWord.Name, 0);
                 string SqlStr;
                 // All three keys are needed, because the same detail row number can repeat under
                 // different invoice rows and accounts.
                 SqlStr = "SELECT {0} FROM PayRecInvRowDet WITH (NOLOCK) WHERE PayRecInvoicesRowsId = {1} AND AccountsId = {2} AND PayRecInvDetRowNum = {3}";
                 SqlStr = string.Format(SqlStr, Field0, PayRecInvoicesRowsId, AccountsId, RowNumber);
-                ((TExpression)WordExpr).Result = ValueToDBFLT8(WordExpr.Handle, SqlStr, ((TExpression)WordExpr).ExprWord, true);
+                WordExpr.Result = ValueToDBFLT8(WordExpr.Handle, SqlStr, WordExpr.ExprWord, true);
             }
         }
     }
