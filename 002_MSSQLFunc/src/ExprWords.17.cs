@@ -79,7 +79,7 @@ namespace MSSQLFunc
         string FreeNom = FrNomSQL(parent.GetValues(3) as string, "pri");
 
         //До свободен номенклатурен код
-        string LForeignomConst = FrNomSQL(parent.GetValues(4) as string, "pri");
+        string FreeNomTo = FrNomSQL(parent.GetValues(4) as string, "pri");
         
         // ISNULL turns an empty match into 0, so the result is never DBNull. MONTH() ignores the
         // year, so only the month number is compared.
@@ -106,7 +106,7 @@ namespace MSSQLFunc
                             ARGB,                 // {5}
                             PayDocOrBalAcc,       // {6}
                             FreeNom,              // {7}
-                            LForeignomConst);      // {8}
+                            FreeNomTo);            // {8}
 
         // The shared connection is opened only when needed and is left open for later keywords.
         SqlConnection conn = parent.Handle;
@@ -118,7 +118,7 @@ namespace MSSQLFunc
       }
       else
       {
-        // Parameter types are checked in the non-prepare state: two integers, then three strings.
+        // Parameter types are checked outside the calculate state: two integers, then three strings.
         CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evtInteger, parent.GetExprValueTypes(0));
         CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evtInteger, parent.GetExprValueTypes(1));
         CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evtString, parent.GetExprValueTypes(2));
