@@ -169,8 +169,7 @@ namespace MSSQLFunc
       {
         // Without a code list, only the nomenclature is filtered. "2,15" gives "AND pri.FreeNom2 =
         // 15".
-        string res = string.Format("AND {0}FreeNom{1} = {2}", alias, numFree, numNom);
-        return res;
+        return string.Format("AND {0}FreeNom{1} = {2}", alias, numFree, numNom);
       }
 
       // The element column takes the same number as the FreeNom column. "2,15;1,3-5#4" gives "AND
@@ -180,9 +179,7 @@ namespace MSSQLFunc
       string noms_condition = InclExclToSQL(noms, CondidionColumn);
       
       string resString = "AND {0}FreeNom{1} = {2} AND ({3})";
-      string resFreeNom = string.Format(resString, alias, numFree, numNom, noms_condition);
-
-      return resFreeNom;
+      return string.Format(resString, alias, numFree, numNom, noms_condition);
     }
     /// <summary>
     /// Генерира SQL условие за разделени със запетаи кодове и интервали.
@@ -712,9 +709,7 @@ namespace MSSQLFunc
 
         // The ":SUPPLYINVOICEHEADCONTEXT" placeholder is left for parent.ParseSQL to fill in. The
         // result is true when at least one art voucher head points to the current invoice.
-        int v = ValueDBINT(parent.Handle, parent.ParseSQL("SELECT CASE WHEN EXISTS (SELECT IdNumber FROM SupplyArtVchHead WITH (NOLOCK)     WHERE InvoiceId = :SUPPLYINVOICEHEADCONTEXT) THEN 1 ELSE 0 END"), parent.ExprWord, true);
-
-        parent.Result = (v == 1);
+        parent.Result = (ValueDBINT(parent.Handle, parent.ParseSQL("SELECT CASE WHEN EXISTS (SELECT IdNumber FROM SupplyArtVchHead WITH (NOLOCK)     WHERE InvoiceId = :SUPPLYINVOICEHEADCONTEXT) THEN 1 ELSE 0 END"), parent.ExprWord, true) == 1);
       }
     }
 
