@@ -79,7 +79,7 @@ namespace MSSQLFunc
         string FreeNom = FrNomSQL(parent.GetValues(3) as string, "pri");
 
         //До свободен номенклатурен код
-        string LForeignomConst = FrNomSQL(parent.GetValues(4) as string, "pri");
+        string FreeNomTo = FrNomSQL(parent.GetValues(4) as string, "pri");
         
         // ISNULL turns an empty match into 0, so the result is never DBNull. MONTH() ignores the
         // year, so only the month number is compared.
@@ -106,7 +106,7 @@ namespace MSSQLFunc
                             ARGB,                 // {5}
                             PayDocOrBalAcc,       // {6}
                             FreeNom,              // {7}
-                            LForeignomConst);      // {8}
+                            FreeNomTo);            // {8}
 
         // The shared connection is opened only when needed and is left open for later keywords.
         SqlConnection conn = parent.Handle;
@@ -118,7 +118,7 @@ namespace MSSQLFunc
       }
       else
       {
-        // Parameter types are checked in the non-prepare state: two integers, then three strings.
+        // Parameter types are checked outside the calculate state: two integers, then three strings.
         CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evtInteger, parent.GetExprValueTypes(0));
         CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evtInteger, parent.GetExprValueTypes(1));
         CommonProcs.CompatibileTypes(parent.ExprWord, TExprValueType.evtString, parent.GetExprValueTypes(2));
@@ -169,8 +169,7 @@ namespace MSSQLFunc
       {
         // Without a code list, only the nomenclature is filtered. "2,15" gives "AND pri.FreeNom2 =
         // 15".
-        string res = string.Format("AND {0}FreeNom{1} = {2}", alias, numFree, numNom);
-        return res;
+        return string.Format("AND {0}FreeNom{1} = {2}", alias, numFree, numNom);
       }
 
       // The element column takes the same number as the FreeNom column. "2,15;1,3-5#4" gives "AND
@@ -180,9 +179,7 @@ namespace MSSQLFunc
       string noms_condition = InclExclToSQL(noms, CondidionColumn);
       
       string resString = "AND {0}FreeNom{1} = {2} AND ({3})";
-      string resFreeNom = string.Format(resString, alias, numFree, numNom, noms_condition);
-
-      return resFreeNom;
+      return string.Format(resString, alias, numFree, numNom, noms_condition);
     }
     /// <summary>
     /// Генерира SQL условие за разделени със запетаи кодове и интервали.
@@ -712,9 +709,7 @@ namespace MSSQLFunc
 
         // The ":SUPPLYINVOICEHEADCONTEXT" placeholder is left for parent.ParseSQL to fill in. The
         // result is true when at least one art voucher head points to the current invoice.
-        int v = ValueDBINT(parent.Handle, parent.ParseSQL("SELECT CASE WHEN EXISTS (SELECT IdNumber FROM SupplyArtVchHead WITH (NOLOCK)     WHERE InvoiceId = :SUPPLYINVOICEHEADCONTEXT) THEN 1 ELSE 0 END"), parent.ExprWord, true);
-
-        parent.Result = (v == 1);
+        parent.Result = (ValueDBINT(parent.Handle, parent.ParseSQL("SELECT CASE WHEN EXISTS (SELECT IdNumber FROM SupplyArtVchHead WITH (NOLOCK)     WHERE InvoiceId = :SUPPLYINVOICEHEADCONTEXT) THEN 1 ELSE 0 END"), parent.ExprWord, true) == 1);
       }
     }
 
