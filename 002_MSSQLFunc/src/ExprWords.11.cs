@@ -598,7 +598,7 @@ namespace MSSQLFunc
 						// quantity, e.g. thresholds 10 and 50 with a quantity of 20 give the rate
 						// for 50.
 						string SQL = String.Format(System.Globalization.CultureInfo.InvariantCulture, "SELECT TOP 1 Rabat FROM QuantityRabatsRows WHERE QuantityRabat = {0} AND Quantity >= {1}  ORDER BY Quantity ", FilterRab, Quan);
-						_Expr.Result = ValueToDBFLT8(_Expr.Handle, SQL, _Expr.ExprWord, true);;													
+						_Expr.Result = ValueToDBFLT8(_Expr.Handle, SQL, _Expr.ExprWord, true);													
 					}					
 				}
 				

@@ -177,7 +177,7 @@ namespace MSSQLFunc
             if (DT.Rows.Count > 0)
             {
                 DataRow DR = DT.Rows[0];
-                Object V1 = DR[0] as Object;
+                Object V1 = DR[0];
                 if (V1 is DBNull) 
                     MyExpr.Result = 0;
                 else
@@ -293,7 +293,7 @@ namespace MSSQLFunc
             if (DT.Rows.Count > 0)
             {
                 DataRow DR = DT.Rows[0];
-                Object V1 = DR[0] as Object;
+                Object V1 = DR[0];
                 if (V1 is DBNull) MyExpr.Result = 0;
                 else
                 {
@@ -364,7 +364,7 @@ namespace MSSQLFunc
         if (DT.Rows.Count > 0)
         {
             DataRow DR = DT.Rows[0];
-            Object V1 = DR[0] as Object;
+            Object V1 = DR[0];
             if (V1 is DBNull) MyExpr.Result = 0;
             else
             {
@@ -443,7 +443,7 @@ namespace MSSQLFunc
             // The first letter of the word selects the source, M for MaterialStocks or S for
             // Services. The rest of the word selects the column, for example a word starting with
             // M followed by DDS means the VAT of a material.
-            Char MS = (Char)Char.ToUpper(W[0]);
+            Char MS = Char.ToUpper(W[0]);
             W = W.Substring(1, W.Length - 1);
             // ExistField 0 means the column value is the result. 1, 2 and 3 mean the column holds
             // a group code that is looked up in FiscalGroups, Excises or Duties.

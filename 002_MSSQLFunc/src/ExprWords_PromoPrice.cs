@@ -273,7 +273,7 @@ namespace MSSQLFunc
         /// </summary>
         private static bool IsValueInInterval(int value, int startValue, int endValue)
         {
-            return value >= startValue && value <= endValue ? true : false;
+            return value >= startValue && value <= endValue;
         }
         #endregion
 
