@@ -481,16 +481,12 @@ namespace MSSQLFunc
 						{
 							// целочислено запитване
 							case 'I': 
-								Int32 DBInt;
-								DBInt = ValueDBINT(_Expr.Handle, SQL, _Expr.ExprWord, false);
-								_Expr.Result = DBInt;
+								_Expr.Result = ValueDBINT(_Expr.Handle, SQL, _Expr.ExprWord, false);
 								break;
 							
 							// флоат запитване				
 							case 'F':
-								double DBFLT;    
-								DBFLT = ValueToDBFLT8(_Expr.Handle, SQL, _Expr.ExprWord, false);
-								_Expr.Result = DBFLT;
+								_Expr.Result = ValueToDBFLT8(_Expr.Handle, SQL, _Expr.ExprWord, false);
 								break;
 							
 							// дата запитване

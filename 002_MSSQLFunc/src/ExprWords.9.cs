@@ -11,8 +11,7 @@ namespace MSSQLFunc
         #region Цени (ниво на ред)
         private static string SqlDateLiteralText(object value)
         {
-            string text = Convert.ToString(ConceptTools_StripQuotes(value.ToString().Trim()));
-            return text.Replace("'", "''");
+            return ConceptTools_StripQuotes(value.ToString().Trim()).Replace("'", "''");
         }
 
         public static void _PriceBPL(TExpression Expr, TParserState ParserState)//Цена БПЦ - ниво на ред
