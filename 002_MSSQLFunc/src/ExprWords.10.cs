@@ -493,10 +493,10 @@ namespace MSSQLFunc
                 string SQL = "SET DATEFORMAT dmy ";
 
 
-                string s1 = (s == "PTO") || (s == "STO") ? "RabatGroups" : "RabatGroupsDates";
+                string TableName = (s == "PTO") || (s == "STO") ? "RabatGroups" : "RabatGroupsDates";
 
                 SQL = SQL + " SELECT Rabat FROM " +
-                    s1 + " WITH (NOLOCK)" +
+                    TableName + " WITH (NOLOCK)" +
                     " WHERE PartnerGroup = " + vars[1].Trim() +
                     "  AND ArticleGroup = " + vars[0].Trim();
 

@@ -508,9 +508,9 @@ namespace MSSQLFunc
                 case 'S': SQL += " Code = " + f1.ToString(); break;
             }
 
-            Int32 F1 = 0;
-            Int16 AF1 = 0;
-            Int16 AF2 = 0;
+            Int32 FiscalGroup = 0;
+            Int16 ExciseGroup = 0;
+            Int16 DutyGroup = 0;
 
             switch (ExistField)
             {
@@ -518,13 +518,13 @@ namespace MSSQLFunc
                     MyExpr.Result = ValueToDBFLT8(MyExpr.Handle, SQL, MyExpr.ExprWord, false);
                     return;
                 case 1:
-                    F1 = ValueDBINT(MyExpr.Handle, SQL, MyExpr.ExprWord, false);
+                    FiscalGroup = ValueDBINT(MyExpr.Handle, SQL, MyExpr.ExprWord, false);
                     break;
                 case 2:
-                    AF1 = (Int16)ValueDBINT(MyExpr.Handle, SQL, MyExpr.ExprWord, false);
+                    ExciseGroup = (Int16)ValueDBINT(MyExpr.Handle, SQL, MyExpr.ExprWord, false);
                     break;
                 case 3:
-                    AF2 = (Int16)ValueDBINT(MyExpr.Handle, SQL, MyExpr.ExprWord, false);
+                    DutyGroup = (Int16)ValueDBINT(MyExpr.Handle, SQL, MyExpr.ExprWord, false);
                     break;
             }
 
@@ -532,14 +532,14 @@ namespace MSSQLFunc
             {
                 switch (ExistField)
                 {
-                    case 1:  SQL = " SELECT PercentVAT FROM FiscalGroups WITH (NOLOCK) WHERE Code = " + F1.ToString(); break;
+                    case 1:  SQL = " SELECT PercentVAT FROM FiscalGroups WITH (NOLOCK) WHERE Code = " + FiscalGroup.ToString(); break;
                     case 2:
                         // AKP returns the percentage excise and AKS returns the fixed excise sum.
                         // Both read the same group code.
-                        if (W == "AKP") SQL = " SELECT PercentExcises FROM Excises WITH (NOLOCK) WHERE Code = " + AF1.ToString();
-                        else SQL = " SELECT CAST(SumExcises AS FLOAT) FROM Excises WITH (NOLOCK) WHERE Code =  " + AF1.ToString();
+                        if (W == "AKP") SQL = " SELECT PercentExcises FROM Excises WITH (NOLOCK) WHERE Code = " + ExciseGroup.ToString();
+                        else SQL = " SELECT CAST(SumExcises AS FLOAT) FROM Excises WITH (NOLOCK) WHERE Code =  " + ExciseGroup.ToString();
                         break;
-                    case 3: SQL = " SELECT PercentDuty FROM Duties WITH (NOLOCK) WHERE Code = " + AF2.ToString(); break;
+                    case 3: SQL = " SELECT PercentDuty FROM Duties WITH (NOLOCK) WHERE Code = " + DutyGroup.ToString(); break;
                 }
                 MyExpr.Result = ValueToDBFLT8(MyExpr.Handle, SQL, MyExpr.ExprWord, false);
             }

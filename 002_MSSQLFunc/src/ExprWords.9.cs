@@ -304,7 +304,7 @@ namespace MSSQLFunc
                 if (!ConceptTools_IsInteger(foundObj.ToString().Trim()))
                     throw new Exception(string.Format(ParseConstants.S_InvalidVar, foundObj, "Inventory", GetFormContext2Name(Expr)));
                 int CommonID = int.Parse(foundObj.ToString().Trim());
-                int x = 0;
+                int priceColumn = 0;
                 string strSQL = "";
                 if (ConceptTools_UpStr(aExpr.ExprWord.Name.Trim()) == "SDCM")//Цена по склад
                 {
@@ -320,13 +320,13 @@ namespace MSSQLFunc
                 else//цена по материална наличност
                 {
                     if (ConceptTools_UpStr(aExpr.ExprWord.Name.Trim()) == "SMDC")//покупна
-                        x = 1;
+                        priceColumn = 1;
                     else if (ConceptTools_UpStr(aExpr.ExprWord.Name.Trim()) == "SMPCD")//проц в стойнос
-                        x = 2;
+                        priceColumn = 2;
                     else//продажна
-                        x = 3;
+                        priceColumn = 3;
                     strSQL = string.Format("SELECT Price{0} FROM MaterialsInStores WITH(NOLOCK) WHERE Material = {1} AND Store = {2}",
-                       x, CommonID, ARGA);
+                       priceColumn, CommonID, ARGA);
                 }
                 aExpr.Result = ValueToDBFLT8(aExpr.Handle, strSQL, aExpr.ExprWord, false);
             }
