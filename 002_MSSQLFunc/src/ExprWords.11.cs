@@ -9,7 +9,7 @@ namespace MSSQLFunc
 			public partial class ExprWords
 			{								
 				#region Специални думи от клас: Цикли
-				// TOOTS, DTOOTS
+				// TOOTS, DTOOTS, KDTOOTS
 				public static void _TOOTS(TExpression Expr, TParserState ParserState)
 				{
 					TDBNativeExpression _Expr = (TDBNativeExpression)Expr;
@@ -185,7 +185,7 @@ namespace MSSQLFunc
 					}
 				}
 				
-				// AVPDK, AVPVDK, AVPK_, AVPCDK, AVPCVDK, AVPCK_, AVPMDK, AVPMVDK, AVPMK_
+				// IHSPAMO, IHSKAMO, IHSCPAMO, IHSCKAMO
 				public static void _Group639(TExpression Expr, TParserState ParserState)
 				{									
 					if(ParserState == TParserState.psCalculate)
@@ -196,8 +196,6 @@ namespace MSSQLFunc
 						double AdvanceId = Convert.ToDouble(GetFormContext0("ADVANCEINVOICENUMBERCONTEXT", Expr, true));
 						double QuotInvNumber = Convert.ToDouble(GetFormContext0("PROFORMAINVNUMBERCONTEXT", Expr, true));
 														
-						// Only the four IHS* keys exist here, so a word from the comment list
-						// above resolves to a column only if its name matches one of these keys.
 						const string Attr2DB = "IHSPAMO=CloseDialWithoutVAT,\r\n                       " +
                        						   "IHSKAMO=ClosedAdvanceSum,\r\n                       " +
                        						   "IHSCPAMO=CCloseDialWithoutVAT,\r\n                       " +
@@ -236,7 +234,7 @@ namespace MSSQLFunc
 				}
 				
 
-				// IIVHSST, AIVHSST
+				// StoreSum
 				public static void _StoreSum(TExpression Expr, TParserState ParserState)
 				{									
 					if(ParserState == TParserState.psCalculate)
@@ -262,9 +260,9 @@ namespace MSSQLFunc
 				#endregion
 				
 				#region Специални думи от клас: GLOB запитвания
-				// IPFN, IPINT, IPFLT, IPHOUR, IPDH, IPDATE, IPSTR
-				// ISFN, IIFLT, ISHOUR, ISDH, ISDATE, ISSTR
-				// APFN, APINT, APFLT, APHOUR, APDH, APDATE, APSTR
+				// PFN, PINT, PFLT, PHOUR, PDH, PDATE, PSTR
+				// SFN, SFLT, SHOUR, SDH, SDATE, SSTR
+				// MFN, MFLT, MHOUR, MDH, MDATE, MSTR
 				public static void _GroupY(TExpression Expr, TParserState ParserState)
 				{
 					TDBNativeExpression _Expr = (TDBNativeExpression)Expr;
@@ -273,8 +271,7 @@ namespace MSSQLFunc
 					// material stocks. It is stripped before the rest of the name is matched.
 					char ND = Char.ToUpper(SName[0]);
 					
-					// For example "IPINT" becomes "PINT" after upper-casing; the first character
-					// of that is the table letter and the remainder "INT" is the field kind.
+					// For example "PINT" keeps 'P' as the table letter and leaves "INT" as the field kind.
 					SName = SName.Substring(1, SName.Length-1).ToUpper();
 					if(ParserState == TParserState.psCalculate)
 					{
@@ -289,7 +286,7 @@ namespace MSSQLFunc
 						{
 							// клиенти, поставчици
 							// константа от N-x реда
-							case 'P': // IPFN, IPINT, IPFLT, IPHOUR, IPDH, IPDATE, IPSTR
+							case 'P': // PFN, PINT, PFLT, PHOUR, PDH, PDATE, PSTR
 							{
 								switch(SName)
 								{
@@ -323,7 +320,7 @@ namespace MSSQLFunc
 							
 							// склад
 							// поле: нечислови
-							case 'S': // ISFN, ISFLT, ISHOUR, ISDH, ISDATE, ISSTR
+							case 'S': // SFN, SFLT, SHOUR, SDH, SDATE, SSTR
 							{
 								switch(SName)
 								{
@@ -350,7 +347,7 @@ namespace MSSQLFunc
 
                             // артикули
                             // поле: числови
-                            case 'M': // APFN, APINT, APFLT, APHOUR, APDH, APDATE, APSTR
+                            case 'M': // MFN, MFLT, MHOUR, MDH, MDATE, MSTR
                                 {
                                     switch (SName)
                                     {
@@ -550,7 +547,7 @@ namespace MSSQLFunc
 					}	
 				}
 
-				// NUMPARTNER
+				// PKP
 				public static void _GroupY_1(TExpression Expr, TParserState ParserState)
 				{
 					if(ParserState == TParserState.psCalculate)
@@ -577,7 +574,7 @@ namespace MSSQLFunc
 					}					
 				}
 				
-				// PERCENTRABQUAN
+				// TABL
 				public static void _GroupY_2(TExpression Expr, TParserState ParserState)
 				{
 					if(ParserState == TParserState.psCalculate)
@@ -598,7 +595,7 @@ namespace MSSQLFunc
 					}					
 				}
 				
-				// MKDO, DMKO, MKDOO, DMKOO
+				// MKDO, DMKO
 				public static void GetDatedQuantityRebate(TExpression Expr, TParserState ParserState)
 				{
 					TDBNativeExpression _Expr = (TDBNativeExpression)Expr;
