@@ -276,7 +276,7 @@ namespace MSSQLFunc
 					if(ParserState == TParserState.psCalculate)
 					{
 						int idx = (int)_Expr.GetValues(0);
-						// Most field kinds allow indexes 1..5; FN allows 1..20.
+						// Most field kinds allow indexes 1..5; PFN and MFN allow 1..20.
 						byte numFields = 5;
 						// default atribute
 						String ExprKW = String.Empty;
