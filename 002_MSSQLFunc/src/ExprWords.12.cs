@@ -34,17 +34,17 @@ namespace MSSQLFunc
                 if (!ConceptTools_IsNumeric(Coef_str)) throw new Exception(string.Format(ParseConstants.S_InvalidVar, Coef_str, "коефициент", "NUMERATOR"));
                 int Coefficient = 0;
                 if (!Int32.TryParse(Coef_str, out Coefficient)) Coefficient = 1;
-                List<string> ParUas = new List<string>(); char Delimiter = ' ';
-                int ParCount = __DecodeANPRxOutput(Num, ref Delimiter, ref ParUas);
+                List<string> Parts = new List<string>(); char Delimiter = ' ';
+                int ParCount = __DecodeANPRxOutput(Num, ref Delimiter, ref Parts);
 
                 // The context must hold at least three parts, in this order: quantity, quantity
                 // discount and price list serial number. A serial number of "0" means no price
                 // list row, so the result is 0 with no query.
                 if (ParCount < 3) throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContext2Name(Expr), 3, ParCount));
-                if (!ConceptTools_IsNumeric(ParUas[0].Trim())) throw new Exception(string.Format(ParseConstants.S_InvalidVar, ParUas[0], "Invoices.Quantity", GetFormContext2Name(Expr)));
-                if (!ConceptTools_IsNumeric(ParUas[1].Trim())) throw new Exception(string.Format(ParseConstants.S_InvalidVar, ParUas[1], "MaterialStocks.QuantityRabat", GetFormContext2Name(Expr)));
-                if (!ConceptTools_IsNumeric(ParUas[2].Trim())) throw new Exception(string.Format(ParseConstants.S_InvalidVar, ParUas[2], "PriceLists.SerialNumber", GetFormContext2Name(Expr)));
-                if (ParUas[2].Trim() == "0") { Expr.Result = (0); return; }
+                if (!ConceptTools_IsNumeric(Parts[0].Trim())) throw new Exception(string.Format(ParseConstants.S_InvalidVar, Parts[0], "Invoices.Quantity", GetFormContext2Name(Expr)));
+                if (!ConceptTools_IsNumeric(Parts[1].Trim())) throw new Exception(string.Format(ParseConstants.S_InvalidVar, Parts[1], "MaterialStocks.QuantityRabat", GetFormContext2Name(Expr)));
+                if (!ConceptTools_IsNumeric(Parts[2].Trim())) throw new Exception(string.Format(ParseConstants.S_InvalidVar, Parts[2], "PriceLists.SerialNumber", GetFormContext2Name(Expr)));
+                if (Parts[2].Trim() == "0") { Expr.Result = (0); return; }
 
                 string OurSrchDat = string.Empty;
                 if (RName == "KODPL")
@@ -58,17 +58,17 @@ namespace MSSQLFunc
                 // below makes the server read that text as day-month-year.
                 OurSrchDat = OurSrchDat.Replace(".", "-").Replace("'", "''");
 
-                string sql = "SELECT Numerator FROM Measures WITH (NOLOCK) WHERE Code IN (SELECT Measure FROM BasePriceList WITH (NOLOCK)  WHERE SerialNumber = " + ParUas[2].Trim() + ")";
+                string sql = "SELECT Numerator FROM Measures WITH (NOLOCK) WHERE Code IN (SELECT Measure FROM BasePriceList WITH (NOLOCK)  WHERE SerialNumber = " + Parts[2].Trim() + ")";
                 // A measure with no numerator, or a numerator of 0, is treated as 1 so that the
                 // division at the end cannot be by zero.
-                int Quantity = ValueDBINT(Exp.Handle, sql, Expr.ExprWord, false); if (Quantity == 0) Quantity = 1;
+                int Numerator = ValueDBINT(Exp.Handle, sql, Expr.ExprWord, false); if (Numerator == 0) Numerator = 1;
 
                 // The DATEFORMAT setting and the SELECT go out as one batch, so the setting is in
                 // force when the date string in the filter is converted.
                 sql = "SET DATEFORMAT dmy ";
-                sql = sql + " SELECT TOP 1 ColumnInPriceList FROM QntRabatDatesRows WITH (NOLOCK) WHERE Quantity= " + ParUas[0].Trim() + " AND QuantityRabat = " + ParUas[1].Trim();
+                sql = sql + " SELECT TOP 1 ColumnInPriceList FROM QntRabatDatesRows WITH (NOLOCK) WHERE Quantity= " + Parts[0].Trim() + " AND QuantityRabat = " + Parts[1].Trim();
                 if (RName == "KODPL")
-                    sql = sql + " AND AvailableFromDate=(SELECT TOP 1 AvailableFromDate FROM QntRabatDatesRows WITH (NOLOCK) WHERE Quantity = " + ParUas[0].Trim() + " AND QuantityRabat = " + ParUas[1].Trim() + " AND AvailableFromDate <= '" + OurSrchDat + "'  ORDER BY AvailableFromDate DESC) ";
+                    sql = sql + " AND AvailableFromDate=(SELECT TOP 1 AvailableFromDate FROM QntRabatDatesRows WITH (NOLOCK) WHERE Quantity = " + Parts[0].Trim() + " AND QuantityRabat = " + Parts[1].Trim() + " AND AvailableFromDate <= '" + OurSrchDat + "'  ORDER BY AvailableFromDate DESC) ";
                 else sql = sql + " AND AvailableFromDate=CAST(" + ConceptTools_Qx(Exp.GetValues(0)) + " AS DATETIME)";
 
                 // IndFind is the number of the price column, so 3 reads Price3. Zero means no
@@ -76,12 +76,12 @@ namespace MSSQLFunc
                 int IndFind = ValueDBINT(Exp.Handle, sql, Expr.ExprWord, false);
                 if (IndFind == 0) { Expr.Result = (0); return; }
 
-                sql = string.Format(" SELECT Price{0} FROM BasePriceList WITH (NOLOCK) WHERE SerialNumber = {1}", IndFind, ParUas[2]);
+                sql = string.Format(" SELECT Price{0} FROM BasePriceList WITH (NOLOCK) WHERE SerialNumber = {1}", IndFind, Parts[2]);
                 double CPrice = ValueToDBFLT8(Exp.Handle, sql, Expr.ExprWord, false);
                 // The price is scaled by coefficient over the measure numerator. For example,
                 // price 12, coefficient 1 and numerator 4 give 3.
                 if (CPrice != 0)
-                    Expr.Result = CPrice * Coefficient / Quantity;
+                    Expr.Result = CPrice * Coefficient / Numerator;
                 else Expr.Result = (0);
 
             }
@@ -101,31 +101,31 @@ namespace MSSQLFunc
             {
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr;
                 string RName = ConceptTools_UpStr(Expr.ExprWord.Name.Trim());
-                short RNomr = 0;
-                // A name that is not in the table leaves RNomr at 0, so the first entry is used.
+                short Entry = 0;
+                // A name that is not in the table leaves Entry at 0, so the first entry is used.
                 for (short i = 0; i < RSTUCount; i++)
                 {
                     if (RName.Equals(LookupTable[i, 0]))
-                    { RNomr = i; break; }
+                    { Entry = i; break; }
                 }
-                object Num = GetFormContext(LookupTable[RNomr, 1], Expr, true);
+                object Num = GetFormContext(LookupTable[Entry, 1], Expr, true);
                 if (Num == null) { Expr.Result = (0); return; }
 
-                List<string> ParUas = new List<string>(); char Delimiter = ' ';
-                int ParCount = __DecodeANPRxOutput(Num, ref Delimiter, ref ParUas);
+                List<string> Parts = new List<string>(); char Delimiter = ' ';
+                int ParCount = __DecodeANPRxOutput(Num, ref Delimiter, ref Parts);
 
-                if (ParCount < int.Parse(LookupTable[RNomr, 3])) throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContextName(LookupTable[RNomr, 1]), LookupTable[RNomr, 3], ParCount));
-                if (!ConceptTools_IsInteger(ParUas[0].Trim()))
-                    throw new Exception(string.Format(ParseConstants.S_InvalidVar, ParUas[0], "IdNumber", GetFormContextName(LookupTable[RNomr, 1])));
+                if (ParCount < int.Parse(LookupTable[Entry, 3])) throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContextName(LookupTable[Entry, 1]), LookupTable[Entry, 3], ParCount));
+                if (!ConceptTools_IsInteger(Parts[0].Trim()))
+                    throw new Exception(string.Format(ParseConstants.S_InvalidVar, Parts[0], "IdNumber", GetFormContextName(LookupTable[Entry, 1])));
                 // An IdNumber of "0" stands for an unsaved document and gives 0 with no query.
-                if (ParUas[0].Trim() == "0") { Expr.Result = (0); return; }
+                if (Parts[0].Trim() == "0") { Expr.Result = (0); return; }
 
-                if (LookupTable[RNomr, 3].Equals("2"))
-                    if (!ConceptTools_IsInteger(ParUas[1].Trim()))
-                        throw new Exception(string.Format(ParseConstants.S_InvalidVar, ParUas[1], "RowNumber", GetFormContextName(LookupTable[RNomr, 1])));
+                if (LookupTable[Entry, 3].Equals("2"))
+                    if (!ConceptTools_IsInteger(Parts[1].Trim()))
+                        throw new Exception(string.Format(ParseConstants.S_InvalidVar, Parts[1], "RowNumber", GetFormContextName(LookupTable[Entry, 1])));
 
-                string sql = string.Format(" SELECT {0} FROM {1} WITH (NOLOCK) ", LookupTable[RNomr, 2], LookupTable[RNomr, 1]);
-                if (LookupTable[RNomr, 3].Equals("1")) sql = sql + " WHERE IdNumber = " + ParUas[0].Trim();
+                string sql = string.Format(" SELECT {0} FROM {1} WITH (NOLOCK) ", LookupTable[Entry, 2], LookupTable[Entry, 1]);
+                if (LookupTable[Entry, 3].Equals("1")) sql = sql + " WHERE IdNumber = " + Parts[0].Trim();
                 else
                 {
                     // For two-key tables the first letter of the name picks the foreign key
@@ -133,10 +133,10 @@ namespace MSSQLFunc
                     // no WHERE before the "AND RowNumber" that follows.
                     switch (RName[0])
                     {
-                        case 'A': sql = sql + " WHERE ArticleVoucherId = " + ParUas[0].Trim(); break;
-                        case 'I': sql = sql + " WHERE InvoiceId = " + ParUas[0].Trim(); break;
+                        case 'A': sql = sql + " WHERE ArticleVoucherId = " + Parts[0].Trim(); break;
+                        case 'I': sql = sql + " WHERE InvoiceId = " + Parts[0].Trim(); break;
                     }
-                    sql = sql + " AND RowNumber = " + ParUas[1].Trim();
+                    sql = sql + " AND RowNumber = " + Parts[1].Trim();
                 }
 
                 // IHCASHINV is read as a bit, and every other name as a float.
@@ -151,18 +151,18 @@ namespace MSSQLFunc
             if (ParserState == TParserState.psCalculate)
             {
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr;
-                object DDS = GetFormContext("INVOICESHEAD", Expr, true);
-                if (DDS == null) { Expr.Result = (0); return; }
+                object InvoiceHead = GetFormContext("INVOICESHEAD", Expr, true);
+                if (InvoiceHead == null) { Expr.Result = (0); return; }
 
-                List<string> ParDSs = new List<string>(); char Delimiter = ' ';
-                int ParCount = __DecodeANPRxOutput(DDS, ref Delimiter, ref ParDSs);
+                List<string> Parts = new List<string>(); char Delimiter = ' ';
+                int ParCount = __DecodeANPRxOutput(InvoiceHead, ref Delimiter, ref Parts);
                 // Only the first context part, the head IdNumber, is used. An id of 0 gives 0 with
                 // no query.
-                if (!ConceptTools_IsInteger(ParDSs[0].Trim()))
-                    throw new Exception(string.Format(ParseConstants.S_InvalidVar, ParDSs[0], "IdNumber", GetFormContextName("INVOICESHEAD")));
-                if (ParDSs[0].Trim() == "0") { Expr.Result = (0); return; }
+                if (!ConceptTools_IsInteger(Parts[0].Trim()))
+                    throw new Exception(string.Format(ParseConstants.S_InvalidVar, Parts[0], "IdNumber", GetFormContextName("INVOICESHEAD")));
+                if (Parts[0].Trim() == "0") { Expr.Result = (0); return; }
 
-                string sql = string.Format("SELECT KindInvoice FROM InvoicesHead WITH (NOLOCK) WHERE IdNumber = {0}", ParDSs[0]);
+                string sql = string.Format("SELECT KindInvoice FROM InvoicesHead WITH (NOLOCK) WHERE IdNumber = {0}", Parts[0]);
                 Expr.Result = ValueDBINT(Exp.Handle, sql, Expr.ExprWord, false);
             }
         }
@@ -179,7 +179,7 @@ namespace MSSQLFunc
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr;
                 // Starts as false, so a missing KINDDOC or a missing or non-array KROW context
                 // returns false.
-                Expr.Result = (bool)false;
+                Expr.Result = false;
 
                 object KindDoc = GetFormContext("KINDDOC", Expr, true);
                 if (KindDoc == null) return;
@@ -252,46 +252,46 @@ namespace MSSQLFunc
                     TabName = "ARTICLEVCHROWS";
                 }
 
-                string QoefIOarak1 = string.Empty, QoefIOarak2 = string.Empty;
+                string ValueField = string.Empty, NumeratorField = string.Empty;
                 if (FieldName.ToUpper() == "QNTSDR")
                 {
-                    QoefIOarak1 = "Quantity"; QoefIOarak2 = "Numerator";
+                    ValueField = "Quantity"; NumeratorField = "Numerator";
                 }
                 else
                 {
-                    QoefIOarak1 = "QuantitySecMeasure"; QoefIOarak2 = "Numerator2";
+                    ValueField = "QuantitySecMeasure"; NumeratorField = "Numerator2";
                 }
 
                 object Num = GetFormContext0("QUANTITYCONTEXT", Expr, true);
                 if (Num == null) { Expr.Result = null; return; }
-                List<string> ParDSs = new List<string>(); char Delimiter = ' ';
-                int ParCount = __DecodeANPRxOutput(Num, ref Delimiter, ref ParDSs);
+                List<string> Parts = new List<string>(); char Delimiter = ' ';
+                int ParCount = __DecodeANPRxOutput(Num, ref Delimiter, ref Parts);
                 // The context must have exactly four parts: document id, row number, quantity and
                 // second-measure quantity.
                 if (ParCount != 4) throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContextName(TabName), 4, ParCount));
-                if (!ConceptTools_IsInteger(ParDSs[0].Trim()))
-                    throw new Exception(string.Format(ParseConstants.S_InvalidVar, ParDSs[0], "IdNumber", GetFormContextName(TabName)));
-                if (!ConceptTools_IsInteger(ParDSs[1].Trim()))
-                    throw new Exception(string.Format(ParseConstants.S_InvalidVar, ParDSs[1], "RowNumber", GetFormContextName(TabName)));
+                if (!ConceptTools_IsInteger(Parts[0].Trim()))
+                    throw new Exception(string.Format(ParseConstants.S_InvalidVar, Parts[0], "IdNumber", GetFormContextName(TabName)));
+                if (!ConceptTools_IsInteger(Parts[1].Trim()))
+                    throw new Exception(string.Format(ParseConstants.S_InvalidVar, Parts[1], "RowNumber", GetFormContextName(TabName)));
 
                 // A document id of 0 means the row is not saved yet. The unsaved quantity from the
                 // context is returned as it is, without dividing by the numerator.
-                if (ParDSs[0].Trim() == "0")
+                if (Parts[0].Trim() == "0")
                 {
-                    if (!ConceptTools_IsNumeric(ParDSs[2].Trim())) throw new Exception(string.Format(ParseConstants.S_InvalidVar, ParDSs[2], "Quantity/Numerator", GetFormContextName(TabName)));
-                    if (!ConceptTools_IsNumeric(ParDSs[3].Trim())) throw new Exception(string.Format(ParseConstants.S_InvalidVar, ParDSs[3], "QuantitySecMeasure/Numerator2", GetFormContextName(TabName)));
+                    if (!ConceptTools_IsNumeric(Parts[2].Trim())) throw new Exception(string.Format(ParseConstants.S_InvalidVar, Parts[2], "Quantity/Numerator", GetFormContextName(TabName)));
+                    if (!ConceptTools_IsNumeric(Parts[3].Trim())) throw new Exception(string.Format(ParseConstants.S_InvalidVar, Parts[3], "QuantitySecMeasure/Numerator2", GetFormContextName(TabName)));
                     if (FieldName.ToUpper() == "QNTSDR")
-                        Expr.Result = (float.Parse(ParDSs[2].Trim()));
-                    else Expr.Result = (float.Parse(ParDSs[3].Trim()));
+                        Expr.Result = (float.Parse(Parts[2].Trim()));
+                    else Expr.Result = (float.Parse(Parts[3].Trim()));
 
                     return;
                 }
 
                 // ISNULL maps a NULL numerator to 1, so a quantity of 10 with no numerator returns
                 // 10.
-                String SQL = string.Format(" SELECT {0}/ISNULL({1},1) FROM {2} WITH (NOLOCK) WHERE ", QoefIOarak1, QoefIOarak2, TabName);
-                if (TabName == "INVOICESROWS")  SQL = SQL + " InvoiceId = " + ParDSs[0] + " AND RowNumber = " + ParDSs[1];
-                else SQL = SQL + " ArticleVoucherId = " + ParDSs[0] + " AND RowNumber = " + ParDSs[1];
+                String SQL = string.Format(" SELECT {0}/ISNULL({1},1) FROM {2} WITH (NOLOCK) WHERE ", ValueField, NumeratorField, TabName);
+                if (TabName == "INVOICESROWS")  SQL = SQL + " InvoiceId = " + Parts[0] + " AND RowNumber = " + Parts[1];
+                else SQL = SQL + " ArticleVoucherId = " + Parts[0] + " AND RowNumber = " + Parts[1];
                 Expr.Result = ValueToDBFLT8(Exp.Handle, SQL, Expr.ExprWord, false);
             }
         }
@@ -315,7 +315,7 @@ namespace MSSQLFunc
                 bool IfInvF = (int)ThreeVals[2] == 1;
 
                 string sql = string.Empty, ParWhere = string.Empty;
-                string ParusInvForm = string.Empty, ParusArv = string.Empty;
+                string FieldName = string.Empty, TabName = string.Empty;
 
                 switch (Numer)
                 {
@@ -330,16 +330,16 @@ namespace MSSQLFunc
                             DocIdNumber = ValueDBINT(Exp.Handle, sql, Expr.ExprWord, true);
                         }
 
-                        ParusInvForm = (Numer == 1 ? "InvoiceNumber" : "ProformaInvNumber");
-                        sql = string.Format("SELECT {0} FROM InvoicesHead WITH (NOLOCK) WHERE IdNumber = {1}", ParusInvForm, DocIdNumber); break;
+                        FieldName = (Numer == 1 ? "InvoiceNumber" : "ProformaInvNumber");
+                        sql = string.Format("SELECT {0} FROM InvoicesHead WITH (NOLOCK) WHERE IdNumber = {1}", FieldName, DocIdNumber); break;
                     case 3:
                         // Number 3 applies only to stock documents. For an invoice the SQL stays
                         // empty and the result is 0.
                         if (!IfInvF) sql = string.Format(" SELECT DocumentNumber FROM ArticleVchHead WITH (NOLOCK) WHERE IdNumber = {0}", DocIdNumber);
                         break;
                     case 4:
-                        ParusArv = (IfInvF ? "InvoicesHead" : "ArticleVchHead"); ParusInvForm = (IfInvF ? "OfferId" : "OfferIdNumber");
-                        sql = string.Format(" SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2} ", ParusInvForm, ParusArv, DocIdNumber);
+                        TabName = (IfInvF ? "InvoicesHead" : "ArticleVchHead"); FieldName = (IfInvF ? "OfferId" : "OfferIdNumber");
+                        sql = string.Format(" SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2} ", FieldName, TabName, DocIdNumber);
                         DocIdNumber = ValueDBINT(Exp.Handle, sql, Expr.ExprWord, true);
                         // An offer id of 0 means no linked offer, and the empty SQL gives 0.
                         sql = (DocIdNumber == 0) ? "" : " SELECT OfferNumber FROM OfferHead WITH (NOLOCK) WHERE IdNumber = " + DocIdNumber.ToString();
@@ -361,32 +361,32 @@ namespace MSSQLFunc
                     case 19:
                         switch (Numer)
                         {
-                            case 5: ParusInvForm = "ContractNumber"; break;
-                            case 16: ParusInvForm = "Store"; break;
-                            case 17: ParusInvForm = "DirStore"; break;
-                            case 18: ParusInvForm = "PercentVAT"; break;
-                            case 19: ParusInvForm = "VATDeliveryType"; break;
+                            case 5: FieldName = "ContractNumber"; break;
+                            case 16: FieldName = "Store"; break;
+                            case 17: FieldName = "DirStore"; break;
+                            case 18: FieldName = "PercentVAT"; break;
+                            case 19: FieldName = "VATDeliveryType"; break;
                             // The numbers that cycle through user fields map to suffixes 1 to 5
                             // via (n-1)%5+1, so 6 gives 1, 10 gives 5 and 11 gives 1.
-                            default: ParusInvForm = (IfInvF ? "InvoiceUserI" : "ArtVchUserI") + (((Numer - 1) % 5) + 1).ToString(); break;
+                            default: FieldName = (IfInvF ? "InvoiceUserI" : "ArtVchUserI") + (((Numer - 1) % 5) + 1).ToString(); break;
                         }
-                        ParusInvForm = "ISNULL(" + ParusInvForm + ", 0)";
+                        FieldName = "ISNULL(" + FieldName + ", 0)";
                         bool UseRows = true;
                         // For invoices, Store, PercentVAT and VATDeliveryType (16, 18 and 19) come
                         // from invoice rows. Otherwise numbers 1-10, 16 and 17 use the head and
                         // the rest use the rows.
                         if (IfInvF) UseRows = !((Numer == 16) || (Numer == 18) || (Numer == 19));
-                        if (!UseRows) ParusArv = "InvoicesRows";
+                        if (!UseRows) TabName = "InvoicesRows";
                         else
                         {
-                            ParusArv = (IfInvF ? "Invoices" : "ArticleVch");
-                            ParusArv += ((IsValueInInterval(Numer, 1, 10)) || (IsValueInInterval(Numer, 16, 17)) ? "Head" : "Rows");
+                            TabName = (IfInvF ? "Invoices" : "ArticleVch");
+                            TabName += ((IsValueInInterval(Numer, 1, 10)) || (IsValueInInterval(Numer, 16, 17)) ? "Head" : "Rows");
                         }
                         // Head tables are keyed by IdNumber alone, and row tables by document id
                         // plus row number.
-                        if (ParusArv.ToUpper().IndexOf("HEAD") != -1) ParWhere = " WHERE IdNumber = " + DocIdNumber.ToString();
+                        if (TabName.ToUpper().IndexOf("HEAD") != -1) ParWhere = " WHERE IdNumber = " + DocIdNumber.ToString();
                         else ParWhere = string.Format(" WHERE {0} = {1} AND RowNumber = {2}", (IfInvF ? "InvoiceId" : "ArticleVoucherId"), DocIdNumber, DocRowNumber);
-                        sql = string.Format("SELECT {0}  FROM {1} WITH (NOLOCK) {2} ", ParusInvForm, ParusArv, ParWhere);
+                        sql = string.Format("SELECT {0}  FROM {1} WITH (NOLOCK) {2} ", FieldName, TabName, ParWhere);
                         break;
                     default: throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, Numer, "първи", "InvDigitSign"));
                 }
@@ -413,7 +413,7 @@ namespace MSSQLFunc
                 int DocIdNumber = (int)ThreeVals[0];
                 bool IfInvF = (int)ThreeVals[1] == 1;
 
-                string sql = string.Empty, ParWhChoice = string.Empty; string TabName = string.Empty;
+                string sql = string.Empty, FieldName = string.Empty; string TabName = string.Empty;
                 switch (Numer)
                 {
                     case 1:
@@ -424,14 +424,14 @@ namespace MSSQLFunc
                             DocIdNumber = ValueDBINT(Exp.Handle, sql, Expr.ExprWord, true);
                         }
 
-                        ParWhChoice = (Numer == 1 ? "InvoiceDate" : "ProformaInvDate");
-                        sql = string.Format("SELECT {0} FROM InvoicesHead WITH (NOLOCK) WHERE IdNumber = {1}", ParWhChoice, DocIdNumber); break;
+                        FieldName = (Numer == 1 ? "InvoiceDate" : "ProformaInvDate");
+                        sql = string.Format("SELECT {0} FROM InvoicesHead WITH (NOLOCK) WHERE IdNumber = {1}", FieldName, DocIdNumber); break;
                     case 3:
                         if (!IfInvF) sql = string.Format(" SELECT DocumentDate FROM ArticleVchHead WITH (NOLOCK) WHERE IdNumber = {0}", DocIdNumber);
                         break;
                     case 4:
-                        TabName = (IfInvF ? "InvoicesHead" : "ArticleVchHead"); ParWhChoice = (IfInvF ? "OfferId" : "OfferIdNumber");
-                        sql = string.Format(" SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2} ", ParWhChoice, TabName, DocIdNumber);
+                        TabName = (IfInvF ? "InvoicesHead" : "ArticleVchHead"); FieldName = (IfInvF ? "OfferId" : "OfferIdNumber");
+                        sql = string.Format(" SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2} ", FieldName, TabName, DocIdNumber);
                         DocIdNumber = ValueDBINT(Exp.Handle, sql, Expr.ExprWord, true);
                         sql = (DocIdNumber == 0) ? "" : " SELECT OfferDate FROM OfferHead WITH (NOLOCK) WHERE IdNumber = " + DocIdNumber.ToString();
                         break;
@@ -441,12 +441,12 @@ namespace MSSQLFunc
                     case 8:
                     case 9:
                     case 10:
-                        if (Numer == 5) { ParWhChoice = "ContractDate"; }
-                        else ParWhChoice = (IfInvF ? "InvoiceUserD" : "ArtVchUserD") + (((Numer - 1) % 5) + 1).ToString();
+                        if (Numer == 5) { FieldName = "ContractDate"; }
+                        else FieldName = (IfInvF ? "InvoiceUserD" : "ArtVchUserD") + (((Numer - 1) % 5) + 1).ToString();
                         TabName = (IfInvF ? "Invoices" : "ArticleVch");
                         // Numer never exceeds 10 here, so the head table is always used.
                         TabName = TabName + (Numer < 11 ? "Head" : "Rows");
-                        sql = string.Format("SELECT {0}  FROM {1} WITH (NOLOCK)  WHERE IdNumber = {2} ", ParWhChoice, TabName, DocIdNumber);
+                        sql = string.Format("SELECT {0}  FROM {1} WITH (NOLOCK)  WHERE IdNumber = {2} ", FieldName, TabName, DocIdNumber);
                         break;
                     default: throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, Numer, "първи", "InvDateSign"));
                 }
@@ -474,11 +474,11 @@ namespace MSSQLFunc
                 TDBNativeExpression Exp = (TDBNativeExpression)Expr; int Coefficient = 0, RowCoefficient = 0;
                 string RName = ConceptTools_UpStr(Expr.ExprWord.Name.Trim());
 
-                string SrstuMemo = string.Empty;
-                if (char.ToUpper(RName[0]) == 'P') SrstuMemo = "PTO"; //процент отстъпка
+                string ContextName = string.Empty;
+                if (char.ToUpper(RName[0]) == 'P') ContextName = "PTO"; //процент отстъпка
                 else
                 {
-                    SrstuMemo = "STO"; //сума отстъпка
+                    ContextName = "STO"; //сума отстъпка
                     object Num = GetFormContext0("NUMERATOR", Expr, true);
                     if (Num == null) Num = 1;
                     string Coef_str = Num.ToString().Trim();
@@ -496,27 +496,27 @@ namespace MSSQLFunc
                     if (!Int32.TryParse(Num1, out RowCoefficient)) RowCoefficient = 1;
                 }
 
-                object Num2 = GetFormContext(SrstuMemo, Expr, true);
+                object Num2 = GetFormContext(ContextName, Expr, true);
                 if (Num2 == null) { Expr.Result = (0); return; }
 
-                List<string> pokUas = new List<string>(); char Delimiter = ' ';
-                int pokUasC = __DecodeANPRxOutput(Num2, ref Delimiter, ref pokUas);
-                if (pokUasC < 3) throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContextName(SrstuMemo), 3, pokUasC));
+                List<string> Parts = new List<string>(); char Delimiter = ' ';
+                int PartNo = __DecodeANPRxOutput(Num2, ref Delimiter, ref Parts);
+                if (PartNo < 3) throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContextName(ContextName), 3, PartNo));
                 // All three discount parts are validated even though only one is used, so a bad
                 // value in any of them is reported.
                 for (short j = 0; j < 3; j++)
-                    if (!ConceptTools_IsNumeric(pokUas[j].Trim()))
+                    if (!ConceptTools_IsNumeric(Parts[j].Trim()))
                     {
                         RName = char.ToUpper(RName[0]) == 'P' ? "RowPercentRabat" + (j + 1).ToString() : "TradeRabat" + (j + 1).ToString();
-                        throw new Exception(string.Format(ParseConstants.S_InvalidVar, pokUas[j], RName, GetFormContextName(SrstuMemo)));
+                        throw new Exception(string.Format(ParseConstants.S_InvalidVar, Parts[j], RName, GetFormContextName(ContextName)));
                     }
 
-                pokUasC = int.Parse(RName[3].ToString());
+                PartNo = int.Parse(RName[3].ToString());
                 // For example, with a numerator of 2, a row numerator of 4 and a stored amount of
                 // 10, the amount variant returns 5.
-                double TmppValue = double.Parse(pokUas[pokUasC - 1]);
-                if (char.ToUpper(RName[0]) == 'P') Expr.Result = TmppValue;
-                else Expr.Result = TmppValue * Coefficient / RowCoefficient;
+                double Discount = double.Parse(Parts[PartNo - 1]);
+                if (char.ToUpper(RName[0]) == 'P') Expr.Result = Discount;
+                else Expr.Result = Discount * Coefficient / RowCoefficient;
             }
         }
 
@@ -533,23 +533,23 @@ namespace MSSQLFunc
                 object Num = GetFormContext("OfferRows", Expr, true);
                 if (Num == null) { Expr.Result = (0); return; }
 
-                List<string> pokUas = new List<string>(); char Delimiter = ' ';
-                int pokUasC = __DecodeANPRxOutput(Num, ref Delimiter, ref pokUas);
-                short NOR = 0;
+                List<string> Parts = new List<string>(); char Delimiter = ' ';
+                int ParCount = __DecodeANPRxOutput(Num, ref Delimiter, ref Parts);
+                short Entry = 0;
                 for (short i = 0; i < ORCount; i++)
-                    if (RName.Equals(OfferRowTable[i, 0])) { NOR = i; break; }
+                    if (RName.Equals(OfferRowTable[i, 0])) { Entry = i; break; }
 
-                if (pokUasC < 2) throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContextName("OfferRows"), 2, pokUasC));
-                if (!ConceptTools_IsInteger(pokUas[0].Trim()))
-                    throw new Exception(string.Format(ParseConstants.S_InvalidVar, pokUas[0], "OfferId", GetFormContextName("OfferRows")));
-                if (!ConceptTools_IsInteger(pokUas[1].Trim()))
-                    throw new Exception(string.Format(ParseConstants.S_InvalidVar, pokUas[1], "RowNumber", GetFormContextName("OfferRows")));
+                if (ParCount < 2) throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContextName("OfferRows"), 2, ParCount));
+                if (!ConceptTools_IsInteger(Parts[0].Trim()))
+                    throw new Exception(string.Format(ParseConstants.S_InvalidVar, Parts[0], "OfferId", GetFormContextName("OfferRows")));
+                if (!ConceptTools_IsInteger(Parts[1].Trim()))
+                    throw new Exception(string.Format(ParseConstants.S_InvalidVar, Parts[1], "RowNumber", GetFormContextName("OfferRows")));
                 // An offer id or row number of 0 means the row is not saved, and gives 0 with no
                 // query.
-                if ((pokUas[0].Trim() == "0") || (pokUas[1].Trim() == "0")) { Expr.Result = (0); return; }
+                if ((Parts[0].Trim() == "0") || (Parts[1].Trim() == "0")) { Expr.Result = (0); return; }
 
                 string SearSQL = string.Format("SELECT {0} FROM OfferRows WITH (NOLOCK) WHERE OfferId = {1} AND RowNumber= {2} ",
-                        OfferRowTable[NOR, 1], pokUas[0].Trim(), pokUas[1].Trim());
+                        OfferRowTable[Entry, 1], Parts[0].Trim(), Parts[1].Trim());
                 Expr.Result = ValueToDBFLT8(Exp.Handle, SearSQL, Expr.ExprWord, false);
             }
         }
