@@ -26,17 +26,17 @@ namespace MSSQLFunc
 
                 int valArgB;
                 var sql = string.Empty;
-                double _expr;
-                object ncaCode = null;
+                double fetched;
+                object formContext = null;
                 var delimiter = ' ';
-                var formContextType = string.Empty;
+                var column = string.Empty;
                 List<string> context = new List<string>();
                 bool isValidArgB = true;
-                int docID = 0, parentDocID = 0;
-                string nomTable = string.Empty, igrName = string.Empty, igrRefFld = string.Empty, fld = string.Empty, regFld = string.Empty, delFld = string.Empty;
-                int cnt, flg;
+                int docID = 0, rowNumber = 0;
+                string nomTable = string.Empty, srcTable = string.Empty, igrRefFld = string.Empty, fld = string.Empty, keyFld = string.Empty, valueFld = string.Empty;
+                int fieldDigit, tableDigit;
                 decimal recordNumber;
-                object[] cargC;
+                object[] rowContext;
 
                 #region Раздел: Общая информация.
                 // Section 1..12 reads from store documents through named parameters (:PSDH5D...)
@@ -91,7 +91,7 @@ namespace MSSQLFunc
                     // This first read uses the key query alone with the last flag true. Cases
                     // 9..12 keep this value as the answer. Cases 1..8 replace it with the nested
                     // read below.
-                    _expr = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, true);
+                    fetched = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, true);
 
                     // The partner key query is used as a subquery, so only one round trip yields
                     // the classification value.
@@ -105,32 +105,32 @@ namespace MSSQLFunc
                         // unparsed, and ParseSQL on the next line resolves it inside the outer
                         // text.
                         sql = string.Format("SELECT ElFrNomNumber{0} FROM Partners WITH (NOLOCK) WHERE Partner = ({1})", valArgB, sql);
-                        _expr = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, false);
+                        fetched = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, false);
                     } else if (IsValueInInterval(argA, 7, 8)) {
                         // The codes 1..4 and 46..51 map onto fixed material columns in a
                         // non-sequential way. For example, 2 gives ElUserField4 and 46 gives
                         // ElUserField3. This table is repeated in every material branch below and
                         // all copies must stay identical.
                         switch (argB) {
-                            case 4: formContextType = "ElKindMaterial"; break;
-                            case 1: formContextType = "ElStatNumber"; break;
-                            case 46: formContextType = "ElUserField3"; break;
-                            case 2: formContextType = "ElUserField4"; break;
-                            case 3: formContextType = "ElUserField5"; break;
-                            case 47: formContextType = "ElUserField6"; break;
-                            case 48: formContextType = "ElUserField7"; break;
-                            case 49: formContextType = "ElUserField8"; break;
-                            case 50: formContextType = "ElUserField9"; break;
-                            case 51: formContextType = "ElUserField10"; break;
+                            case 4: column = "ElKindMaterial"; break;
+                            case 1: column = "ElStatNumber"; break;
+                            case 46: column = "ElUserField3"; break;
+                            case 2: column = "ElUserField4"; break;
+                            case 3: column = "ElUserField5"; break;
+                            case 47: column = "ElUserField6"; break;
+                            case 48: column = "ElUserField7"; break;
+                            case 49: column = "ElUserField8"; break;
+                            case 50: column = "ElUserField9"; break;
+                            case 51: column = "ElUserField10"; break;
                         }
                         // argB 211..220 continues the user fields as ElUserField11..20 (argB -
                         // 200).
-                        if (IsValueInInterval(argB, 211, 220)) formContextType = string.Format("ElUserField{0}", argB - 200);
+                        if (IsValueInInterval(argB, 211, 220)) column = string.Format("ElUserField{0}", argB - 200);
 
                         // The text passes through ParseSQL here and again on the next line.
-                        sql = d.ParseSQL(string.Format("SELECT {0} FROM MaterialStocks WITH (NOLOCK) WHERE IdNumber = ({1});", formContextType, sql));
+                        sql = d.ParseSQL(string.Format("SELECT {0} FROM MaterialStocks WITH (NOLOCK) WHERE IdNumber = ({1});", column, sql));
 
-                        _expr = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, false);
+                        fetched = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, false);
                     }
                 #endregion
 
@@ -146,15 +146,15 @@ namespace MSSQLFunc
                         // Cases 101..103 and 107 read the document form context, while 104..106
                         // and 108 read the state form context. The table used in the query must
                         // match the context that was read.
-                        case 101: case 102: case 103: ncaCode = GetFormContext0("FNEDOCUMENTSNCACONTEXT", d, true); break;
-                        case 104: case 105: case 106: ncaCode = GetFormContext0("FNESTATENCACONTEXT", d, true); break;
-                        case 107: ncaCode = GetFormContext0("FNEDOCUMENTSNCACONTEXT", d, true); break;
-                        case 108: ncaCode = GetFormContext0("FNESTATENCACONTEXT", d, true); break;
+                        case 101: case 102: case 103: formContext = GetFormContext0("FNEDOCUMENTSNCACONTEXT", d, true); break;
+                        case 104: case 105: case 106: formContext = GetFormContext0("FNESTATENCACONTEXT", d, true); break;
+                        case 107: formContext = GetFormContext0("FNEDOCUMENTSNCACONTEXT", d, true); break;
+                        case 108: formContext = GetFormContext0("FNESTATENCACONTEXT", d, true); break;
                     }
 
                     // Splits the context value into parts. context[0] is used as the record number
                     // below, and nothing else is read from it in this section.
-                    __DecodeANPRxOutput(ncaCode, ref delimiter, ref context);
+                    __DecodeANPRxOutput(formContext, ref delimiter, ref context);
 
                     // argB has already been limited to the partner ranges for 101..106. For 107
                     // and 108 valArgB is computed but not used.
@@ -171,7 +171,7 @@ namespace MSSQLFunc
                         case 108: sql = string.Format("SELECT NCAFreeNom{0} FROM StateNCA WITH (NOLOCK) WHERE Number = {1}", argB - 20, context[0]); break;
                     }
 
-                    _expr = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, false);
+                    fetched = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, false);
                 #endregion
 
                 #region Раздел: Торговые предложения.
@@ -179,12 +179,12 @@ namespace MSSQLFunc
                     // Header cases (1002..1008, 1010) and row cases (1009, 1011, 1012, 1014) use
                     // different form contexts. Row cases need context[1] as the row number. 1013
                     // reads neither context.
-                    if (IsValueInInterval(argA, 1002, 1008) || argA == 1010) ncaCode = GetFormContext0("FNEARTICLEVCHHEADCONTEXT", d, true);
-                    else if (argA == 1009 || argA == 1011 || argA == 1012 || argA == 1014) ncaCode = GetFormContext0("FNEARTICLEVCHROWSCONTEXT", d, true);
+                    if (IsValueInInterval(argA, 1002, 1008) || argA == 1010) formContext = GetFormContext0("FNEARTICLEVCHHEADCONTEXT", d, true);
+                    else if (argA == 1009 || argA == 1011 || argA == 1012 || argA == 1014) formContext = GetFormContext0("FNEARTICLEVCHROWSCONTEXT", d, true);
 
                     // For row contexts, context[0] is the offer id and context[1] is the row
                     // number, as the queries below use them.
-                    __DecodeANPRxOutput(ncaCode, ref delimiter, ref context);
+                    __DecodeANPRxOutput(formContext, ref delimiter, ref context);
 
                     // The accepted argB ranges per case match the columns each case reads. For
                     // example, 1011 takes 27..29 (ElUserField4..6) and 1012 takes 31..35
@@ -215,22 +215,22 @@ namespace MSSQLFunc
                         case 1008: sql = string.Format("SELECT ElFrNomNumber{0} FROM Partners WITH (NOLOCK)  WHERE Partner = (SELECT LeaseHold FROM OfferHead WITH (NOLOCK) WHERE IdNumber = {1})", valArgB, context[0]); break;
                         case 1009:
                             switch (argB) {
-                                case 4: formContextType = "ElKindMaterial"; break;
-                                case 1: formContextType = "ElStatNumber"; break;
-                                case 46: formContextType = "ElUserField3"; break;
-                                case 2: formContextType = "ElUserField4"; break;
-                                case 3: formContextType = "ElUserField5"; break;
-                                case 47: formContextType = "ElUserField6"; break;
-                                case 48: formContextType = "ElUserField7"; break;
-                                case 49: formContextType = "ElUserField8"; break;
-                                case 50: formContextType = "ElUserField9"; break;
-                                case 51: formContextType = "ElUserField10"; break;
+                                case 4: column = "ElKindMaterial"; break;
+                                case 1: column = "ElStatNumber"; break;
+                                case 46: column = "ElUserField3"; break;
+                                case 2: column = "ElUserField4"; break;
+                                case 3: column = "ElUserField5"; break;
+                                case 47: column = "ElUserField6"; break;
+                                case 48: column = "ElUserField7"; break;
+                                case 49: column = "ElUserField8"; break;
+                                case 50: column = "ElUserField9"; break;
+                                case 51: column = "ElUserField10"; break;
                             }
-                            if (IsValueInInterval(argB, 211, 220)) formContextType = string.Format("ElUserField{0}", argB - 200);
+                            if (IsValueInInterval(argB, 211, 220)) column = string.Format("ElUserField{0}", argB - 200);
 
                             // The row lookup needs both keys: context[1] is RowNumber and
                             // context[0] is OfferId.
-                            sql = string.Format("SELECT {0} FROM MaterialStocks WITH (NOLOCK) WHERE IdNumber = (SELECT Inventory FROM OfferRows WITH (NOLOCK) WHERE RowNumber = {1} AND OfferId = {2})", formContextType, context[1], context[0]);
+                            sql = string.Format("SELECT {0} FROM MaterialStocks WITH (NOLOCK) WHERE IdNumber = (SELECT Inventory FROM OfferRows WITH (NOLOCK) WHERE RowNumber = {1} AND OfferId = {2})", column, context[1], context[0]);
                             break;
                         case 1010: 
                             // argB 15 reads the payment kind. 31..35 reads OfferFrNom1..5 (argB -
@@ -240,13 +240,13 @@ namespace MSSQLFunc
                             break;
                         case 1011: 
                             // argB 27..29 gives ElUserField4..6 of the service (argB - 23).
-                            formContextType = string.Format("ElUserField{0}", argB - 23);
-                            sql = string.Format("SELECT {0} FROM Services WITH (NOLOCK) WHERE Code = (SELECT ServiceCode FROM OfferRows WITH (NOLOCK) WHERE RowNumber = {1} AND OfferId = {2})", formContextType, context[1], context[0]);
+                            column = string.Format("ElUserField{0}", argB - 23);
+                            sql = string.Format("SELECT {0} FROM Services WITH (NOLOCK) WHERE Code = (SELECT ServiceCode FROM OfferRows WITH (NOLOCK) WHERE RowNumber = {1} AND OfferId = {2})", column, context[1], context[0]);
                             break;
                         case 1012: 
                             // Row-level OfferFrNom1..5 from argB 31..35.
-                            formContextType = string.Format("OfferFrNom{0}", argB - 30);
-                            sql = string.Format("SELECT {0} FROM OfferRows WITH (NOLOCK) WHERE RowNumber = {1} AND OfferId = {2}", formContextType, context[1], context[0]);
+                            column = string.Format("OfferFrNom{0}", argB - 30);
+                            sql = string.Format("SELECT {0} FROM OfferRows WITH (NOLOCK) WHERE RowNumber = {1} AND OfferId = {2}", column, context[1], context[0]);
                             break;
                         case 1014: sql = string.Format("SELECT StoreFrNom{0} FROM Stores WITH (NOLOCK) WHERE Code = (SELECT Store FROM OfferRows WITH (NOLOCK) WHERE RowNumber = {1} AND OfferId = {2})", argB - 40, context[1], context[0]); break;
                         // 1013 passes the range check, reads no context and falls through to an
@@ -256,7 +256,7 @@ namespace MSSQLFunc
 
                     // Every case in this section ends in a single query whose value is compared at
                     // the end.
-                    _expr = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, false);
+                    fetched = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, false);
                 #endregion
 
                 #region Раздел: Подразделение накладных внутреннего перемещения.
@@ -264,12 +264,12 @@ namespace MSSQLFunc
                     // Header cases read the voucher header context and row cases (209, 211, 212)
                     // read the row context. Case 210 is a header case even though it sits between
                     // row cases.
-                    if (IsValueInInterval(argA, 201, 208)) { ncaCode = GetFormContext0("FNEARTICLEVCHHEADCONTEXT", d, true); }
-                    else if (argA == 210) { ncaCode = GetFormContext0("FNEARTICLEVCHHEADCONTEXT", d, true); }
-                    else if (argA == 209 || argA == 211 || argA == 212) { ncaCode = GetFormContext0("FNEARTICLEVCHROWSCONTEXT", d, true); }
+                    if (IsValueInInterval(argA, 201, 208)) { formContext = GetFormContext0("FNEARTICLEVCHHEADCONTEXT", d, true); }
+                    else if (argA == 210) { formContext = GetFormContext0("FNEARTICLEVCHHEADCONTEXT", d, true); }
+                    else if (argA == 209 || argA == 211 || argA == 212) { formContext = GetFormContext0("FNEARTICLEVCHROWSCONTEXT", d, true); }
 
                     // context[0] is the voucher id and context[1] is the row number for row cases.
-                    __DecodeANPRxOutput(ncaCode, ref delimiter, ref context);
+                    __DecodeANPRxOutput(formContext, ref delimiter, ref context);
 
                     // 201 reads the voucher's store, so it takes store fields 41..45 rather than
                     // partner fields.
@@ -299,22 +299,22 @@ namespace MSSQLFunc
                         case 208: sql = string.Format("SELECT ElFrNomNumber{0} FROM Partners WITH (NOLOCK) WHERE Partner = (SELECT LeaseHold FROM ArticleVchHead WITH (NOLOCK) WHERE IdNumber = {1})", valArgB, context[0]); break;
                         case 209:
                             switch (argB) {
-                                case 4: formContextType = "ElKindMaterial"; break;
-                                case 1: formContextType = "ElStatNumber"; break;
-                                case 46: formContextType = "ElUserField3"; break;
-                                case 2: formContextType = "ElUserField4"; break;
-                                case 3: formContextType = "ElUserField5"; break;
-                                case 47: formContextType = "ElUserField6"; break;
-                                case 48: formContextType = "ElUserField7"; break;
-                                case 49: formContextType = "ElUserField8"; break;
-                                case 50: formContextType = "ElUserField9"; break;
-                                case 51: formContextType = "ElUserField10"; break;
+                                case 4: column = "ElKindMaterial"; break;
+                                case 1: column = "ElStatNumber"; break;
+                                case 46: column = "ElUserField3"; break;
+                                case 2: column = "ElUserField4"; break;
+                                case 3: column = "ElUserField5"; break;
+                                case 47: column = "ElUserField6"; break;
+                                case 48: column = "ElUserField7"; break;
+                                case 49: column = "ElUserField8"; break;
+                                case 50: column = "ElUserField9"; break;
+                                case 51: column = "ElUserField10"; break;
                             }
-                            if (IsValueInInterval(argB, 211, 220)) formContextType = string.Format("ElUserField{0}", argB - 200);
+                            if (IsValueInInterval(argB, 211, 220)) column = string.Format("ElUserField{0}", argB - 200);
 
                             // ArticleVoucherId and RowNumber together pick the row. The two values
                             // come from context[0] and context[1].
-                            sql = string.Format("SELECT {0} FROM MaterialStocks WITH (NOLOCK) WHERE IdNumber=(SELECT Inventory FROM ArticleVchRows WITH (NOLOCK) WHERE RowNumber = {1} AND ArticleVoucherId = {2})", formContextType, context[1], context[0]);
+                            sql = string.Format("SELECT {0} FROM MaterialStocks WITH (NOLOCK) WHERE IdNumber=(SELECT Inventory FROM ArticleVchRows WITH (NOLOCK) WHERE RowNumber = {1} AND ArticleVoucherId = {2})", column, context[1], context[0]);
                             break;
                         case 210: 
                             // argB 15 reads the payment kind. 31..35 reads ArtVchFrNom1..5.
@@ -323,29 +323,29 @@ namespace MSSQLFunc
                             break;
                         case 211: 
                             // Service user fields 4..6 from argB 27..29.
-                            formContextType = string.Format("ElUserField{0}", argB - 23);
-                            sql = string.Format("SELECT {0} FROM Services WITH (NOLOCK) WHERE Code = (SELECT ServiceCode FROM ArticleVchRows WITH (NOLOCK) WHERE RowNumber = {1} AND ArticleVoucherId = {2})", formContextType, context[1], context[0]);
+                            column = string.Format("ElUserField{0}", argB - 23);
+                            sql = string.Format("SELECT {0} FROM Services WITH (NOLOCK) WHERE Code = (SELECT ServiceCode FROM ArticleVchRows WITH (NOLOCK) WHERE RowNumber = {1} AND ArticleVoucherId = {2})", column, context[1], context[0]);
                             break;
                         // Row-level ArtVchFrNom1..5 from argB 31..35.
-                        case 212: formContextType = string.Format("ArtVchFrNom{0}", argB - 30);
-                            sql = string.Format("SELECT {0} FROM ArticleVchRows WITH (NOLOCK) WHERE RowNumber = {1} AND ArticleVoucherId = {2}", formContextType, context[1], context[0]);
+                        case 212: column = string.Format("ArtVchFrNom{0}", argB - 30);
+                            sql = string.Format("SELECT {0} FROM ArticleVchRows WITH (NOLOCK) WHERE RowNumber = {1} AND ArticleVoucherId = {2}", column, context[1], context[0]);
                             break;
                         default: sql = string.Empty; break;
                     }
 
-                    _expr = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, false);
+                    fetched = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, false);
                     #endregion
 
                 #region Раздел: Отчёты НАКЛАДНЫЕ.
                 } else if (argA >= 301 && argA <= 314) {
                     // 301..308 and 310 read the invoice header context. 309 and 311..314 read the
                     // row context and use context[1] as the row number.
-                    if (IsValueInInterval(argA, 301, 308)) ncaCode = GetFormContext0("FNEINVOICESHEADCONTEXT", d, true);
-                    else if (argA == 310) ncaCode = GetFormContext0("FNEINVOICESHEADCONTEXT", d, true);
-                    else if (argA == 309 || IsValueInInterval(argA, 311, 314)) ncaCode = GetFormContext0("FNEINVOICESROWSCONTEXT", d, true);
+                    if (IsValueInInterval(argA, 301, 308)) formContext = GetFormContext0("FNEINVOICESHEADCONTEXT", d, true);
+                    else if (argA == 310) formContext = GetFormContext0("FNEINVOICESHEADCONTEXT", d, true);
+                    else if (argA == 309 || IsValueInInterval(argA, 311, 314)) formContext = GetFormContext0("FNEINVOICESROWSCONTEXT", d, true);
 
                     // context[0] is the invoice id and context[1] is the row number for row cases.
-                    __DecodeANPRxOutput(ncaCode, ref delimiter, ref context);
+                    __DecodeANPRxOutput(formContext, ref delimiter, ref context);
 
                     // 301, 313 and 314 all read a store (header Store, header DirStore, row
                     // Store), so they share the store-field range 41..45.
@@ -372,21 +372,21 @@ namespace MSSQLFunc
                         case 308: sql = string.Format("SELECT ElFrNomNumber{0} FROM Partners WITH (NOLOCK) WHERE Partner = (SELECT LeaseHold FROM InvoicesHead WITH (NOLOCK) WHERE IdNumber = {1})", valArgB, context[0]); break;
                         case 309:
                             switch (argB) {
-                                case 4: formContextType = "ElKindMaterial"; break;
-                                case 1: formContextType = "ElStatNumber"; break;
-                                case 46: formContextType = "ElUserField3"; break;
-                                case 2: formContextType = "ElUserField4"; break;
-                                case 3: formContextType = "ElUserField5"; break;
-                                case 47: formContextType = "ElUserField6"; break;
-                                case 48: formContextType = "ElUserField7"; break;
-                                case 49: formContextType = "ElUserField8"; break;
-                                case 50: formContextType = "ElUserField9"; break;
-                                case 51: formContextType = "ElUserField10"; break;
+                                case 4: column = "ElKindMaterial"; break;
+                                case 1: column = "ElStatNumber"; break;
+                                case 46: column = "ElUserField3"; break;
+                                case 2: column = "ElUserField4"; break;
+                                case 3: column = "ElUserField5"; break;
+                                case 47: column = "ElUserField6"; break;
+                                case 48: column = "ElUserField7"; break;
+                                case 49: column = "ElUserField8"; break;
+                                case 50: column = "ElUserField9"; break;
+                                case 51: column = "ElUserField10"; break;
                             }
-                            if (IsValueInInterval(argB, 211, 220)) formContextType = string.Format("ElUserField{0}", argB - 200);
+                            if (IsValueInInterval(argB, 211, 220)) column = string.Format("ElUserField{0}", argB - 200);
 
                             // InvoiceId comes from context[0] and RowNumber from context[1].
-                            sql = string.Format("SELECT {0} FROM MaterialStocks WITH (NOLOCK) WHERE IdNumber=(SELECT Inventory FROM InvoicesRows WITH (NOLOCK) WHERE RowNumber = {1} AND InvoiceId = {2})",formContextType, context[1], context[0]);
+                            sql = string.Format("SELECT {0} FROM MaterialStocks WITH (NOLOCK) WHERE IdNumber=(SELECT Inventory FROM InvoicesRows WITH (NOLOCK) WHERE RowNumber = {1} AND InvoiceId = {2})",column, context[1], context[0]);
                             break;
                         case 310: 
                             // argB 15 reads the payment kind. 31..35 reads InvoiceFrNom1..5.
@@ -394,13 +394,13 @@ namespace MSSQLFunc
                             else sql = string.Format("SELECT InvoiceFrNom{0} FROM InvoicesHead WITH (NOLOCK) WHERE IdNumber = {1}", argB - 30, context[0]);
                             break;
                         // Service user fields 4..6 from argB 27..29.
-                        case 311: formContextType = string.Format("ElUserField{0}", argB - 23);
-                            sql = string.Format("SELECT {0} FROM Services WITH (NOLOCK) WHERE Code = (SELECT ServiceCode FROM InvoicesRows WITH (NOLOCK) WHERE RowNumber = {1} AND InvoiceId = {2})", formContextType, context[1], context[0]);
+                        case 311: column = string.Format("ElUserField{0}", argB - 23);
+                            sql = string.Format("SELECT {0} FROM Services WITH (NOLOCK) WHERE Code = (SELECT ServiceCode FROM InvoicesRows WITH (NOLOCK) WHERE RowNumber = {1} AND InvoiceId = {2})", column, context[1], context[0]);
                             break;
                         case 312: 
                             // Row-level InvoiceFrNom1..5 from argB 31..35.
-                            formContextType = string.Format("InvoiceFrNom{0}", argB - 30);
-                            sql = string.Format("SELECT {0} FROM InvoicesRows WITH (NOLOCK) WHERE RowNumber = {1} AND InvoiceId = {2}", formContextType, context[1], context[0]);
+                            column = string.Format("InvoiceFrNom{0}", argB - 30);
+                            sql = string.Format("SELECT {0} FROM InvoicesRows WITH (NOLOCK) WHERE RowNumber = {1} AND InvoiceId = {2}", column, context[1], context[0]);
                             break;
                         case 313: sql = string.Format("SELECT StoreFrNom{0} FROM Stores WITH (NOLOCK) WHERE Code = (SELECT DirStore FROM InvoicesHead WITH (NOLOCK) WHERE IdNumber = {1})", argB - 40, context[0]); break;
                         // The placeholders are swapped relative to the other row queries, because
@@ -409,7 +409,7 @@ namespace MSSQLFunc
                         default: sql = string.Empty; break;
                     }
 
-                    _expr = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, false);
+                    fetched = ValueToDBFLT8(d.Handle, d.ParseSQL(sql), d.ExprWord, false);
                 #endregion
 
                 #region Раздел: Заявки на снабжение.
@@ -432,22 +432,22 @@ namespace MSSQLFunc
                     docID = (int) GetFormContext0("FNESUPPLYREQUESTSCONTEXT", d, true);
                     // Only the row-level cases (410, 412, 413, 415) need the detail row number.
                     if (argA == 410 || argA == 412 || argA == 413 || argA == 415)
-                        parentDocID = (int) GetFormContext0("FNESUPPLYREQUESTDETAILSCONTEXT", d, true);
+                        rowNumber = (int) GetFormContext0("FNESUPPLYREQUESTDETAILSCONTEXT", d, true);
 
                     // Store cases: 401 reads the request's Store, 414 its DirStore, and 415 the
                     // detail row's Store.
                     if (argA == 401 || argA == 414 || argA == 415) {
-                        // This section is assembled from parts: igrName and igrRefFld pick the
-                        // source row, fld the column in that row, and nomTable, regFld and delFld
+                        // This section is assembled from parts: srcTable and igrRefFld pick the
+                        // source row, fld the column in that row, and nomTable, keyFld and valueFld
                         // the classification table, its key and the value column.
-                        igrName = (argA == 401 || argA == 414) ? "SupplyRequests" : "SupplyRequestDetails";
-                        igrRefFld = (argA == 401 || argA == 414) ? string.Format("IdNumber = {0}", docID) : string.Format("SupplyReqId = {0} AND RowNumber = {1}", docID, parentDocID);
+                        srcTable = (argA == 401 || argA == 414) ? "SupplyRequests" : "SupplyRequestDetails";
+                        igrRefFld = (argA == 401 || argA == 414) ? string.Format("IdNumber = {0}", docID) : string.Format("SupplyReqId = {0} AND RowNumber = {1}", docID, rowNumber);
                         fld = (argA == 401 || argA == 415) ? "Store" : "DirStore";
                         nomTable = "Stores";
-                        regFld = "Code";
-                        delFld = string.Format("StoreFrNom{0}", argB - 40);
+                        keyFld = "Code";
+                        valueFld = string.Format("StoreFrNom{0}", argB - 40);
                     } else if (IsValueInInterval(argA, 402, 408)) {
-                        igrName = "SupplyRequests";
+                        srcTable = "SupplyRequests";
                         igrRefFld = string.Format("IdNumber = {0}", docID);
                         switch (argA) {
                             case 402: fld = "Supplier"; break;
@@ -459,40 +459,40 @@ namespace MSSQLFunc
                             case 408: fld = "LeaseFrom"; break;
                         }
                         nomTable = "Partners";
-                        regFld = "Partner";
+                        keyFld = "Partner";
 
                         // Partner-column mapping: 5..14 gives 1..10 and 201..210 gives 11..20.
                         valArgB = IsValueInInterval(argB, 5, 14) ? argB - 4 : argB - 190;
 
-                        delFld = string.Format("ElFrNomNumber{0}", valArgB);
+                        valueFld = string.Format("ElFrNomNumber{0}", valArgB);
                     } else if (argA == 409 || argA == 410) {
                         if (argA == 409) {
-                            igrName = "SupplyRequests";
+                            srcTable = "SupplyRequests";
                             igrRefFld = string.Format("IdNumber = {0}", docID);
                             fld = "DirProduct";
                         } else {
-                            igrName = "SupplyRequestDetails";
-                            igrRefFld = string.Format("SupplyReqId = {0} AND RowNumber = {1}", docID, parentDocID);
+                            srcTable = "SupplyRequestDetails";
+                            igrRefFld = string.Format("SupplyReqId = {0} AND RowNumber = {1}", docID, rowNumber);
                             fld = "InventoryId";
                         }
                         nomTable = "MaterialStocks";
-                        regFld = "IdNumber";
+                        keyFld = "IdNumber";
                         // Same material column table as in the other sections.
                         switch (argB) {
-                            case 4: delFld = "ElKindMaterial"; break;
-                            case 1: delFld = "ElStatNumber"; break;
-                            case 46: delFld = "ElUserField3"; break;
-                            case 2: delFld = "ElUserField4"; break;
-                            case 3: delFld = "ElUserField5"; break;
-                            case 47: delFld = "ElUserField6"; break;
-                            case 48: delFld = "ElUserField7"; break;
-                            case 49: delFld = "ElUserField8"; break;
-                            case 50: delFld = "ElUserField9"; break;
-                            case 51: delFld = "ElUserField10"; break;
+                            case 4: valueFld = "ElKindMaterial"; break;
+                            case 1: valueFld = "ElStatNumber"; break;
+                            case 46: valueFld = "ElUserField3"; break;
+                            case 2: valueFld = "ElUserField4"; break;
+                            case 3: valueFld = "ElUserField5"; break;
+                            case 47: valueFld = "ElUserField6"; break;
+                            case 48: valueFld = "ElUserField7"; break;
+                            case 49: valueFld = "ElUserField8"; break;
+                            case 50: valueFld = "ElUserField9"; break;
+                            case 51: valueFld = "ElUserField10"; break;
                         }
-                        if (IsValueInInterval(argB, 211, 220)) delFld = string.Format("ElUserField{0}", argB - 200);
+                        if (IsValueInInterval(argB, 211, 220)) valueFld = string.Format("ElUserField{0}", argB - 200);
                     } else if (argA == 411) {
-                        igrName = "SupplyRequests";
+                        srcTable = "SupplyRequests";
                         igrRefFld = string.Format("IdNumber = {0}", docID);
                         // The value sits directly on the request, so nomTable stays empty and no
                         // outer lookup is added.
@@ -501,32 +501,32 @@ namespace MSSQLFunc
                         // lookup.
                         nomTable = string.Empty;
                     } else if (argA == 412) {
-                        igrName = "SupplyRequestDetails";
-                        igrRefFld = string.Format("SupplyReqId = {0} AND RowNumber = {1}", docID, parentDocID);
+                        srcTable = "SupplyRequestDetails";
+                        igrRefFld = string.Format("SupplyReqId = {0} AND RowNumber = {1}", docID, rowNumber);
                         fld = "ServiceCode";
                         nomTable = "Services";
-                        regFld = "Code";
+                        keyFld = "Code";
                         // Service user fields 4..6 from argB 27..29.
-                        delFld = string.Format("ElUserField{0}", argB - 23);
+                        valueFld = string.Format("ElUserField{0}", argB - 23);
                     } else if (argA == 413) {
-                        igrName = "SupplyRequestDetails";
-                        igrRefFld = string.Format("SupplyReqId = {0} AND RowNumber = {1}", docID, parentDocID);
+                        srcTable = "SupplyRequestDetails";
+                        igrRefFld = string.Format("SupplyReqId = {0} AND RowNumber = {1}", docID, rowNumber);
                         // Row-level SuppReqFrNom1..5 from argB 52..56.
                         fld = string.Format("SuppReqFrNom{0}", argB - 51);
                         nomTable = string.Empty;
                     }
 
                     // Inner query: the reference column of the source row.
-                    sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2}", fld, igrName, igrRefFld);
+                    sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2}", fld, srcTable, igrRefFld);
                     // When a classification table is set, the inner query becomes the key subquery
                     // of the outer read. For example, 403 with argB 6 gives SELECT ElFrNomNumber2
                     // FROM Partners WHERE Partner = (SELECT Consignee FROM SupplyRequests WHERE
                     // IdNumber = docID).
-                    if (nomTable != string.Empty) sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2} = ({3})", delFld, nomTable, regFld, sql);
+                    if (nomTable != string.Empty) sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2} = ({3})", valueFld, nomTable, keyFld, sql);
 
                     // Unlike the earlier sections, the text is passed without ParseSQL, because
                     // all keys are already written into it.
-                    _expr = ValueToDBFLT8(d.Handle, sql, d.ExprWord, false);
+                    fetched = ValueToDBFLT8(d.Handle, sql, d.ExprWord, false);
                 #endregion
 
                 #region Раздел: Заявки на снабжение с НДС.
@@ -550,21 +550,21 @@ namespace MSSQLFunc
                     {
                         // The row context comes back as an array, and its element 1 is taken as
                         // the row number.
-                        cargC = (object[]) GetFormContext0("FNESUPPLYARTVCHROWSCONTEXT", d, true);
-                        parentDocID = Convert.ToInt32(cargC[1]);
+                        rowContext = (object[]) GetFormContext0("FNESUPPLYARTVCHROWSCONTEXT", d, true);
+                        rowNumber = Convert.ToInt32(rowContext[1]);
                     }
                     
                     // Store cases: 501 reads the header Store, 514 the header DirStore, and 515
                     // the row Store.
                     if (argA == 501 || argA == 514 || argA == 515) {
-                        igrName = (argA == 501 || argA == 514) ? "SupplyArtVchHead" : "SupplyArtVchRows";
-                        igrRefFld = (argA == 501 || argA == 514) ? string.Format("IdNumber = {0}", docID) : string.Format("SupplyArtVchId = {0} AND RowNumber = {1}", docID, parentDocID);
+                        srcTable = (argA == 501 || argA == 514) ? "SupplyArtVchHead" : "SupplyArtVchRows";
+                        igrRefFld = (argA == 501 || argA == 514) ? string.Format("IdNumber = {0}", docID) : string.Format("SupplyArtVchId = {0} AND RowNumber = {1}", docID, rowNumber);
                         fld = (argA == 501 || argA == 515) ? "Store" : "DirStore";
                         nomTable = "Stores";
-                        regFld = "Code";
-                        delFld = string.Format("StoreFrNom{0}", argB - 40);
+                        keyFld = "Code";
+                        valueFld = string.Format("StoreFrNom{0}", argB - 40);
                     } else if (IsValueInInterval(argA, 502, 508)) {
-                        igrName = "SupplyArtVchHead";
+                        srcTable = "SupplyArtVchHead";
                         igrRefFld = string.Format("IdNumber = {0}", docID);
                         switch (argA) {
                             case 502: fld = "Supplier"; break;
@@ -576,55 +576,55 @@ namespace MSSQLFunc
                             case 508: fld = "LeaseFrom"; break;
                         }
                         nomTable = "Partners";
-                        regFld = "Partner";
+                        keyFld = "Partner";
 
                         // Partner-column mapping: 5..14 gives 1..10 and 201..210 gives 11..20.
                         valArgB = IsValueInInterval(argB, 5, 14) ? argB - 4 : argB - 190;
 
-                        delFld = string.Format("ElFrNomNumber{0}", valArgB);
+                        valueFld = string.Format("ElFrNomNumber{0}", valArgB);
                     } else if (argA == 509 || argA == 510) {
                         if (argA == 509) {
-                            igrName = "SupplyArtVchHead";
+                            srcTable = "SupplyArtVchHead";
                             igrRefFld = string.Format("IdNumber = {0}", docID);
                             fld = "DirProduct";
                         } else {
-                            igrName = "SupplyArtVchRows";
-                            igrRefFld = string.Format("SupplyArtVchId = {0} AND RowNumber = {1}", docID, parentDocID);
+                            srcTable = "SupplyArtVchRows";
+                            igrRefFld = string.Format("SupplyArtVchId = {0} AND RowNumber = {1}", docID, rowNumber);
                             fld = "InventoryId";
                         }
                         nomTable = "MaterialStocks";
-                        regFld = "IdNumber";
+                        keyFld = "IdNumber";
                         switch (argB) {
-                            case 4: delFld = "ElKindMaterial"; break;
-                            case 1: delFld = "ElStatNumber"; break;
-                            case 46: delFld = "ElUserField3"; break;
-                            case 2: delFld = "ElUserField4"; break;
-                            case 3: delFld = "ElUserField5"; break;
-                            case 47: delFld = "ElUserField6"; break;
-                            case 48: delFld = "ElUserField7"; break;
-                            case 49: delFld = "ElUserField8"; break;
-                            case 50: delFld = "ElUserField9"; break;
-                            case 51: delFld = "ElUserField10"; break;
+                            case 4: valueFld = "ElKindMaterial"; break;
+                            case 1: valueFld = "ElStatNumber"; break;
+                            case 46: valueFld = "ElUserField3"; break;
+                            case 2: valueFld = "ElUserField4"; break;
+                            case 3: valueFld = "ElUserField5"; break;
+                            case 47: valueFld = "ElUserField6"; break;
+                            case 48: valueFld = "ElUserField7"; break;
+                            case 49: valueFld = "ElUserField8"; break;
+                            case 50: valueFld = "ElUserField9"; break;
+                            case 51: valueFld = "ElUserField10"; break;
                         }
-                        if (IsValueInInterval(argB, 211, 220)) delFld = string.Format("ElUserField{0}", argB - 200);
+                        if (IsValueInInterval(argB, 211, 220)) valueFld = string.Format("ElUserField{0}", argB - 200);
                     } else if (argA == 511) {
-                        igrName = "SupplyArtVchHead";
+                        srcTable = "SupplyArtVchHead";
                         igrRefFld = string.Format("IdNumber = {0}", docID);
                         // argB 15 reads the payment kind directly. 52..56 reads ArtVchFrNom1..5
                         // (argB - 51).
                         fld = argB == 15 ? "KindPayment" : string.Format("ArtVchFrNom{0}", argB - 51);
                         nomTable = string.Empty;
                     } else if (argA == 512) {
-                        igrName = "SupplyArtVchRows";
-                        igrRefFld = string.Format("SupplyArtVchId = {0} AND RowNumber = {1}", docID, parentDocID);
+                        srcTable = "SupplyArtVchRows";
+                        igrRefFld = string.Format("SupplyArtVchId = {0} AND RowNumber = {1}", docID, rowNumber);
                         fld = "ServiceCode";
                         nomTable = "Services";
-                        regFld = "Code";
+                        keyFld = "Code";
                         // Service user fields 4..6 from argB 27..29.
-                        delFld = string.Format("ElUserField{0}", argB - 23);
+                        valueFld = string.Format("ElUserField{0}", argB - 23);
                     } else if (argA == 513) {
-                        igrName = "SupplyArtVchRows";
-                        igrRefFld = string.Format("SupplyArtVchId = {0} AND RowNumber = {1}", docID, parentDocID);
+                        srcTable = "SupplyArtVchRows";
+                        igrRefFld = string.Format("SupplyArtVchId = {0} AND RowNumber = {1}", docID, rowNumber);
                         // Row-level ArtVchFrNom1..5 from argB 52..56.
                         fld = string.Format("ArtVchFrNom{0}", argB - 51);
                         nomTable = string.Empty;
@@ -632,10 +632,10 @@ namespace MSSQLFunc
 
                     // Inner query for the source column, wrapped below as a subquery when a
                     // classification table applies.
-                    sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2}", fld, igrName, igrRefFld);
-                    if (nomTable != string.Empty ) sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2} = ({3})", delFld, nomTable, regFld, sql);
+                    sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2}", fld, srcTable, igrRefFld);
+                    if (nomTable != string.Empty ) sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2} = ({3})", valueFld, nomTable, keyFld, sql);
 
-                    _expr = ValueToDBFLT8(d.Handle, sql, d.ExprWord, false);
+                    fetched = ValueToDBFLT8(d.Handle, sql, d.ExprWord, false);
                 #endregion
 
                 #region Раздел: Счет-фактура на поставку.
@@ -656,21 +656,21 @@ namespace MSSQLFunc
                     if (argA == 610 || argA == 612 || argA == 613 || argA == 615)
                     {
                         // The row context is an array, and element 1 is taken as the row number.
-                        cargC = (object[]) GetFormContext0("FNESUPPLYINVOICEROWSCONTEXT", d, true);
-                        parentDocID = Convert.ToInt32(cargC[1]);
+                        rowContext = (object[]) GetFormContext0("FNESUPPLYINVOICEROWSCONTEXT", d, true);
+                        rowNumber = Convert.ToInt32(rowContext[1]);
                     }
 
                     // Store cases: 601 reads the header Store, 614 the header DirStore, and 615
                     // the row Store.
                     if (argA == 601 || argA == 614 || argA == 615) {
-                        igrName = (argA == 601 || argA == 614) ? "SupplyInvoiceHead" : "SupplyInvoiceRows";
-                        igrRefFld = (argA == 601 || argA == 614) ? string.Format("IdNumber = {0}", docID) : string.Format("SupplyInvoiceId = {0} AND RowNumber = {1}", docID, parentDocID);
+                        srcTable = (argA == 601 || argA == 614) ? "SupplyInvoiceHead" : "SupplyInvoiceRows";
+                        igrRefFld = (argA == 601 || argA == 614) ? string.Format("IdNumber = {0}", docID) : string.Format("SupplyInvoiceId = {0} AND RowNumber = {1}", docID, rowNumber);
                         fld = (argA == 601 || argA == 615) ? "Store" : "DirStore";
                         nomTable = "Stores";
-                        regFld = "Code";
-                        delFld = string.Format("StoreFrNom{0}", argB - 40);
+                        keyFld = "Code";
+                        valueFld = string.Format("StoreFrNom{0}", argB - 40);
                     } else if (IsValueInInterval(argA, 602, 608)) {
-                        igrName = "SupplyInvoiceHead";
+                        srcTable = "SupplyInvoiceHead";
                         igrRefFld = string.Format("IdNumber = {0}", docID);
                         switch (argA) {
                             case 602: fld = "Supplier"; break;
@@ -682,64 +682,64 @@ namespace MSSQLFunc
                             case 608: fld = "LeaseFrom"; break;
                         }
                         nomTable = "Partners";
-                        regFld = "Partner";
+                        keyFld = "Partner";
 
                         // Partner-column mapping: 5..14 gives 1..10 and 201..210 gives 11..20.
                         valArgB = IsValueInInterval(argB, 5, 14) ? argB - 4 : argB - 190;
 
-                        delFld = string.Format("ElFrNomNumber{0}", valArgB);
+                        valueFld = string.Format("ElFrNomNumber{0}", valArgB);
                     } else if (argA == 609 || argA == 610) {
                         if (argA == 609) {
-                            igrName = "SupplyInvoiceHead";
+                            srcTable = "SupplyInvoiceHead";
                             igrRefFld = string.Format("IdNumber = {0}", docID);
                             fld = "DirProduct";
                         } else {
-                            igrName = "SupplyInvoiceRows";
-                            igrRefFld = string.Format("SupplyInvoiceId = {0} AND RowNumber = {1}", docID, parentDocID);
+                            srcTable = "SupplyInvoiceRows";
+                            igrRefFld = string.Format("SupplyInvoiceId = {0} AND RowNumber = {1}", docID, rowNumber);
                             fld = "InventoryId";
                         }
                         nomTable = "MaterialStocks";
-                        regFld = "IdNumber";
+                        keyFld = "IdNumber";
                         switch (argB) {
-                            case 4: delFld = "ElKindMaterial"; break;
-                            case 1: delFld = "ElStatNumber"; break;
-                            case 46: delFld = "ElUserField3"; break;
-                            case 2: delFld = "ElUserField4"; break;
-                            case 3: delFld = "ElUserField5"; break;
-                            case 47: delFld = "ElUserField6"; break;
-                            case 48: delFld = "ElUserField7"; break;
-                            case 49: delFld = "ElUserField8"; break;
-                            case 50: delFld = "ElUserField9"; break;
-                            case 51: delFld = "ElUserField10"; break;
+                            case 4: valueFld = "ElKindMaterial"; break;
+                            case 1: valueFld = "ElStatNumber"; break;
+                            case 46: valueFld = "ElUserField3"; break;
+                            case 2: valueFld = "ElUserField4"; break;
+                            case 3: valueFld = "ElUserField5"; break;
+                            case 47: valueFld = "ElUserField6"; break;
+                            case 48: valueFld = "ElUserField7"; break;
+                            case 49: valueFld = "ElUserField8"; break;
+                            case 50: valueFld = "ElUserField9"; break;
+                            case 51: valueFld = "ElUserField10"; break;
                         }
-                        if (IsValueInInterval(argB, 211, 220)) delFld = string.Format("ElUserField{0}", argB - 200);
+                        if (IsValueInInterval(argB, 211, 220)) valueFld = string.Format("ElUserField{0}", argB - 200);
                     } else if (argA == 611) {
-                        igrName = "SupplyInvoiceHead";
+                        srcTable = "SupplyInvoiceHead";
                         igrRefFld = string.Format("IdNumber = {0}", docID);
                         // argB 15 reads the payment kind. 52..56 reads InvoiceFrNom1..5.
                         fld = argB == 15 ? "KindPayment" : string.Format("InvoiceFrNom{0}", argB - 51);
                         nomTable = string.Empty;
                     } else if (argA == 612) {
-                        igrName = "SupplyInvoiceRows";
-                        igrRefFld = string.Format("SupplyInvoiceId = {0} AND RowNumber = {1}", docID, parentDocID);
+                        srcTable = "SupplyInvoiceRows";
+                        igrRefFld = string.Format("SupplyInvoiceId = {0} AND RowNumber = {1}", docID, rowNumber);
                         fld = "ServiceCode";
                         nomTable = "Services";
-                        regFld = "Code";
+                        keyFld = "Code";
                         // Service user fields 4..6 from argB 27..29.
-                        delFld = string.Format("ElUserField{0}", argB - 23);
+                        valueFld = string.Format("ElUserField{0}", argB - 23);
                     } else if (argA == 613) {
-                        igrName = "SupplyInvoiceRows";
-                        igrRefFld = string.Format("SupplyInvoiceId = {0} AND RowNumber = {1}", docID, parentDocID);
+                        srcTable = "SupplyInvoiceRows";
+                        igrRefFld = string.Format("SupplyInvoiceId = {0} AND RowNumber = {1}", docID, rowNumber);
                         fld = string.Format("InvoiceFrNom{0}", argB - 51);
                         nomTable = string.Empty;
                     }
 
                     // Inner query for the source column, wrapped below as a subquery when a
                     // classification table applies.
-                    sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2}", fld, igrName, igrRefFld);
-                    if (nomTable != string.Empty ) sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2} = ({3})", delFld, nomTable, regFld, sql);
+                    sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2}", fld, srcTable, igrRefFld);
+                    if (nomTable != string.Empty ) sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2} = ({3})", valueFld, nomTable, keyFld, sql);
 
-                    _expr = ValueToDBFLT8(d.Handle, sql, d.ExprWord, false);
+                    fetched = ValueToDBFLT8(d.Handle, sql, d.ExprWord, false);
                 #endregion
 
                 #region Раздел: Реестры оплаты и получения.
@@ -765,35 +765,36 @@ namespace MSSQLFunc
                         docID = Convert.ToInt32(GetFormContext0("PAYRECINVDETACCOUNTSIDCONTEXT", d, true));
                         if (argA == 708 || argA == 718 || argA == 768 || argA == 778) {
                             // ElFreeNom1..5 from argB 61..65.
-                            delFld = string.Format("ElFreeNom{0}", argB - 60);
-                            sql = string.Format("SELECT {0} FROM PayRecInvoices WITH (NOLOCK) WHERE IdNumber = {1}", delFld, docID);
+                            valueFld = string.Format("ElFreeNom{0}", argB - 60);
+                            sql = string.Format("SELECT {0} FROM PayRecInvoices WITH (NOLOCK) WHERE IdNumber = {1}", valueFld, docID);
                         } else {
                             // Partner-column mapping: 5..14 gives 1..10 and 201..210 gives 11..20.
                             valArgB = IsValueInInterval(argB, 5, 14) ? argB - 4 : argB - 190;
-                            delFld = string.Format("ElFrNomNumber{0}", valArgB);
+                            valueFld = string.Format("ElFrNomNumber{0}", valArgB);
                             // Codes ending in 6 follow the head office, and codes ending in 7
                             // follow the partner itself.
                             fld = (argA == 706 || argA == 716) ? "PartnerHeadOffice" : "Partner";
-                            sql = string.Format("SELECT {0} FROM Partners WITH (NOLOCK) WHERE Partner = (SELECT {1} FROM PayRecInvoices WITH (NOLOCK) WHERE IdNumber = {2})", delFld, fld, docID);
+                            sql = string.Format("SELECT {0} FROM Partners WITH (NOLOCK) WHERE Partner = (SELECT {1} FROM PayRecInvoices WITH (NOLOCK) WHERE IdNumber = {2})", valueFld, fld, docID);
                         }
                     } else {
                         // The register document id is cast directly to int.
                         docID = (int) GetFormContext0("FNEPAYABLERECEIVABLECONTEXT", d, true);
                         sql = string.Empty;
-                        // For example, 753 gives flg 5 (PayRecCreation) and cnt 3 (material of
-                        // DirProduct). 742 gives flg 4 (ProvisedInvoices) and cnt 2 (store).
-                        cnt = argA % 10; flg = (argA / 10) % 10;
+                        // For example, 753 gives tableDigit 5 (PayRecCreation) and fieldDigit 3
+                        // (material of DirProduct). 742 gives tableDigit 4 (ProvisedInvoices) and
+                        // fieldDigit 2 (store).
+                        fieldDigit = argA % 10; tableDigit = (argA / 10) % 10;
 
-                        switch (flg) {
-                            case 0: igrName = "BankDocuments"; break;
-                            case 1: igrName = "CashDocuments"; break;
-                            case 2: igrName = "PayRecInvoices"; break;
+                        switch (tableDigit) {
+                            case 0: srcTable = "BankDocuments"; break;
+                            case 1: srcTable = "CashDocuments"; break;
+                            case 2: srcTable = "PayRecInvoices"; break;
                             case 3: 
-                                igrName = "CurrencyRevaluation";
+                                srcTable = "CurrencyRevaluation";
                                 // For the revaluation register, the partner is reached through the
                                 // linked PayRecInvoices row instead of a column of the register
                                 // itself. {0} takes the value column and {1} the document id.
-                                if (cnt == 4) sql = @"SELECT {0}
+                                if (fieldDigit == 4) sql = @"SELECT {0}
                            FROM PayRecInvoices pri
                            WITH (NOLOCK)
                            LEFT OUTER JOIN Partners p
@@ -805,10 +806,10 @@ namespace MSSQLFunc
                                                  WHERE IdNumber = {1})";
                                 break;
                             case 4: 
-                                igrName = "ProvisedInvoices";
+                                srcTable = "ProvisedInvoices";
                                 // Same template as revaluation, but reached through
                                 // ProvisedInvoices.
-                                if (cnt == 4) sql = @"SELECT {0}
+                                if (fieldDigit == 4) sql = @"SELECT {0}
                             FROM PayRecInvoices pri
                             WITH (NOLOCK)
                             LEFT OUTER JOIN Partners p
@@ -819,73 +820,73 @@ namespace MSSQLFunc
                                                   WITH (NOLOCK)
                                                   WHERE IdNumber = {1})";
                                 break;
-                            case 5: igrName = "PayRecCreation"; break;
-                            case 6: igrName = "PayRecTransfer"; break;
-                            case 7: igrName = "PayRecClosing"; break;
+                            case 5: srcTable = "PayRecCreation"; break;
+                            case 6: srcTable = "PayRecTransfer"; break;
+                            case 7: srcTable = "PayRecClosing"; break;
                         }
 
-                        switch (cnt) {
+                        switch (fieldDigit) {
                             case 1:
                                 // Units digit 1 reads the register's own free field, and the empty
-                                // regFld selects the single-table query below.
+                                // keyFld selects the single-table query below.
                                 igrRefFld = string.Empty;
                                 // ElFreeNom1..5 from argB 61..65.
                                 fld = string.Format("ElFreeNom{0}", argB - 60);
-                                regFld = string.Empty;
+                                keyFld = string.Empty;
                                 break;
                             case 2:
                                 igrRefFld = "Stores";
-                                regFld = "Code";
+                                keyFld = "Code";
                                 fld = "DirStore";
                                 // StoreFrNom1..5 from argB 41..45.
-                                delFld = string.Format("StoreFrNom{0}", argB - 40);
+                                valueFld = string.Format("StoreFrNom{0}", argB - 40);
                                 break;
                             case 3:
                                 igrRefFld = "MaterialStocks";
-                                regFld = "IdNumber";
+                                keyFld = "IdNumber";
                                 fld = "DirProduct";
                                 switch (argB) {
-                                    case 4: delFld = "ElKindMaterial"; break;
-                                    case 1: delFld = "ElStatNumber"; break;
-                                    case 46: delFld = "ElUserField3"; break;
-                                    case 2: delFld = "ElUserField4"; break;
-                                    case 3: delFld = "ElUserField5"; break;
-                                    case 47: delFld = "ElUserField6"; break;
-                                    case 48: delFld = "ElUserField7"; break;
-                                    case 49: delFld = "ElUserField8"; break;
-                                    case 50: delFld = "ElUserField9"; break;
-                                    case 51: delFld = "ElUserField10"; break;
+                                    case 4: valueFld = "ElKindMaterial"; break;
+                                    case 1: valueFld = "ElStatNumber"; break;
+                                    case 46: valueFld = "ElUserField3"; break;
+                                    case 2: valueFld = "ElUserField4"; break;
+                                    case 3: valueFld = "ElUserField5"; break;
+                                    case 47: valueFld = "ElUserField6"; break;
+                                    case 48: valueFld = "ElUserField7"; break;
+                                    case 49: valueFld = "ElUserField8"; break;
+                                    case 50: valueFld = "ElUserField9"; break;
+                                    case 51: valueFld = "ElUserField10"; break;
                                 }
-                                if (IsValueInInterval(argB, 211, 220)) delFld = string.Format("ElUserField{0}", argB - 200);
+                                if (IsValueInInterval(argB, 211, 220)) valueFld = string.Format("ElUserField{0}", argB - 200);
                                 break;
                             // Units digit 4 follows the head office and digit 5 follows the
                             // partner. Both use the two partner ranges, which map to
                             // ElFrNomNumber1..20.
                             case 4:
                                 igrRefFld = "Partners";
-                                regFld = "Partner";
+                                keyFld = "Partner";
                                 fld = "PartnerHeadOffice";
-                                if (IsValueInInterval(argB, 5, 14)) delFld = string.Format("ElFrNomNumber{0}", argB - 4);
-                                else if (IsValueInInterval(argB, 201, 210)) delFld = string.Format("ElFrNomNumber{0}", argB - 190);
+                                if (IsValueInInterval(argB, 5, 14)) valueFld = string.Format("ElFrNomNumber{0}", argB - 4);
+                                else if (IsValueInInterval(argB, 201, 210)) valueFld = string.Format("ElFrNomNumber{0}", argB - 190);
                                 break;
                             case 5: 
                                 igrRefFld = "Partners";
-                                regFld = "Partner";
+                                keyFld = "Partner";
                                 fld = "Partner";
-                                if (IsValueInInterval(argB, 5, 14)) delFld = string.Format("ElFrNomNumber{0}", argB - 4);
-                                else if (IsValueInInterval(argB, 201, 210)) delFld = string.Format("ElFrNomNumber{0}", argB - 190);
+                                if (IsValueInInterval(argB, 5, 14)) valueFld = string.Format("ElFrNomNumber{0}", argB - 4);
+                                else if (IsValueInInterval(argB, 201, 210)) valueFld = string.Format("ElFrNomNumber{0}", argB - 190);
                                 break;
                         }
 
-                        // A prepared template (only revaluation or provision with cnt 4) takes
-                        // priority. Otherwise regFld decides between a direct read and a join.
-                        if (sql != string.Empty) sql = string.Format(sql, delFld, docID);
-                        else if (regFld == string.Empty) sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2}", fld, igrName, docID);
-                        else sql = string.Format("SELECT {0} FROM {1} main WITH (NOLOCK) LEFT OUTER JOIN {2} nom WITH (NOLOCK) ON nom.{3} = main.{4} WHERE main.IdNumber = {5}", delFld, igrName, igrRefFld, regFld, fld, docID);
+                        // A prepared template (only revaluation or provision with fieldDigit 4)
+                        // takes priority. Otherwise keyFld decides between a direct read and a join.
+                        if (sql != string.Empty) sql = string.Format(sql, valueFld, docID);
+                        else if (keyFld == string.Empty) sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2}", fld, srcTable, docID);
+                        else sql = string.Format("SELECT {0} FROM {1} main WITH (NOLOCK) LEFT OUTER JOIN {2} nom WITH (NOLOCK) ON nom.{3} = main.{4} WHERE main.IdNumber = {5}", valueFld, srcTable, igrRefFld, keyFld, fld, docID);
                     }
 
                     // The text already holds every key, so ParseSQL is not applied.
-                    _expr = ValueToDBFLT8(d.Handle, sql, d.ExprWord, false);
+                    fetched = ValueToDBFLT8(d.Handle, sql, d.ExprWord, false);
                 #endregion
 
                 #region Раздел: Ведомости счет-фактур.
@@ -907,18 +908,18 @@ namespace MSSQLFunc
                     recordNumber = (decimal) GetFormContext0("FNEVATRECORDSHEADCONTEXT", d, true);
                     // Only row-level cases need the row number.
                     if (argA == 915 || argA == 916 || argA == 917)
-                        parentDocID = (int) GetFormContext0("FNEVATRECORDSROWSCONTEXT", d, true);
+                        rowNumber = (int) GetFormContext0("FNEVATRECORDSROWSCONTEXT", d, true);
                     
                     // 912 reads the Store of the record and 913 its DirStore.
                     if (argA == 912 || argA == 913) {                        
-                        igrName = "VATRecordsHead";
+                        srcTable = "VATRecordsHead";
                         igrRefFld = string.Format("RecordNumber = {0}", recordNumber);
                         fld = (argA == 912) ? "Store" : "DirStore";
                         nomTable = "Stores";
-                        regFld = "Code";
-                        delFld = string.Format("StoreFrNom{0}", argB - 40);
+                        keyFld = "Code";
+                        valueFld = string.Format("StoreFrNom{0}", argB - 40);
                     } else if (IsValueInInterval(argA, 901, 911)) {
-                        igrName = "VATRecordsHead";
+                        srcTable = "VATRecordsHead";
                         igrRefFld = string.Format("RecordNumber = {0}", recordNumber);
                         switch (argA) {
                             case 901: fld = "Supplier"; break;
@@ -934,60 +935,60 @@ namespace MSSQLFunc
                             case 911: fld = "LeaseHold"; break;
                         }
                         nomTable = "Partners";
-                        regFld = "Partner";
+                        keyFld = "Partner";
                         
                         // Partner-column mapping: 5..14 gives 1..10 and 201..210 gives 11..20.
                         valArgB = IsValueInInterval(argB, 5, 14) ? argB - 4 : argB - 190;
                         
-                        delFld = string.Format("ElFrNomNumber{0}", valArgB);
+                        valueFld = string.Format("ElFrNomNumber{0}", valArgB);
                     } else if (argA == 914 || argA == 915) {
                         if (argA == 914) {
-                            igrName = "VATRecordsHead";
+                            srcTable = "VATRecordsHead";
                             igrRefFld = string.Format("RecordNumber = {0}", recordNumber);
                             fld = "DirProduct";
                         } else {
-                            igrName = "VATRecordsRows";
-                            igrRefFld = string.Format("RecordNumber = {0} AND RowNumber = {1}", recordNumber, parentDocID);
+                            srcTable = "VATRecordsRows";
+                            igrRefFld = string.Format("RecordNumber = {0} AND RowNumber = {1}", recordNumber, rowNumber);
                             fld = "Inventory";
                         }
                         nomTable = "MaterialStocks";
-                        regFld = "IdNumber";
+                        keyFld = "IdNumber";
                         switch (argB) {
-                            case 4: delFld = "ElKindMaterial"; break;
-                            case 1: delFld = "ElStatNumber"; break;
-                            case 46: delFld = "ElUserField3"; break;
-                            case 2: delFld = "ElUserField4"; break;
-                            case 3: delFld = "ElUserField5"; break;
-                            case 47: delFld = "ElUserField6"; break;
-                            case 48: delFld = "ElUserField7"; break;
-                            case 49: delFld = "ElUserField8"; break;
-                            case 50: delFld = "ElUserField9"; break;
-                            case 51: delFld = "ElUserField10"; break;
+                            case 4: valueFld = "ElKindMaterial"; break;
+                            case 1: valueFld = "ElStatNumber"; break;
+                            case 46: valueFld = "ElUserField3"; break;
+                            case 2: valueFld = "ElUserField4"; break;
+                            case 3: valueFld = "ElUserField5"; break;
+                            case 47: valueFld = "ElUserField6"; break;
+                            case 48: valueFld = "ElUserField7"; break;
+                            case 49: valueFld = "ElUserField8"; break;
+                            case 50: valueFld = "ElUserField9"; break;
+                            case 51: valueFld = "ElUserField10"; break;
                         }
-                        if (IsValueInInterval(argB, 211, 220)) delFld = string.Format("ElUserField{0}", argB - 200);
+                        if (IsValueInInterval(argB, 211, 220)) valueFld = string.Format("ElUserField{0}", argB - 200);
                     } else if (argA == 916) {
-                        igrName = "VATRecordsRows";
-                        igrRefFld = string.Format("RecordNumber = {0} AND RowNumber = {1}", recordNumber, parentDocID);
+                        srcTable = "VATRecordsRows";
+                        igrRefFld = string.Format("RecordNumber = {0} AND RowNumber = {1}", recordNumber, rowNumber);
                         fld = "ServiceCode";
                         nomTable = "Services";
-                        regFld = "Code";
-                        delFld = string.Format("ElUserField{0}", argB - 23);
+                        keyFld = "Code";
+                        valueFld = string.Format("ElUserField{0}", argB - 23);
                     } else if (argA == 917) {
-                        igrName = "VATRecordsRows";
-                        igrRefFld = string.Format("RecordNumber = {0} AND RowNumber = {1}", recordNumber, parentDocID);
+                        srcTable = "VATRecordsRows";
+                        igrRefFld = string.Format("RecordNumber = {0} AND RowNumber = {1}", recordNumber, rowNumber);
                         // The row's stock number is the key into StateNCA.
                         fld = "StockNumber";
                         nomTable = "StateNCA";
-                        regFld = "StockNumber";
-                        delFld = string.Format("NCAFreeNom{0}", argB - 20);
+                        keyFld = "StockNumber";
+                        valueFld = string.Format("NCAFreeNom{0}", argB - 20);
                     }
 
                     // Every case in this section uses a classification table, so the outer wrap is
                     // applied without the empty check used in earlier sections.
-                    sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2}", fld, igrName, igrRefFld);
-                    sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2} = ({3})", delFld, nomTable, regFld, sql);
+                    sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2}", fld, srcTable, igrRefFld);
+                    sql = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE {2} = ({3})", valueFld, nomTable, keyFld, sql);
 
-                    _expr = ValueToDBFLT8(d.Handle, sql, d.ExprWord, false);
+                    fetched = ValueToDBFLT8(d.Handle, sql, d.ExprWord, false);
                 #endregion
                 }
                 else throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, argA, "ARGA", d.ExprWord.Name));
@@ -1001,7 +1002,7 @@ namespace MSSQLFunc
                     // other entry is parsed from its text to double and compared exactly with the
                     // fetched value, so, for example, 3 matches 3.0. The first match stops the
                     // scan.
-                    if ((arg == null && d.ExprWord.IsNull) || (arg != null && double.Parse(arg.ToString()) == _expr)) {
+                    if ((arg == null && d.ExprWord.IsNull) || (arg != null && double.Parse(arg.ToString()) == fetched)) {
                         d.Result = true;
                         break;
                     }
