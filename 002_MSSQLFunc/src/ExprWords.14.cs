@@ -116,16 +116,16 @@ namespace MSSQLFunc
         // The context array has a fixed layout. Index [0] is the debit/credit kind. Index [1] is
         // the VAT record number for kind 10 and the form id otherwise. Index [2] is 1 for the
         // debit side. Index [3] is the sub-kind, and it is read only for kinds 6, 8 and 9.
-        Object[] CARes = (Object[])GetFormContext2(Expression, true);
-        Byte CreditDebit = Convert.ToByte(CARes[0]);
-        Decimal Operation = new Decimal(0);
+        Object[] ContextValues = (Object[])GetFormContext2(Expression, true);
+        Byte CreditDebit = Convert.ToByte(ContextValues[0]);
+        Decimal RecordNumber = new Decimal(0);
         Int32 FormId = 0;
-        if (CreditDebit == 10) Operation = Convert.ToDecimal(CARes[1]); else FormId = (Int32)CARes[1];
-        Boolean MoveDT = (Int32)CARes[2] == 1;
-        Byte SetParam = 0;
+        if (CreditDebit == 10) RecordNumber = Convert.ToDecimal(ContextValues[1]); else FormId = (Int32)ContextValues[1];
+        Boolean MoveDT = (Int32)ContextValues[2] == 1;
+        Byte SubKind = 0;
         if ((CreditDebit == 6) ||
             (CreditDebit == 8) ||
-            (CreditDebit == 9)) SetParam = Convert.ToByte(CARes[3]);
+            (CreditDebit == 9)) SubKind = Convert.ToByte(ContextValues[3]);
 
         // When the requested side differs from the side of the current entry, the function returns
         // here and the result stays false.
@@ -143,13 +143,13 @@ namespace MSSQLFunc
           case 6:
             // For kind 6, a sub-kind of 1 selects invoices, and every other value selects article
             // vouchers.
-            if (SetParam == 1)
+            if (SubKind == 1)
               Query = String.Format("SELECT CAST(InvoiceDescription AS DECIMAL(19,0)) FROM InvoicesHead WITH (NOLOCK) WHERE IdNumber = {0}", FormId);
             else
               Query = String.Format("SELECT CAST(ArtVchDescription AS DECIMAL(19,0)) FROM ArticleVchHead WITH (NOLOCK) WHERE IdNumber = {0}", FormId);
             break;
           case 8:
-            switch (SetParam)
+            switch (SubKind)
             {
               case 0:
                 Query = String.Format("SELECT CAST(SupplyArtVchDescr AS DECIMAL(19,0)) FROM SupplyArtVchHead WITH (NOLOCK) WHERE IdNumber = {0}", FormId); break;
@@ -162,27 +162,27 @@ namespace MSSQLFunc
           case 9:
             // Kind 9 maps sub-kind ranges to document tables. For example, 1..9, 19 and 20 map to
             // bank documents, 10 and 11 to cash documents, and 12..15 to currency revaluation.
-            if (IsValueInInterval(SetParam, 1, 9) ||
-                (SetParam == 19) || (SetParam == 20))
+            if (IsValueInInterval(SubKind, 1, 9) ||
+                (SubKind == 19) || (SubKind == 20))
               Query = String.Format("SELECT CAST(KindPayDocDescr AS DECIMAL(19,0)) FROM BankDocuments WITH (NOLOCK) WHERE IdNumber = {0}", FormId);
-            else if ((SetParam == 10) || (SetParam == 11))
+            else if ((SubKind == 10) || (SubKind == 11))
               Query = String.Format("SELECT CAST(KindPayDocDescr AS DECIMAL(19,0)) FROM CashDocuments WITH (NOLOCK) WHERE IdNumber = {0}", FormId);
-            else if (IsValueInInterval(SetParam, 12, 15))
+            else if (IsValueInInterval(SubKind, 12, 15))
               Query = String.Format("SELECT CAST(KindPayDocDescr AS DECIMAL(19,0)) FROM CurrencyRevaluation WITH (NOLOCK) WHERE IdNumber = {0}", FormId);
-            else if (SetParam == 16)
+            else if (SubKind == 16)
               Query = String.Format("SELECT CAST(KindPayDocDescr AS DECIMAL(19,0)) FROM PayRecOffsets WITH (NOLOCK) WHERE IdNumber = {0}", FormId);
-            else if ((SetParam == 17) || (SetParam == 18))
+            else if ((SubKind == 17) || (SubKind == 18))
               Query = String.Format("SELECT CAST(KindPayDocDescr AS DECIMAL(19,0)) FROM ProvisedInvoices WITH (NOLOCK) WHERE IdNumber = {0}", FormId);
-            else if (SetParam == 21)
+            else if (SubKind == 21)
               Query = String.Format("SELECT CAST(KindPayDocDescr AS DECIMAL(19,0)) FROM PayRecCreation WITH (NOLOCK) WHERE IdNumber = {0}", FormId);
-            else if (SetParam == 22)
+            else if (SubKind == 22)
               Query = String.Format("SELECT CAST(KindPayDocDescr AS DECIMAL(19,0)) FROM PayRecTransfer WITH (NOLOCK) WHERE IdNumber = {0}", FormId);
-            else if (SetParam == 23)
+            else if (SubKind == 23)
               Query = String.Format("SELECT CAST(KindPayDocDescr AS DECIMAL(19,0)) FROM PayRecClosing WITH (NOLOCK) WHERE IdNumber = {0}", FormId);
             break;
           case 10:
-            // Kind 10 is keyed by the VAT record number held in Operation rather than by FormId.
-            Query = String.Format("SELECT CAST(VATRecDescriptiopn AS DECIMAL(19,0)) FROM VATRecordsHead WITH (NOLOCK) WHERE RecordNumber = {0}", Operation);
+            // Kind 10 is keyed by the VAT record number in RecordNumber rather than by FormId.
+            Query = String.Format("SELECT CAST(VATRecDescriptiopn AS DECIMAL(19,0)) FROM VATRecordsHead WITH (NOLOCK) WHERE RecordNumber = {0}", RecordNumber);
             break;
         }
         Double Res = ValueToDBFLT8(Expression.Handle, Query, Expression.ExprWord, true);
@@ -355,9 +355,9 @@ namespace MSSQLFunc
         int StateNCANumber = (Int32)GetFormContext0("StateNCANumber", Expr, true);
         // The value is unboxed as the byte (tinyint) that _NCAConcept reads too. A value of 1 means
         // the state table is read, and any other value means the document table is read.
-        Int16 SetParam = (Int16)(byte)GetFormContext0("FromStateNCA", Expr, true);
+        Int16 FromStateNCA = (byte)GetFormContext0("FromStateNCA", Expr, true);
 
-        string FromTable = SetParam == 1 ? "StateNCA" : "DocumentsNCA";
+        string FromTable = FromStateNCA == 1 ? "StateNCA" : "DocumentsNCA";
 
         // The result is the reviewed value minus the residual value. For example, 1000 - 400 gives
         // 600.
@@ -374,11 +374,11 @@ namespace MSSQLFunc
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
 
         int StateNCANumber = (Int32)GetFormContext0("StateNCANumber", Expr, true);
-        Int16 SetParam = (Int16)(byte)GetFormContext0("FromStateNCA", Expr, true);
+        Int16 FromStateNCA = (byte)GetFormContext0("FromStateNCA", Expr, true);
 
         // This is the currency counterpart of _AmSum, with the same choice between the state and
         // document tables.
-        string FromTable = SetParam == 1 ? "StateNCACurrencyVal" : "DocNCACurrencyValues";
+        string FromTable = FromStateNCA == 1 ? "StateNCACurrencyVal" : "DocNCACurrencyValues";
 
         string Query = String.Format("SELECT ValueUnderReview - ResidualValue FROM {0} WITH (NOLOCK) WHERE Number = {1}", FromTable, StateNCANumber);
         Expression.Result = ValueToDBFLT8(Expression.Handle, Query, Expression.ExprWord, true);
@@ -392,9 +392,9 @@ namespace MSSQLFunc
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
 
         int StateNCANumber = (Int32)GetFormContext0("StateNCANumber", Expr, true);
-        Int16 SetParam = (Int16)(byte)GetFormContext0("FromStateNCA", Expr, true);
+        Int16 FromStateNCA = (byte)GetFormContext0("FromStateNCA", Expr, true);
 
-        string FromTable = SetParam == 1 ? "StateNCA" : "DocumentsNCA";
+        string FromTable = FromStateNCA == 1 ? "StateNCA" : "DocumentsNCA";
 
         // The month of the general document linked through NumberGenDoc is returned as an integer.
         string Query = String.Format("SELECT CAST(gd.DocMonth AS INT) FROM {0}  s WITH (NOLOCK) INNER JOIN GenDocumentsNCA gd WITH (NOLOCK) ON s.NumberGenDoc = gd.Number WHERE s.Number = {1}", FromTable, StateNCANumber);
