@@ -547,21 +547,21 @@ namespace MSSQLFunc
                 int nArg2 = (int)Expr.GetValues(1);
                 string sField = string.Empty;
                 string sTableName = string.Empty;
-                string sFieldISI = string.Empty;
-                string ptype = string.Empty;
+                string sPartnerField = string.Empty;
+                string sQueryStr = string.Empty;
                 
                 // The kind of payment document decides where the partner is read from. Kinds 1 to
                 // 9 and 19 to 20 use BankDocuments, and 10 to 11 use CashDocuments.
                 if(IsValueInInterval(nKindPayDoc, 1, 9) || IsValueInInterval(nKindPayDoc, 19, 20))
                 {
 						      sTableName = "BankDocuments";
-						      sFieldISI = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
+						      sPartnerField = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
                 }
                 else
                     if (IsValueInInterval(nKindPayDoc, 10, 11))
                     {
 						      sTableName = "CashDocuments";
-						      sFieldISI = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
+						      sPartnerField = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
 					      }
                     else
                         if (IsValueInInterval(nKindPayDoc, 12, ORCount))
@@ -573,10 +573,10 @@ namespace MSSQLFunc
                             if (IsValueInInterval(nKindPayDoc, 14, 15))
                             {
 						        // For revaluations the id in context is replaced by the linked
-						        // invoice id, which is fetched in the step that runs ptype.
-						        ptype = string.Format(@"SELECT PayRecInvId FROM CurrencyRevaluation WITH(NOLOCK) WHERE IdNumber = {0}", docID);
+						        // invoice id, which is fetched in the step that runs sQueryStr.
+						        sQueryStr = string.Format(@"SELECT PayRecInvId FROM CurrencyRevaluation WITH(NOLOCK) WHERE IdNumber = {0}", docID);
 						        sTableName = "PayRecInvoices";
-                                sFieldISI = nArg1 == 1 ? "PartnerHeadOffice" : "PartnerHead";
+                                sPartnerField = nArg1 == 1 ? "PartnerHeadOffice" : "PartnerHead";
                             }
                             else
 								if (nKindPayDoc == 16)
@@ -594,31 +594,31 @@ namespace MSSQLFunc
 										    sField = "PeyRecExpId";
 										    break;
 							        }
-							        ptype = string.Format(@"SELECT {0} FROM PayRecOffsets WITH(NOLOCK) WHERE IdNumber = {1}", sField, docID);
+							        sQueryStr = string.Format(@"SELECT {0} FROM PayRecOffsets WITH(NOLOCK) WHERE IdNumber = {1}", sField, docID);
 							        sTableName = "PayRecInvoices";
 							        switch (nArg1)
 							        {
 									    case 1:
 									    case 3:
-										    sFieldISI = "PartnerHeadOffice";
+										    sPartnerField = "PartnerHeadOffice";
 										    break;
 									    default:
-										    sFieldISI = "PartnerHead";
+										    sPartnerField = "PartnerHead";
 										    break;
 							        }
                                 }                                
                                 else
 									if (IsValueInInterval(nKindPayDoc, 17, 18))
 									{
-							            ptype = string.Format(@"SELECT PayRecInvId FROM ProvisedInvoices WITH(NOLOCK) WHERE IdNumber = {0}", docID);
+							            sQueryStr = string.Format(@"SELECT PayRecInvId FROM ProvisedInvoices WITH(NOLOCK) WHERE IdNumber = {0}", docID);
 							            sTableName = "PayRecInvoices";
-                                        sFieldISI = nArg1 == 1 ? "PartnerHeadOffice" : "PartnerHead";
+                                        sPartnerField = nArg1 == 1 ? "PartnerHeadOffice" : "PartnerHead";
                                     }
                                     else
                                         if (nKindPayDoc == 21)
                                         {
                                             sTableName = "PayRecCreation";
-                                            sFieldISI = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
+                                            sPartnerField = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
                                         }
                                         else
                                             if (nKindPayDoc == 22)
@@ -626,12 +626,12 @@ namespace MSSQLFunc
 												// For transfers, arguments 1 and 2 read the transfer
 												// itself, and 3 and 4 read its linked invoice
 												// through AccountsId.
-												sFieldISI = ((1 == nArg1 || 3 == nArg1) ? "PartnerHeadOffice" : "Partner");
+												sPartnerField = ((1 == nArg1 || 3 == nArg1) ? "PartnerHeadOffice" : "Partner");
 							                    if (IsValueInInterval(nArg1, 1, 2))
 							                        sTableName = "PayRecTransfer";
 							                    else
 							                    {
-									                ptype = string.Format(@"SELECT AccountsId FROM PayRecTransfer WITH(NOLOCK) WHERE IdNumber = {0}", docID);
+									                sQueryStr = string.Format(@"SELECT AccountsId FROM PayRecTransfer WITH(NOLOCK) WHERE IdNumber = {0}", docID);
                                                     sTableName = "PayRecInvoices";
 							                    }
                                             }
@@ -639,17 +639,17 @@ namespace MSSQLFunc
                                             if (nKindPayDoc == 23)
 							                {
 							                    sTableName = "PayRecClosing";
-                                                sFieldISI = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
+                                                sPartnerField = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
                                             }
 
 				  
-				// ptype holds a query only for the kinds that go through an invoice, and its
+				// sQueryStr holds a query only for the kinds that go through an invoice, and its
 				// result becomes the id used in the partner query.
-				if(ptype!=string.Empty)
-           docID = ValueDBINT(dexpr.Handle, ptype, dexpr.ExprWord, true);
+				if(sQueryStr!=string.Empty)
+           docID = ValueDBINT(dexpr.Handle, sQueryStr, dexpr.ExprWord, true);
 				  
-				ptype = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2}", sFieldISI, sTableName, docID);
-				double partner = ValueToDBFLT8(dexpr.Handle, ptype, dexpr.ExprWord, true);	
+				sQueryStr = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2}", sPartnerField, sTableName, docID);
+				double partner = ValueToDBFLT8(dexpr.Handle, sQueryStr, dexpr.ExprWord, true);	
 				
 				// nArg2 picks the partner type flag, with 1 to 11 each naming one column. Any
 				// other value leaves sField empty, and the query built from it has no column.
@@ -691,8 +691,8 @@ namespace MSSQLFunc
 				}
 				// The flag is cast to INT so it can be compared with 1, and the result is true
 				// only when the flag is set.
-				ptype = string.Format("SELECT CAST({0} AS INT) FROM Partners WITH (NOLOCK) WHERE Partner = {1}", sField, partner);	
-				int type = ValueDBINT(dexpr.Handle, ptype, dexpr.ExprWord, true);	
+				sQueryStr = string.Format("SELECT CAST({0} AS INT) FROM Partners WITH (NOLOCK) WHERE Partner = {1}", sField, partner);	
+				int type = ValueDBINT(dexpr.Handle, sQueryStr, dexpr.ExprWord, true);	
 				
 				dexpr.Result = (type == 1);          
                }
