@@ -27,7 +27,7 @@ namespace MSSQLFunc
          // Argument values from 11 up are read from the invoice row linked to the document, so
          // only they need the invoice context; for 1 to 10 the accounts id stays 0 and is never
          // used.
-         if(IsValueInInterval(nArg1, 11, ORCount))
+         if(IsValueInInterval(nArg1, 11, 13))
          {
            nPayRecAccountsID = Convert.ToInt32(GetFormContext0("PAYRECINVDETACCOUNTSIDCONTEXT", dexpr, true));
          }
@@ -116,7 +116,7 @@ namespace MSSQLFunc
 			sFieldName = sDf9[nPayRecTable - 1];
 		else if (nArg1 == 10)
 			sFieldName = sDf10[nPayRecTable - 1];
-		else if (IsValueInInterval(nArg1, 11, ORCount))
+		else if (IsValueInInterval(nArg1, 11, 13))
 		{
 			// Only the table 1, 2, 3, 4, 6 and 7 branches use this name, since they read it from
 			// PayRecInvoices through PayRecInvDetails. Table 5 replaces it below because
@@ -221,7 +221,7 @@ namespace MSSQLFunc
 				dexpr.Result = ValueToDBFLT8(dexpr.Handle, sQueryStr, dexpr.ExprWord, true);
 			}
 		}
-		else if (IsValueInInterval(nArg1, 11, ORCount))
+		else if (IsValueInInterval(nArg1, 11, 13))
 		{
 			// The query stays empty only when the table context matches none of the branches
 			// above, and the result is then 0.
@@ -231,7 +231,7 @@ namespace MSSQLFunc
 				dexpr.Result = ValueToDBFLT8(dexpr.Handle, sQueryStr, dexpr.ExprWord, true);
 		}	
        }
-		   else if (!IsValueInInterval(nArg1, 1, ORCount)) 
+		   else if (!IsValueInInterval(nArg1, 1, 13)) 
 			   throw new System.Exception(string.Format(ParseConstants.S_InvalidParamValue, nArg1, "ARGA", dexpr.ExprWord.Name));
      }
      
@@ -254,7 +254,7 @@ namespace MSSQLFunc
          
          // Date arguments that need the invoice row start at 10, not 11 as in PayRecDigitSign,
          // because argument 10 is ArtVchDate here.
-         if(IsValueInInterval(nArg1, 10, ORCount))
+         if(IsValueInInterval(nArg1, 10, 13))
          {
            nPayRecAccountsID = Convert.ToInt32(GetFormContext0("PAYRECINVDETACCOUNTSIDCONTEXT", dexpr, true));
          }
@@ -326,7 +326,7 @@ namespace MSSQLFunc
 			sFieldName = sDf8[nPayRecTable - 1];
 		else if (nArg1 == 9)
 			sFieldName = sDf9[nPayRecTable - 1];
-		else if (IsValueInInterval(nArg1, 10, ORCount))
+		else if (IsValueInInterval(nArg1, 10, 13))
 		{
 			// From 13 up every table reads Maturity, so argument 20 and argument 13 return the
 			// same column.
@@ -431,7 +431,7 @@ namespace MSSQLFunc
       
       sQueryStr = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2}", sFieldName, sTableNme, nPayRecDoc);
     }
-    else if (IsValueInInterval(nArg1, 11, ORCount))
+    else if (IsValueInInterval(nArg1, 11, 13))
     {
 			if (string.IsNullOrEmpty(sQueryStr))
 			{
@@ -445,7 +445,7 @@ namespace MSSQLFunc
 		if (dexpr.ExprWord.IsNull)
 		  dexpr.Result = string.Empty;
        }
-		   else if (!IsValueInInterval(nArg1, 1, ORCount)) 
+		   else if (!IsValueInInterval(nArg1, 1, 13)) 
 			   throw new System.Exception(string.Format(ParseConstants.S_InvalidParamValue, nArg1, "ARGA", dexpr.ExprWord.Name));
      }
      
@@ -564,7 +564,7 @@ namespace MSSQLFunc
 						      sPartnerField = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
 					      }
                     else
-                        if (IsValueInInterval(nKindPayDoc, 12, ORCount))
+                        if (IsValueInInterval(nKindPayDoc, 12, 13))
                         {
                             dexpr.Result = 0;
                             return;
@@ -704,11 +704,11 @@ namespace MSSQLFunc
                int nArg1 = (int)Expr.GetValues(0);
                int nArg2 = (int)Expr.GetValues(1);
             
-               // At parse time arg1 must be 1 to 4 and arg2 must be 1 to ORCount - 2; execution
+               // At parse time arg1 must be 1 to 4 and arg2 must be 1 to 11; execution
                // relies on these ranges.
                if (!IsValueInInterval(nArg1, 1, 4))
                   throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, nArg1, "ARGA", dexpr.ExprWord.Name));
-               if (!IsValueInInterval(nArg2, 1, ORCount - 2))
+               if (!IsValueInInterval(nArg2, 1, 11))
                   throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, nArg2, "ARGB", dexpr.ExprWord.Name));
             }
         }
