@@ -27,7 +27,7 @@ namespace MSSQLFunc
          // Argument values from 11 up are read from the invoice row linked to the document, so
          // only they need the invoice context; for 1 to 10 the accounts id stays 0 and is never
          // used.
-         if(IsValueInInterval(nArg1, 11, ORCount))
+         if(IsValueInInterval(nArg1, 11, 13))
          {
            nPayRecAccountsID = Convert.ToInt32(GetFormContext0("PAYRECINVDETACCOUNTSIDCONTEXT", dexpr, true));
          }
@@ -116,7 +116,7 @@ namespace MSSQLFunc
 			sFieldName = sDf9[nPayRecTable - 1];
 		else if (nArg1 == 10)
 			sFieldName = sDf10[nPayRecTable - 1];
-		else if (IsValueInInterval(nArg1, 11, ORCount))
+		else if (IsValueInInterval(nArg1, 11, 13))
 		{
 			// Only the table 1, 2, 3, 4, 6 and 7 branches use this name, since they read it from
 			// PayRecInvoices through PayRecInvDetails. Table 5 replaces it below because
@@ -221,7 +221,7 @@ namespace MSSQLFunc
 				dexpr.Result = ValueToDBFLT8(dexpr.Handle, sQueryStr, dexpr.ExprWord, true);
 			}
 		}
-		else if (IsValueInInterval(nArg1, 11, ORCount))
+		else if (IsValueInInterval(nArg1, 11, 13))
 		{
 			// The query stays empty only when the table context matches none of the branches
 			// above, and the result is then 0.
@@ -231,7 +231,7 @@ namespace MSSQLFunc
 				dexpr.Result = ValueToDBFLT8(dexpr.Handle, sQueryStr, dexpr.ExprWord, true);
 		}	
        }
-		   else if (!IsValueInInterval(nArg1, 1, ORCount)) 
+		   else if (!IsValueInInterval(nArg1, 1, 13)) 
 			   throw new System.Exception(string.Format(ParseConstants.S_InvalidParamValue, nArg1, "ARGA", dexpr.ExprWord.Name));
      }
      
@@ -254,7 +254,7 @@ namespace MSSQLFunc
          
          // Date arguments that need the invoice row start at 10, not 11 as in PayRecDigitSign,
          // because argument 10 is ArtVchDate here.
-         if(IsValueInInterval(nArg1, 10, ORCount))
+         if(IsValueInInterval(nArg1, 10, 13))
          {
            nPayRecAccountsID = Convert.ToInt32(GetFormContext0("PAYRECINVDETACCOUNTSIDCONTEXT", dexpr, true));
          }
@@ -326,7 +326,7 @@ namespace MSSQLFunc
 			sFieldName = sDf8[nPayRecTable - 1];
 		else if (nArg1 == 9)
 			sFieldName = sDf9[nPayRecTable - 1];
-		else if (IsValueInInterval(nArg1, 10, ORCount))
+		else if (IsValueInInterval(nArg1, 10, 13))
 		{
 			// From 13 up every table reads Maturity, so argument 20 and argument 13 return the
 			// same column.
@@ -431,7 +431,7 @@ namespace MSSQLFunc
       
       sQueryStr = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2}", sFieldName, sTableNme, nPayRecDoc);
     }
-    else if (IsValueInInterval(nArg1, 11, ORCount))
+    else if (IsValueInInterval(nArg1, 11, 13))
     {
 			if (string.IsNullOrEmpty(sQueryStr))
 			{
@@ -445,7 +445,7 @@ namespace MSSQLFunc
 		if (dexpr.ExprWord.IsNull)
 		  dexpr.Result = string.Empty;
        }
-		   else if (!IsValueInInterval(nArg1, 1, ORCount)) 
+		   else if (!IsValueInInterval(nArg1, 1, 13)) 
 			   throw new System.Exception(string.Format(ParseConstants.S_InvalidParamValue, nArg1, "ARGA", dexpr.ExprWord.Name));
      }
      
@@ -547,24 +547,24 @@ namespace MSSQLFunc
                 int nArg2 = (int)Expr.GetValues(1);
                 string sField = string.Empty;
                 string sTableName = string.Empty;
-                string sFieldISI = string.Empty;
-                string ptype = string.Empty;
+                string sPartnerField = string.Empty;
+                string sQueryStr = string.Empty;
                 
                 // The kind of payment document decides where the partner is read from. Kinds 1 to
                 // 9 and 19 to 20 use BankDocuments, and 10 to 11 use CashDocuments.
                 if(IsValueInInterval(nKindPayDoc, 1, 9) || IsValueInInterval(nKindPayDoc, 19, 20))
                 {
 						      sTableName = "BankDocuments";
-						      sFieldISI = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
+						      sPartnerField = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
                 }
                 else
                     if (IsValueInInterval(nKindPayDoc, 10, 11))
                     {
 						      sTableName = "CashDocuments";
-						      sFieldISI = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
+						      sPartnerField = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
 					      }
                     else
-                        if (IsValueInInterval(nKindPayDoc, 12, ORCount))
+                        if (IsValueInInterval(nKindPayDoc, 12, 13))
                         {
                             dexpr.Result = 0;
                             return;
@@ -573,10 +573,10 @@ namespace MSSQLFunc
                             if (IsValueInInterval(nKindPayDoc, 14, 15))
                             {
 						        // For revaluations the id in context is replaced by the linked
-						        // invoice id, which is fetched in the step that runs ptype.
-						        ptype = string.Format(@"SELECT PayRecInvId FROM CurrencyRevaluation WITH(NOLOCK) WHERE IdNumber = {0}", docID);
+						        // invoice id, which is fetched in the step that runs sQueryStr.
+						        sQueryStr = string.Format(@"SELECT PayRecInvId FROM CurrencyRevaluation WITH(NOLOCK) WHERE IdNumber = {0}", docID);
 						        sTableName = "PayRecInvoices";
-                                sFieldISI = nArg1 == 1 ? "PartnerHeadOffice" : "PartnerHead";
+                                sPartnerField = nArg1 == 1 ? "PartnerHeadOffice" : "PartnerHead";
                             }
                             else
 								if (nKindPayDoc == 16)
@@ -594,31 +594,31 @@ namespace MSSQLFunc
 										    sField = "PeyRecExpId";
 										    break;
 							        }
-							        ptype = string.Format(@"SELECT {0} FROM PayRecOffsets WITH(NOLOCK) WHERE IdNumber = {1}", sField, docID);
+							        sQueryStr = string.Format(@"SELECT {0} FROM PayRecOffsets WITH(NOLOCK) WHERE IdNumber = {1}", sField, docID);
 							        sTableName = "PayRecInvoices";
 							        switch (nArg1)
 							        {
 									    case 1:
 									    case 3:
-										    sFieldISI = "PartnerHeadOffice";
+										    sPartnerField = "PartnerHeadOffice";
 										    break;
 									    default:
-										    sFieldISI = "PartnerHead";
+										    sPartnerField = "PartnerHead";
 										    break;
 							        }
                                 }                                
                                 else
 									if (IsValueInInterval(nKindPayDoc, 17, 18))
 									{
-							            ptype = string.Format(@"SELECT PayRecInvId FROM ProvisedInvoices WITH(NOLOCK) WHERE IdNumber = {0}", docID);
+							            sQueryStr = string.Format(@"SELECT PayRecInvId FROM ProvisedInvoices WITH(NOLOCK) WHERE IdNumber = {0}", docID);
 							            sTableName = "PayRecInvoices";
-                                        sFieldISI = nArg1 == 1 ? "PartnerHeadOffice" : "PartnerHead";
+                                        sPartnerField = nArg1 == 1 ? "PartnerHeadOffice" : "PartnerHead";
                                     }
                                     else
                                         if (nKindPayDoc == 21)
                                         {
                                             sTableName = "PayRecCreation";
-                                            sFieldISI = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
+                                            sPartnerField = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
                                         }
                                         else
                                             if (nKindPayDoc == 22)
@@ -626,12 +626,12 @@ namespace MSSQLFunc
 												// For transfers, arguments 1 and 2 read the transfer
 												// itself, and 3 and 4 read its linked invoice
 												// through AccountsId.
-												sFieldISI = ((1 == nArg1 || 3 == nArg1) ? "PartnerHeadOffice" : "Partner");
+												sPartnerField = ((1 == nArg1 || 3 == nArg1) ? "PartnerHeadOffice" : "Partner");
 							                    if (IsValueInInterval(nArg1, 1, 2))
 							                        sTableName = "PayRecTransfer";
 							                    else
 							                    {
-									                ptype = string.Format(@"SELECT AccountsId FROM PayRecTransfer WITH(NOLOCK) WHERE IdNumber = {0}", docID);
+									                sQueryStr = string.Format(@"SELECT AccountsId FROM PayRecTransfer WITH(NOLOCK) WHERE IdNumber = {0}", docID);
                                                     sTableName = "PayRecInvoices";
 							                    }
                                             }
@@ -639,17 +639,17 @@ namespace MSSQLFunc
                                             if (nKindPayDoc == 23)
 							                {
 							                    sTableName = "PayRecClosing";
-                                                sFieldISI = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
+                                                sPartnerField = nArg1 == 1 ? "PartnerHeadOffice" : "Partner";
                                             }
 
 				  
-				// ptype holds a query only for the kinds that go through an invoice, and its
+				// sQueryStr holds a query only for the kinds that go through an invoice, and its
 				// result becomes the id used in the partner query.
-				if(ptype!=string.Empty)
-           docID = ValueDBINT(dexpr.Handle, ptype, dexpr.ExprWord, true);
+				if(sQueryStr!=string.Empty)
+           docID = ValueDBINT(dexpr.Handle, sQueryStr, dexpr.ExprWord, true);
 				  
-				ptype = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2}", sFieldISI, sTableName, docID);
-				double partner = ValueToDBFLT8(dexpr.Handle, ptype, dexpr.ExprWord, true);	
+				sQueryStr = string.Format("SELECT {0} FROM {1} WITH (NOLOCK) WHERE IdNumber = {2}", sPartnerField, sTableName, docID);
+				double partner = ValueToDBFLT8(dexpr.Handle, sQueryStr, dexpr.ExprWord, true);	
 				
 				// nArg2 picks the partner type flag, with 1 to 11 each naming one column. Any
 				// other value leaves sField empty, and the query built from it has no column.
@@ -691,8 +691,8 @@ namespace MSSQLFunc
 				}
 				// The flag is cast to INT so it can be compared with 1, and the result is true
 				// only when the flag is set.
-				ptype = string.Format("SELECT CAST({0} AS INT) FROM Partners WITH (NOLOCK) WHERE Partner = {1}", sField, partner);	
-				int type = ValueDBINT(dexpr.Handle, ptype, dexpr.ExprWord, true);	
+				sQueryStr = string.Format("SELECT CAST({0} AS INT) FROM Partners WITH (NOLOCK) WHERE Partner = {1}", sField, partner);	
+				int type = ValueDBINT(dexpr.Handle, sQueryStr, dexpr.ExprWord, true);	
 				
 				dexpr.Result = (type == 1);          
                }
@@ -704,11 +704,11 @@ namespace MSSQLFunc
                int nArg1 = (int)Expr.GetValues(0);
                int nArg2 = (int)Expr.GetValues(1);
             
-               // At parse time arg1 must be 1 to 4 and arg2 must be 1 to ORCount - 2; execution
+               // At parse time arg1 must be 1 to 4 and arg2 must be 1 to 11; execution
                // relies on these ranges.
                if (!IsValueInInterval(nArg1, 1, 4))
                   throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, nArg1, "ARGA", dexpr.ExprWord.Name));
-               if (!IsValueInInterval(nArg2, 1, ORCount - 2))
+               if (!IsValueInInterval(nArg2, 1, 11))
                   throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, nArg2, "ARGB", dexpr.ExprWord.Name));
             }
         }
