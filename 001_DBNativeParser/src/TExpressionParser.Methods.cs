@@ -3,9 +3,6 @@ namespace DBNativeParser
   using System;
   using System.Collections.Generic;
 
-  using char1 = System.Char;
-  using Object = System.Object;
-
   /// <summary>Parser for expression</summary>
   public partial class TExpressionParser
   {
@@ -121,7 +118,7 @@ namespace DBNativeParser
         J = I;
         S = FGroups[I];
 
-        while (I < L && !CommonProcs.IsElementInAMultitude<char1>(S, list))
+        while (I < L && !CommonProcs.IsElementInAMultitude<char>(S, list))
         {
           I++;
 

@@ -4,9 +4,6 @@ namespace DBNativeParser
   using System.Collections.Generic;
   using System.Linq;
 
-  using char1 = System.Char;
-  using Object = System.Object;
-
   /// <summary>Parser for expression</summary>
   public partial class TExpressionParser
   {
@@ -56,7 +53,7 @@ namespace DBNativeParser
 
         // After a name, only a separator or whitespace may follow. With ';' as the separator, "a
         // b" fails here at 'b'.
-        if (found && !CommonProcs.IsElementInAMultitude<char1>(j, list))
+        if (found && !CommonProcs.IsElementInAMultitude<char>(j, list))
           throw new EExpressionParser(String.Format(ParseConstants.SExpectedError,
             ("'" + this.FGroupSeparator + "'"),
             ("'" + j + "'")));
@@ -64,7 +61,7 @@ namespace DBNativeParser
 
         // Skips to the next separator or whitespace and marks that a group name was seen. Stopping
         // at the last index keeps sList[i] in range.
-        while (i < sList.Length - 1 && !CommonProcs.IsElementInAMultitude<char1>(j, list))
+        while (i < sList.Length - 1 && !CommonProcs.IsElementInAMultitude<char>(j, list))
         {
           i++;
           j = sList[i];
@@ -104,7 +101,7 @@ namespace DBNativeParser
     {
       IsConstant = true;
 
-      while (J < Len && (char.IsDigit((char)Expr[J]) || IsHex && CommonProcs.IsElementInAMultitude<char1>(Expr[J],
+      while (J < Len && (char.IsDigit((char)Expr[J]) || IsHex && CommonProcs.IsElementInAMultitude<char>(Expr[J],
         ParseConstants.AF_Array)))
       {
         J = J + 1;
@@ -123,11 +120,11 @@ namespace DBNativeParser
             J = J + 1;
         }
 
-        if (J < Len && CommonProcs.IsElementInAMultitude<char1>(Expr[J], ParseConstants.Exponent_Array))
+        if (J < Len && CommonProcs.IsElementInAMultitude<char>(Expr[J], ParseConstants.Exponent_Array))
         {
           J = J + 1;
 
-          if (J < Len && CommonProcs.IsElementInAMultitude<char1>(Expr[J], ParseConstants.PlusMinusSigns_Array))
+          if (J < Len && CommonProcs.IsElementInAMultitude<char>(Expr[J], ParseConstants.PlusMinusSigns_Array))
             J = J + 1;
 
           while (J < Len && char.IsDigit((char)Expr[J]))
