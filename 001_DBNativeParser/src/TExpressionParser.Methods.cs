@@ -105,11 +105,8 @@ namespace DBNativeParser
       int J;
       char S;
       char[] list;
-      char[] sa;
 
-      sa = new char[] { '\0', (char)0x20, (char)13, (char)10, };
-      sa[0] = this.FGroupSeparator;
-      list = sa;
+      list = new char[] { this.FGroupSeparator, ' ', '\r', '\n' };
 
       // Scans the separator-delimited names in FGroups and compares each one with Group, ignoring
       // case. It stops at the first match.

@@ -31,7 +31,6 @@ namespace DBNativeParser
       bool found;
       char j;
       char[] list;
-      char[] sa;
 
       // An empty or blank string means no group restriction and skips validation. Only the trimmed
       // text is stored.
@@ -42,9 +41,7 @@ namespace DBNativeParser
       sList = value.Trim().ToCharArray();
       i = 0;
 
-      sa = new char[] { '\0', (char)0x20, (char)13, (char)10, };
-      sa[0] = this.FGroupSeparator;
-      list = sa;
+      list = new char[] { this.FGroupSeparator, ' ', '\r', '\n' };
 
       do
       {
@@ -101,7 +98,7 @@ namespace DBNativeParser
     {
       IsConstant = true;
 
-      while (J < Len && (char.IsDigit((char)Expr[J]) || IsHex && CommonProcs.IsElementInAMultitude<char>(Expr[J],
+      while (J < Len && (char.IsDigit(Expr[J]) || IsHex && CommonProcs.IsElementInAMultitude<char>(Expr[J],
         ParseConstants.AF_Array)))
       {
         J = J + 1;
@@ -116,7 +113,7 @@ namespace DBNativeParser
         {
           J = J + 1;
 
-          while (J < Len && char.IsDigit((char)((int)Expr[J])))
+          while (J < Len && char.IsDigit(Expr[J]))
             J = J + 1;
         }
 
@@ -127,7 +124,7 @@ namespace DBNativeParser
           if (J < Len && CommonProcs.IsElementInAMultitude<char>(Expr[J], ParseConstants.PlusMinusSigns_Array))
             J = J + 1;
 
-          while (J < Len && char.IsDigit((char)Expr[J]))
+          while (J < Len && char.IsDigit(Expr[J]))
             J = J + 1;
         }
       }
@@ -164,7 +161,7 @@ namespace DBNativeParser
       IsConstant = false;
       J = I;
 
-      while (J < Len && Expr[J] == (char)0x20)
+      while (J < Len && Expr[J] == ' ')
         J = J + 1;
 
       I = J;
@@ -185,12 +182,12 @@ namespace DBNativeParser
           J = J + 1;
           ReadStrConstant(Expr, ref IsConstant, ref J, Len);
         }
-        else if (char.IsLetter((char)Expr[J]) || Expr[J] == '_')
+        else if (char.IsLetter(Expr[J]) || Expr[J] == '_')
         {
-          while (J < Len && (char.IsLetterOrDigit((char)Expr[J]) || Expr[J] == '_'))
+          while (J < Len && (char.IsLetterOrDigit(Expr[J]) || Expr[J] == '_'))
             J = J + 1;
         }
-        else if (char.IsDigit((char)Expr[J]))
+        else if (char.IsDigit(Expr[J]))
         {
           ReadConstant(false, Expr, ref IsConstant, ref J, Len);
         }
