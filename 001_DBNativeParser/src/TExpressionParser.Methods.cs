@@ -103,24 +103,24 @@ namespace DBNativeParser
       int I = 0;
       int L = FGroups.Length;
       int J;
-      char S;
-      char[] list;
+      char ch;
+      char[] delimiters;
 
-      list = new char[] { this.FGroupSeparator, ' ', '\r', '\n' };
+      delimiters = new char[] { this.FGroupSeparator, ' ', '\r', '\n' };
 
       // Scans the separator-delimited names in FGroups and compares each one with Group, ignoring
       // case. It stops at the first match.
       do
       {
         J = I;
-        S = FGroups[I];
+        ch = FGroups[I];
 
-        while (I < L && !CommonProcs.IsElementInAMultitude<char>(S, list))
+        while (I < L && !CommonProcs.IsElementInAMultitude<char>(ch, delimiters))
         {
           I++;
 
           if (I < L)
-            S = FGroups[I];
+            ch = FGroups[I];
         }
 
         if (I != J)
@@ -168,10 +168,10 @@ namespace DBNativeParser
     /// <returns>Expr StringInstanceList</returns>
     public TExprWord GetExprWordItems(String AName)
     {
-      TExprWord I;
+      TExprWord ExprWord;
 
-      if (FExprWords.TryGetValue(AName, out I))
-        return I;
+      if (FExprWords.TryGetValue(AName, out ExprWord))
+        return ExprWord;
       else
         throw new EExpressionParser(String.Format(ParseConstants.SNonDefineVariable, AName));
     }
@@ -282,7 +282,6 @@ namespace DBNativeParser
     /// <param name="List">Возвращаемый список</param>
     public void InfixExprWords(List<TExprWord> List)
     {
-      TExprWord Word;
       List<TExprWord> ExprList;
       List<TExprWord> ConstList;
 
@@ -296,8 +295,7 @@ namespace DBNativeParser
 
       for (int I = 0; I < ExprList.Count; I++)
       {
-        Word = ExprList[I].Clone();
-        List.Add(Word);
+        List.Add(ExprList[I].Clone());
       }
     }
 
@@ -524,8 +522,7 @@ namespace DBNativeParser
 
         if (OldVal != value)
         {
-          string OldVal1 = FGroups;
-          string S = OldVal1;
+          string S = FGroups;
 
           // Existing group names are rewritten to use the new separator and then validated. If
           // validation fails, the old separator is restored and FGroups is left unchanged.

@@ -26,11 +26,11 @@ namespace DBNativeParser
 
     private string CheckNameGroups(string value)
     {
-      int i, l;
+      int i;
       char[] sList;
       bool found;
-      char j;
-      char[] list;
+      char ch;
+      char[] delimiters;
 
       // An empty or blank string means no group restriction and skips validation. Only the trimmed
       // text is stored.
@@ -41,33 +41,32 @@ namespace DBNativeParser
       sList = value.Trim().ToCharArray();
       i = 0;
 
-      list = new char[] { this.FGroupSeparator, ' ', '\r', '\n' };
+      delimiters = new char[] { this.FGroupSeparator, ' ', '\r', '\n' };
 
       do
       {
-        l = i;
-        j = sList[i];
+        ch = sList[i];
 
         // After a name, only a separator or whitespace may follow. With ';' as the separator, "a
         // b" fails here at 'b'.
-        if (found && !CommonProcs.IsElementInAMultitude<char>(j, list))
+        if (found && !CommonProcs.IsElementInAMultitude<char>(ch, delimiters))
           throw new EExpressionParser(String.Format(ParseConstants.SExpectedError,
             ("'" + this.FGroupSeparator + "'"),
-            ("'" + j + "'")));
+            ("'" + ch + "'")));
 
 
         // Skips to the next separator or whitespace and marks that a group name was seen. Stopping
         // at the last index keeps sList[i] in range.
-        while (i < sList.Length - 1 && !CommonProcs.IsElementInAMultitude<char>(j, list))
+        while (i < sList.Length - 1 && !CommonProcs.IsElementInAMultitude<char>(ch, delimiters))
         {
           i++;
-          j = sList[i];
+          ch = sList[i];
           found = true;
         }
 
         // A separator must follow a name and must not end the string. So ";a" and "a;" are both
         // rejected, while "a;b" passes.
-        if (j == this.FGroupSeparator)
+        if (ch == this.FGroupSeparator)
         {
           if (!found)
             throw new EExpressionParser(String.Format(ParseConstants.SExpectedError,
@@ -296,7 +295,7 @@ namespace DBNativeParser
       TExprType ExprType;
       TExprType NextType;
 
-      int I1;
+      int Sign;
       int N;
 
       while (I < ExprList.Count)
@@ -317,16 +316,16 @@ namespace DBNativeParser
         if (Curr.Name == "-" || Curr.Name == "+")
         {
           if (Curr.Name == "+")
-            I1 = 1;
+            Sign = 1;
           else
-            I1 = -1;
+            Sign = -1;
 
           N = 1;
           while ((I + N < ExprList.Count) &&
                  (ExprList[I + N].Name == "-" || ExprList[I + N].Name == "+"))
           {
             if (ExprList[I + N].Name == "-")
-              I1 = -I1;
+              Sign = -Sign;
 
             N++;
           }
@@ -344,14 +343,14 @@ namespace DBNativeParser
           if (I == 0 || I > 0 && CommonProcs.IsElementInAMultitude<TExprType>(ExprList[I - 1].ExprType,
                 Comma_LeftRBr_LeftSqBr_Oper_Array))
           {
-            if (I1 == 1)
+            if (Sign == 1)
               ExprList[I] = FExprWords["@+"];
             else
               ExprList[I] = FExprWords["@-"];
           }
           else
           {
-            if (I1 == 1)
+            if (Sign == 1)
               ExprList[I] = FExprWords["+"];
             else
               ExprList[I] = FExprWords["-"];
@@ -362,21 +361,21 @@ namespace DBNativeParser
         // keeps two if the run ends the list.
         if (ExprList[I].Name == "not")
         {
-          I1 = -1;
+          Sign = -1;
 
           N = 1;
           while (I + N < ExprList.Count && ExprList[I + N].Name == "not")
           {
-            I1 = -I1;
+            Sign = -Sign;
             N++;
           }
 
-          if (I1 == 1)
+          if (Sign == 1)
           {
             if (!(I + N < ExprList.Count))
               N = N - 2;
           }
-          else if (I1 == -1)
+          else if (Sign == -1)
           {
             N = N - 1;
           }
@@ -626,7 +625,7 @@ namespace DBNativeParser
                   if (c1 == 1 && c2 == 0)
                   {
                     TExprWord Word;
-                    List<TExprWord> Arg1 = new List<TExprWord>();
+                    List<TExprWord> ArgWords = new List<TExprWord>();
 
                     // An argument written as "[...]" is rewritten as VarArrayOf(...) before it is
                     // parsed.
@@ -634,24 +633,24 @@ namespace DBNativeParser
                         (ExprList[I - 1].ExprType == TExprType.etRightSquareBracket))
                     {
                       if (FExprWords.TryGetValue("VarArrayOf", out Word))
-                        Arg1.Add(Word);
+                        ArgWords.Add(Word);
 
                       if (FExprWords.TryGetValue("(", out Word))
-                        Arg1.Add(Word);
+                        ArgWords.Add(Word);
 
                       for (int j = OldIndx + 2; j <= I - 2; j++)
-                        Arg1.Add(ExprList[j]);
+                        ArgWords.Add(ExprList[j]);
 
                       if (FExprWords.TryGetValue(")", out Word))
-                        Arg1.Add(Word);
+                        ArgWords.Add(Word);
                     }
                     else
                     {
                       for (int j = OldIndx + 1; j <= I - 1; j++)
-                        Arg1.Add(ExprList[j]);
+                        ArgWords.Add(ExprList[j]);
                     }
 
-                    Expr.AddArgument(MakeExpressionTree(ref Arg1));
+                    Expr.AddArgument(MakeExpressionTree(ref ArgWords));
                     OldIndx = I;
                   }
                 }
@@ -668,42 +667,42 @@ namespace DBNativeParser
               }
 
               TExprWord Word1;
-              List<TExprWord> Arg2 = new List<TExprWord>();
+              List<TExprWord> LastArgWords = new List<TExprWord>();
 
               if ((ExprList[OldIndx + 1].ExprType == TExprType.etLeftSquareBracket) &&
                   (ExprList[I - 1].ExprType == TExprType.etRightSquareBracket))
               {
                 if (FExprWords.TryGetValue("VarArrayOf", out Word1))
-                  Arg2.Add(Word1);
+                  LastArgWords.Add(Word1);
 
                 if (FExprWords.TryGetValue("(", out Word1))
-                  Arg2.Add(Word1);
+                  LastArgWords.Add(Word1);
 
                 for (int j = OldIndx + 2; j <= I - 2; j++)
-                  Arg2.Add(ExprList[j]);
+                  LastArgWords.Add(ExprList[j]);
 
                 if (FExprWords.TryGetValue(")", out Word1))
-                  Arg2.Add(Word1);
+                  LastArgWords.Add(Word1);
               }
               else
               {
                 for (int j = OldIndx + 1; j <= I - 1; j++)
-                  Arg2.Add(ExprList[j]);
+                  LastArgWords.Add(ExprList[j]);
               }
 
-              Expr.AddArgument(MakeExpressionTree(ref Arg2));
+              Expr.AddArgument(MakeExpressionTree(ref LastArgWords));
             }
             else if ((I - OldIndx) > 0)
             {
               if (ExprWord.ArgumentCount == 1 && ExprWord.ExprType == TExprType.etOperator)
                 throw new EExpressionParser(ParseConstants.SExpectedOperator);
 
-              List<TExprWord> Arg3 = new List<TExprWord>();
+              List<TExprWord> LeftWords = new List<TExprWord>();
 
               for (int j = 0; j <= I - 1; j++)
-                Arg3.Add(ExprList[j]);
+                LeftWords.Add(ExprList[j]);
 
-              Expr.AddArgument(MakeExpressionTree(ref Arg3));
+              Expr.AddArgument(MakeExpressionTree(ref LeftWords));
             }
 
             OldIndx = I + 1;
@@ -718,12 +717,12 @@ namespace DBNativeParser
 
             if (I != OldIndx)
             {
-              List<TExprWord> Arg4 = new List<TExprWord>();
+              List<TExprWord> RightWords = new List<TExprWord>();
 
               for (int j = OldIndx; j <= I - 1; j++)
-                Arg4.Add(ExprList[j]);
+                RightWords.Add(ExprList[j]);
 
-              Expr.AddArgument(MakeExpressionTree(ref Arg4));
+              Expr.AddArgument(MakeExpressionTree(ref RightWords));
             }
             else if (ExprWord.ExprType == TExprType.etOperator && ExprWord.ArgumentCount == 1)
               throw new EExpressionParser(ParseConstants.SExpectedOperator);
@@ -780,17 +779,17 @@ namespace DBNativeParser
       if (ExprList.Count > 0 && ExprList[0].ExprType == TExprType.etLeftRoundBracket)
       {
         int Br = 1;
-        int Br1 = 1;
+        int I = 1;
 
-        for (; Br1 < ExprList.Count && Br > 0; Br1++)
+        for (; I < ExprList.Count && Br > 0; I++)
         {
-          if (ExprList[Br1].ExprType == TExprType.etLeftRoundBracket)
+          if (ExprList[I].ExprType == TExprType.etLeftRoundBracket)
             Br++;
-          else if (ExprList[Br1].ExprType == TExprType.etRightRoundBracket)
+          else if (ExprList[I].ExprType == TExprType.etRightRoundBracket)
             Br--;
         }
 
-        if (Br == 0 && Br1 == ExprList.Count && ExprList[Br1 - 1].ExprType == TExprType.etRightRoundBracket)
+        if (Br == 0 && I == ExprList.Count && ExprList[I - 1].ExprType == TExprType.etRightRoundBracket)
         {
           ExprList.RemoveAt(0);
           ExprList.RemoveAt(ExprList.Count - 1);
