@@ -255,14 +255,6 @@ namespace DBNativeParser
               NumberDecimalSeparator[0];
         }
 
-        internal static bool CharIsInArray(char ch, char[] arr)
-        {
-            for (int i = 0; i < arr.Length; i++)
-                if (arr[i] == ch)
-                    return true;
-            return false;
-        }
-
         public static string ReadConstant(string s, ref int StartPos, bool IsHex)
         {
             int i = StartPos;
@@ -270,7 +262,7 @@ namespace DBNativeParser
 
             // char.IsNumber accepts any Unicode numeric character, not only ASCII digits. In hex
             // mode the AF_Array letters are accepted as well.
-            while ((i < l) && (char.IsNumber(s[i]) || (IsHex && CharIsInArray(s[i], ParseConstants.AF_Array))))
+            while ((i < l) && (char.IsNumber(s[i]) || (IsHex && IsElementInAMultitude<char>(s[i], ParseConstants.AF_Array))))
                 i++;
 
             // Only decimal constants may carry a fraction and an exponent. With '.' as separator,
