@@ -490,7 +490,7 @@ namespace DBNativeParser
                     }
 
                     // check ] [
-                    bool Err = (
+                    bool Valid = (
                       (ExprType != TExprType.etRightSquareBracket) ||
                       ((NextType != TExprType.etLeftSquareBracket) &&
                        (NextType != TExprType.etOperator) &&
@@ -498,7 +498,7 @@ namespace DBNativeParser
 
                                ((ExprType != TExprType.etConstant) ||
                                 (NextType != TExprType.etLeftSquareBracket));
-                    if (!Err)
+                    if (!Valid)
                     {
                         if (IsTry)
                             return Result;
@@ -920,8 +920,8 @@ namespace DBNativeParser
         {
             if (Element is IComparable)
             {
-                foreach (T AMultitude in Multitude)
-                    if ((AMultitude as IComparable).CompareTo(Element) == 0)
+                foreach (T Member in Multitude)
+                    if ((Member as IComparable).CompareTo(Element) == 0)
                         return true;
             }
             return false;
