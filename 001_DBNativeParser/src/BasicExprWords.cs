@@ -123,21 +123,18 @@ namespace DBNativeParser
           // through Convert.ToInt32, so -(2147483648 as long) overflows.
           if (data is double || data is float)
           {
-            double x = Convert.ToDouble(data);
-            Expr.Result = -x;
+            Expr.Result = -Convert.ToDouble(data);
           }
           else
             if (data is decimal)
             {
               // use decimal
-              decimal x = Convert.ToDecimal(data);
-              Expr.Result = -x;
+              Expr.Result = -Convert.ToDecimal(data);
             }
             else
               // use integer
             {
-              int x = Convert.ToInt32(data);
-              Expr.Result = -x;
+              Expr.Result = -Convert.ToInt32(data);
             }
         }
         else
@@ -840,8 +837,7 @@ namespace DBNativeParser
             {
               // Non-floating, non-decimal values go through Convert.ToInt32, so a numeric string
               // is parsed and null gives 0.
-              int x = Convert.ToInt32(value);
-              Expr.Result = x;
+              Expr.Result = Convert.ToInt32(value);
             }
         }
         else
