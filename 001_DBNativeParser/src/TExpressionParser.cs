@@ -155,7 +155,7 @@ namespace DBNativeParser
       }
     }
 
-    private String ReadWords(String Expr, ref bool IsConstant, ref int J, ref int I, int Len)
+    private String ReadWord(String Expr, ref bool IsConstant, ref int J, ref int I, int Len)
     {
       IsConstant = false;
       J = I;
@@ -506,7 +506,7 @@ namespace DBNativeParser
 
       while (I < Len)
       {
-        S = ReadWords(Expr, ref IsConstant, ref J, ref I, Len);
+        S = ReadWord(Expr, ref IsConstant, ref J, ref I, Len);
 
         if (IsConstant)
         {
