@@ -17,10 +17,10 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                double quantity = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                double quantity = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT Quantity FROM StoreDocumentsRows WITH (NOLOCK)
                            WHERE (StoreDocId = :PSDR5AStoreDocId) AND (NumberRow = :PSDR5ANumberRow);"), Expr.ExprWord, true);
-                int numerator = ValueDBINT(d.Handle, ((TDBExpression)d).ParseSQL(
+                int numerator = ValueDBINT(d.Handle, d.ParseSQL(
                     @"SELECT m.Numerator
                          FROM StoreDocumentsRows sdr WITH (NOLOCK)
                          INNER JOIN MaterialStocks ms WITH (NOLOCK)
@@ -45,10 +45,10 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                double quantity = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                double quantity = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT SecondQuantity FROM StoreDocumentsRows WITH (NOLOCK)
                            WHERE (StoreDocId = :PSDR5AStoreDocId) AND (NumberRow = :PSDR5ANumberRow);"), Expr.ExprWord, true);
-                int numerator = ValueDBINT(d.Handle, ((TDBExpression)d).ParseSQL(
+                int numerator = ValueDBINT(d.Handle, d.ParseSQL(
                     @"SELECT Numerator2 FROM StoreDocumentsRows WITH (NOLOCK)
                            WHERE (StoreDocId = :PSDR5AStoreDocId) AND (NumberRow = :PSDR5ANumberRow);"), Expr.ExprWord, true);
                 if (numerator == 0)
@@ -67,7 +67,7 @@ namespace MSSQLFunc
                 // numerator, e.g. price 10, row numerator 2, measure numerator 4 gives 5. With the
                 // outer join, a missing measure or zero numerator makes the SQL result NULL or a
                 // division error.
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(@"
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(@"
             SELECT sdr.Price * sdr.Numerator / m.Numerator
             FROM StoreDocumentsRows sdr WITH (NOLOCK)
             INNER JOIN MaterialStocks ms WITH (NOLOCK)
@@ -83,7 +83,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(@"
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(@"
             SELECT sdr.CurrencyPrice * sdr.Numerator / m.Numerator
             FROM StoreDocumentsRows sdr WITH (NOLOCK)
             INNER JOIN MaterialStocks ms WITH (NOLOCK)
@@ -99,7 +99,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT MaterialSum FROM StoreDocumentsRows WITH (NOLOCK)
                            WHERE (StoreDocId = :PSDR5AStoreDocId) AND (NumberRow = :PSDR5ANumberRow);"), Expr.ExprWord, true);
             }
@@ -110,7 +110,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT CurrencySum FROM StoreDocumentsRows WITH (NOLOCK)
                            WHERE (StoreDocId = :PSDR5AStoreDocId) AND (NumberRow = :PSDR5ANumberRow);"), Expr.ExprWord, true);
             }
@@ -121,7 +121,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT RateOfExchnge FROM StoreDocumentsHead WITH (NOLOCK)
                            WHERE IdNumber = :PSDH5BIdNumber;"), Expr.ExprWord, true);
             }
@@ -132,7 +132,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT TotalSum FROM StoreDocumentsHead WITH (NOLOCK)
                            WHERE IdNumber = :PSDH5BIdNumber;"), Expr.ExprWord, true);
             }
@@ -143,7 +143,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT CurrencySum FROM StoreDocumentsHead WITH (NOLOCK)
                            WHERE IdNumber = :PSDH5BIdNumber;"), Expr.ExprWord, true);
             }
@@ -164,7 +164,7 @@ namespace MSSQLFunc
                     column = "StoreDocNum" + wordName[wordName.Length - 1].ToString();
                 else
                     column = "ElementOtherNom" + wordName[wordName.Length - 1].ToString();
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(string.Format(template, column)), Expr.ExprWord, true);
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(string.Format(template, column)), Expr.ExprWord, true);
             }
         }
 
@@ -182,7 +182,7 @@ namespace MSSQLFunc
                     column = "StoreDocNum" + wordName.Substring(6, 1);
                 else
                     column = "ElementOtherNom" + wordName.Substring(7, 1);
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(string.Format(template, column)), Expr.ExprWord, true);
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(string.Format(template, column)), Expr.ExprWord, true);
             }
         }
 
@@ -191,7 +191,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT Price1 FROM MaterialStocks WITH (NOLOCK)
                            WHERE IdNumber = :PMS5VIdNumber;"), Expr.ExprWord, true);
             }
@@ -202,7 +202,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT Price2 FROM MaterialStocks WITH (NOLOCK)
                            WHERE IdNumber = :PMS5VIdNumber;"), Expr.ExprWord, true);
             }
@@ -213,7 +213,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT Price3 FROM MaterialStocks WITH (NOLOCK)
                            WHERE IdNumber = :PMS5VIdNumber;"), Expr.ExprWord, true);
             }
@@ -224,7 +224,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT Rabat FROM MaterialStocks WITH (NOLOCK)
                            WHERE IdNumber = :PMS5VIdNumber;"), Expr.ExprWord, true);
             }
@@ -235,7 +235,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT OverRate FROM MaterialStocks WITH (NOLOCK)
                            WHERE IdNumber = :PMS5VIdNumber;"), Expr.ExprWord, true);
             }
@@ -246,7 +246,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT MaxOverRate FROM MaterialStocks WITH (NOLOCK)
                            WHERE IdNumber = :PMS5VIdNumber;"), Expr.ExprWord, true);
             }
@@ -266,7 +266,7 @@ namespace MSSQLFunc
                 else
                     query += "MaterialStocks";
                 query += " WITH (NOLOCK) WHERE IdNumber = :PMS5VIdNumber);";
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(query), Expr.ExprWord, true);
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(query), Expr.ExprWord, true);
             }
         }
 
@@ -282,7 +282,7 @@ namespace MSSQLFunc
                 else
                     query += "MaterialStocks";
                 query += " WITH (NOLOCK) WHERE IdNumber = :PMS5VIdNumber);";
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(query), Expr.ExprWord, true);
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(query), Expr.ExprWord, true);
             }
         }
 
@@ -298,7 +298,7 @@ namespace MSSQLFunc
                 else
                     query += "MaterialStocks";
                 query += " WITH (NOLOCK) WHERE IdNumber = :PMS5VIdNumber);";
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(query), Expr.ExprWord, true);
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(query), Expr.ExprWord, true);
             }
         }
 
@@ -314,7 +314,7 @@ namespace MSSQLFunc
                 else
                     query += "MaterialStocks";
                 query += " WITH (NOLOCK) WHERE IdNumber = :PMS5VIdNumber);";
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(query), Expr.ExprWord, true);
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(query), Expr.ExprWord, true);
             }
         }
 
@@ -323,7 +323,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT GrossWeight FROM MaterialStocks WITH (NOLOCK)
                            WHERE IdNumber = :PMS5VIdNumber"), Expr.ExprWord, true);
             }
@@ -334,7 +334,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT NetWeight FROM MaterialStocks WITH (NOLOCK)
                            WHERE IdNumber = :PMS5VIdNumber;"), Expr.ExprWord, true);
             }
@@ -345,7 +345,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT Waste FROM MaterialStocks WITH (NOLOCK)
                            WHERE IdNumber = :PMS5VIdNumber;"), Expr.ExprWord, true);
             }
@@ -356,7 +356,7 @@ namespace MSSQLFunc
             TDBNativeExpression d = (TDBNativeExpression)Expr;
             if (ParserState == TParserState.psCalculate)
             {
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(
                     @"SELECT Volume FROM MaterialStocks WITH (NOLOCK)
                            WHERE IdNumber = :PMS5VIdNumber;"), Expr.ExprWord, true);
             }
@@ -370,7 +370,7 @@ namespace MSSQLFunc
                 // The measure code argument must convert to a number; it is formatted into the SQL
                 // as an integer.
                 long measureCode = Convert.ToInt64(Expr.GetValues(0));
-                Expr.Result = ValueToDBFLT8(d.Handle, ((TDBExpression)d).ParseSQL(string.Format(
+                Expr.Result = ValueToDBFLT8(d.Handle, d.ParseSQL(string.Format(
                     @"SELECT Ratio FROM Measures WITH (NOLOCK)
             WHERE Code = {0};", measureCode)), Expr.ExprWord, true);
             }
