@@ -386,12 +386,12 @@ namespace MSSQLFunc
         public static void ValidateMaterialCode(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
-            int I;
-            int j;
+            int contextKind;
+            int nomenclature;
             int k;
-            int t;
-            int l;
-            string v;
+            int kindCode;
+            int maxLength;
+            string sql;
             string code;
             string digitCode;
             string symbolCode;
@@ -405,19 +405,19 @@ namespace MSSQLFunc
             if (ParserState == TParserState.psCalculate)
             {
                 Expr.Result = false;
-                I           = (int)Expr.GetValues(0);
-                j           = (int)Expr.GetValues(1);
+                contextKind = (int)Expr.GetValues(0);
+                nomenclature = (int)Expr.GetValues(1);
                 code        = Convert.ToString(Expr.GetValues(2)).Trim();
                 // The first argument must be 1..4 and the second a nomenclature number in
                 // 901..1000; anything else raises an invalid parameter error naming the argument.
-                if (I < 1)
-                    throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, I, "ARGA", Expr.ExprWord.Name));
-                if (I > 4)
-                    throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, I, "ARGA", Expr.ExprWord.Name));
-                if (j < 901)
-                    throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, j, "ARGB", Expr.ExprWord.Name));
-                if (j > 1000)
-                    throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, j, "ARGB", Expr.ExprWord.Name));
+                if (contextKind < 1)
+                    throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, contextKind, "ARGA", Expr.ExprWord.Name));
+                if (contextKind > 4)
+                    throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, contextKind, "ARGA", Expr.ExprWord.Name));
+                if (nomenclature < 901)
+                    throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, nomenclature, "ARGB", Expr.ExprWord.Name));
+                if (nomenclature > 1000)
+                    throw new Exception(string.Format(ParseConstants.S_InvalidParamValue, nomenclature, "ARGB", Expr.ExprWord.Name));
                 context     = GetFormContext2(d, true);
                 // Without a form context the result stays false rather than raising an error.
                 if (context == null)
@@ -429,54 +429,54 @@ namespace MSSQLFunc
                 k           = __DecodeANPRxOutput(context, ref sepChar, ref outParams);
                 // A head context needs one decoded value (document id); the row contexts need two
                 // (document id and row number).
-                switch (I)
+                switch (contextKind)
                 {
                     case 1:
                         if (k < 1)
-                            throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContext2Name(d), "1", I));
+                            throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContext2Name(d), "1", contextKind));
                         break;
                     case 2:
                         if (k < 2)
-                            throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContext2Name(d), "2", I));
+                            throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContext2Name(d), "2", contextKind));
                         break;
                     case 3:
                         if (k < 2)
-                            throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContext2Name(d), "2", I));
+                            throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContext2Name(d), "2", contextKind));
                         break;
                     case 4:
                         if (k < 2)
-                            throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContext2Name(d), "2", I));
+                            throw new Exception(string.Format(ParseConstants.S_VarCountErr, GetFormContext2Name(d), "2", contextKind));
                         break;
                 }
-                v           = string.Empty;
-                switch (I)
+                sql         = string.Empty;
+                switch (contextKind)
                 {
                     case 1:
-                        v   = string.Format("SELECT Product FROM StoreDocumentsHead WITH (NOLOCK) WHERE IdNumber = {0}", Convert.ToInt64(outParams[0]));
+                        sql = string.Format("SELECT Product FROM StoreDocumentsHead WITH (NOLOCK) WHERE IdNumber = {0}", Convert.ToInt64(outParams[0]));
                         break;
                     case 2:
-                        v   = string.Format("SELECT Inventory FROM StoreDocumentsRows WITH (NOLOCK) WHERE StoreDocId = {0} AND NumberRow = {1}", Convert.ToInt64(outParams[0]), Convert.ToInt64(outParams[1]));
+                        sql = string.Format("SELECT Inventory FROM StoreDocumentsRows WITH (NOLOCK) WHERE StoreDocId = {0} AND NumberRow = {1}", Convert.ToInt64(outParams[0]), Convert.ToInt64(outParams[1]));
                         break;
                     case 3:
-                        v   = string.Format("SELECT Inventory FROM ArticleVchRows WITH (NOLOCK) WHERE ArticleVoucherId = {0} AND RowNumber = {1}", Convert.ToInt64(outParams[0]), Convert.ToInt64(outParams[1]));
+                        sql = string.Format("SELECT Inventory FROM ArticleVchRows WITH (NOLOCK) WHERE ArticleVoucherId = {0} AND RowNumber = {1}", Convert.ToInt64(outParams[0]), Convert.ToInt64(outParams[1]));
                         break;
                     case 4:
-                        v   = string.Format("SELECT Inventory FROM InvoicesRows WITH (NOLOCK) WHERE InvoiceId = {0} AND RowNumber = {1}", Convert.ToInt64(outParams[0]), Convert.ToInt64(outParams[1]));
+                        sql = string.Format("SELECT Inventory FROM InvoicesRows WITH (NOLOCK) WHERE InvoiceId = {0} AND RowNumber = {1}", Convert.ToInt64(outParams[0]), Convert.ToInt64(outParams[1]));
                         break;
                 }
                 // The first argument picks where the material id comes from: 1 is a document
                 // head's Product, 2 a stock document row, 3 an article voucher row, 4 an invoice
                 // row. The context values are parsed as long and formatted straight into the SQL
                 // text.
-                k           = ValueDBINT(d.Handle, v, Expr.ExprWord, false);
+                k           = ValueDBINT(d.Handle, sql, Expr.ExprWord, false);
                 // No material found for the context leaves the result false.
                 if (Expr.ExprWord.IsNull)
                     return;
                 // ISNULL turns missing codes into empty strings, so the string casts below never
                 // meet DBNull.
-                v           = string.Format(@"SELECT TypeOfMaterialStock, ISNULL(CAST(DigitCode AS VARCHAR(30)), '') AS S1,
+                sql         = string.Format(@"SELECT TypeOfMaterialStock, ISNULL(CAST(DigitCode AS VARCHAR(30)), '') AS S1,
                                ISNULL(SymbolCode, '') AS S2 FROM MaterialStocks WITH (NOLOCk) WHERE IdNumber = {0}", k);
-                dataAdp     = new SqlDataAdapter(v, d.Handle);
+                dataAdp     = new SqlDataAdapter(sql, d.Handle);
                 dataSet     = new DataSet();
                 // The adapter is handed an already open connection so it does not open and close
                 // it itself; opening here keeps the connection open for the rest of the
@@ -504,32 +504,32 @@ namespace MSSQLFunc
                     return;
                 // The material must belong to the nomenclature passed as the second argument; any
                 // other type of stock yields false without further queries.
-                if (j != k)
+                if (nomenclature != k)
                     return;
-                v           = string.Format(@"SELECT KindCode, MaxCodeLength FROM ListOfNomenclatures WITH (NOLOCK)
+                sql         = string.Format(@"SELECT KindCode, MaxCodeLength FROM ListOfNomenclatures WITH (NOLOCK)
                                WHERE Nomenclature = {0}", k);
-                dataAdp     = new SqlDataAdapter(v, d.Handle);
+                dataAdp     = new SqlDataAdapter(sql, d.Handle);
                 dataSet     = new DataSet();
                 dataAdp.Fill(dataSet, "ResultTable");
                 dataTbl     = dataSet.Tables[0];
-                t           = 0;
-                l           = 0;
+                kindCode    = 0;
+                maxLength   = 0;
                 if (dataTbl.Rows.Count > 0)
                 {
                     dRow    = dataTbl.Rows[0];
                     if (dRow[0] is DBNull)
                         return;
-                    t       = (byte)dRow[0];
+                    kindCode = (byte)dRow[0];
                     if (dRow[1] is DBNull)
                         return;
-                    l       = (byte)dRow[1];
+                    maxLength = (byte)dRow[1];
                 }
                 else
                     return;
                 // Only KindCode 2 (symbol code) and 1 (digit code) are compared; any other kind
                 // leaves the result false. A match is a case-insensitive prefix match: the given
                 // code must equal the start of the stored code.
-                switch (t)
+                switch (kindCode)
                 {
                     case 2:
                         k   = code.Length;
@@ -542,7 +542,7 @@ namespace MSSQLFunc
                         // comparing, e.g. "42" with MaxCodeLength 6 becomes "000042", so the code
                         // "0000" matches. A stored code longer than MaxCodeLength makes the pad
                         // count negative and the string constructor throws.
-                        digitCode = new string('0', l - digitCode.Length) + digitCode;
+                        digitCode = new string('0', maxLength - digitCode.Length) + digitCode;
                         k   = code.Length;
                         if (k <= digitCode.Length && code.Equals(digitCode.Substring(0, k), StringComparison.OrdinalIgnoreCase))
                             Expr.Result = true;
