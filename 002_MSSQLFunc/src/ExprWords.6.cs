@@ -557,7 +557,7 @@ namespace MSSQLFunc
             }
         }
 
-        // __DAR(<Код документа>, <Код документооборота>, <Код состояния>)
+        // DAR(<Код документа>, <Код документооборота>, <Код состояния>)
         public static void MatchesRowContext(TExpression Expr, TParserState ParserState)
         {
             TDBNativeExpression d = (TDBNativeExpression)Expr;
