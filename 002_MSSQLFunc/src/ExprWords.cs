@@ -612,7 +612,7 @@ namespace MSSQLFunc
         // The indices follow the SELECT column order, not months: 0 aSUM, 1 bSUM, 2 aSUM1, 3
         // bSUM1, 4 aSUM2, 5 bSUM2, 6..11 sGOD..sGOK2. Changing the SELECT order shifts every
         // mapping below.
-        double[] MonthSums = new double[12];
+        double[] ColumnSums = new double[12];
         if (DT.Rows.Count > 0)
         {
           DataRow DR = DT.Rows[0];
@@ -620,27 +620,27 @@ namespace MSSQLFunc
           for (Num = 0; Num < 12; Num++)
           {
             TempObj = DR[Num];
-            if (TempObj is DBNull) MonthSums[Num] = 0.0;
+            if (TempObj is DBNull) ColumnSums[Num] = 0.0;
             else
-              if (TempObj is double) MonthSums[Num] = (double)TempObj;
-              else MonthSums[Num] = double.Parse(TempObj.ToString());
+              if (TempObj is double) ColumnSums[Num] = (double)TempObj;
+              else ColumnSums[Num] = double.Parse(TempObj.ToString());
           }
         }
         else
-          for (Num = 0; Num < 12; Num++) MonthSums[Num] = 0.0;
+          for (Num = 0; Num < 12; Num++) ColumnSums[Num] = 0.0;
         // A name not listed leaves Result unset.
-        if (s == "GNSFN") Expression.Result = MonthSums[0];
-        else if (s == "GNS1FN") Expression.Result = MonthSums[2];
-        else if (s == "GNS2FN") Expression.Result = MonthSums[4];
-        else if (s == "GODFN" || s == "PODFN") Expression.Result = MonthSums[6];
-        else if (s == "GOKFN" || s == "POKFN") Expression.Result = MonthSums[7];
-        else if (s == "GOD1FN" || s == "POD1FN") Expression.Result = MonthSums[8];
-        else if (s == "GOK1FN" || s == "POK1FN") Expression.Result = MonthSums[9];
-        else if (s == "GOD2FN" || s == "POD2FN") Expression.Result = MonthSums[10];
-        else if (s == "GOK2FN" || s == "POK2FN") Expression.Result = MonthSums[11];
-        else if (s == "SLSFN") Expression.Result = MonthSums[1];
-        else if (s == "SLS1FN") Expression.Result = MonthSums[3];
-        else if (s == "SLS2FN") Expression.Result = MonthSums[5];
+        if (s == "GNSFN") Expression.Result = ColumnSums[0];
+        else if (s == "GNS1FN") Expression.Result = ColumnSums[2];
+        else if (s == "GNS2FN") Expression.Result = ColumnSums[4];
+        else if (s == "GODFN" || s == "PODFN") Expression.Result = ColumnSums[6];
+        else if (s == "GOKFN" || s == "POKFN") Expression.Result = ColumnSums[7];
+        else if (s == "GOD1FN" || s == "POD1FN") Expression.Result = ColumnSums[8];
+        else if (s == "GOK1FN" || s == "POK1FN") Expression.Result = ColumnSums[9];
+        else if (s == "GOD2FN" || s == "POD2FN") Expression.Result = ColumnSums[10];
+        else if (s == "GOK2FN" || s == "POK2FN") Expression.Result = ColumnSums[11];
+        else if (s == "SLSFN") Expression.Result = ColumnSums[1];
+        else if (s == "SLS1FN") Expression.Result = ColumnSums[3];
+        else if (s == "SLS2FN") Expression.Result = ColumnSums[5];
       }
       else
       {
@@ -702,31 +702,31 @@ namespace MSSQLFunc
         SDA.Fill(DS, "ResultTable");
         DataTable DT = DS.Tables[0];
         object TempObj;
-        double[] MonthSums = new double[12];
+        double[] ColumnSums = new double[12];
         if (DT.Rows.Count > 0)
         {
           DataRow DR = DT.Rows[0];
           for (int I = 0; I < 12; I++)
           {
             TempObj = DR[I];
-            if (TempObj is DBNull) MonthSums[I] = 0.0;
+            if (TempObj is DBNull) ColumnSums[I] = 0.0;
             else
-              if (TempObj is double) MonthSums[I] = (double)TempObj;
-              else MonthSums[I] = double.Parse(TempObj.ToString());
+              if (TempObj is double) ColumnSums[I] = (double)TempObj;
+              else ColumnSums[I] = double.Parse(TempObj.ToString());
           }
         }
         else
-          for (int I = 0; I < 12; I++) MonthSums[I] = 0.0;
+          for (int I = 0; I < 12; I++) ColumnSums[I] = 0.0;
         // The same column order applies as in GroupA1. Index 6 is sGOD and index 1 is bSUM.
-        if (s == "MGODFN" || s == "MPODFN") Expression.Result = MonthSums[6];
-        else if (s == "MGOKFN" || s == "MPOKFN") Expression.Result = MonthSums[7];
-        else if (s == "MGOD1FN" || s == "MPOD1FN") Expression.Result = MonthSums[8];
-        else if (s == "MGOK1FN" || s == "MPOK1FN") Expression.Result = MonthSums[9];
-        else if (s == "MGOD2FN" || s == "MPOD2FN") Expression.Result = MonthSums[10];
-        else if (s == "MGOK2FN" || s == "MPOK2FN") Expression.Result = MonthSums[11];
-        else if (s == "MSLSFN") Expression.Result = MonthSums[1];
-        else if (s == "MSLS1FN") Expression.Result = MonthSums[3];
-        else if (s == "MSLS2FN") Expression.Result = MonthSums[5];
+        if (s == "MGODFN" || s == "MPODFN") Expression.Result = ColumnSums[6];
+        else if (s == "MGOKFN" || s == "MPOKFN") Expression.Result = ColumnSums[7];
+        else if (s == "MGOD1FN" || s == "MPOD1FN") Expression.Result = ColumnSums[8];
+        else if (s == "MGOK1FN" || s == "MPOK1FN") Expression.Result = ColumnSums[9];
+        else if (s == "MGOD2FN" || s == "MPOD2FN") Expression.Result = ColumnSums[10];
+        else if (s == "MGOK2FN" || s == "MPOK2FN") Expression.Result = ColumnSums[11];
+        else if (s == "MSLSFN") Expression.Result = ColumnSums[1];
+        else if (s == "MSLS1FN") Expression.Result = ColumnSums[3];
+        else if (s == "MSLS2FN") Expression.Result = ColumnSums[5];
       }
       else
       {
