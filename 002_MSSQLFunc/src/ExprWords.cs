@@ -412,8 +412,7 @@ namespace MSSQLFunc
           }
 
           SqlDataAdapter SDA = new SqlDataAdapter(Sb.ToString(), Expression.Handle);
-          // The account is bound as a string parameter whatever D.Account's type is.
-          SDA.SelectCommand.Parameters.AddWithValue("@Account", Convert.ToString((object)D.Account));
+          SDA.SelectCommand.Parameters.AddWithValue("@Account", D.Account);
           SDA.SelectCommand.Parameters.AddRange(D.Parameters.ToArray());
           DataSet DS = new DataSet();
           // Only a Closed connection is opened here, unlike the != Open checks elsewhere.
