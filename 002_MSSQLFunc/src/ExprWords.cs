@@ -256,9 +256,6 @@ namespace MSSQLFunc
       if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
-        String s = ConceptTools_UpStr(Expression.ExprWord.Name.Trim());
-
-        // Only the marker string is returned; the name read above does not affect it.
         Expression.Result = "!";
       }
     }
@@ -269,7 +266,6 @@ namespace MSSQLFunc
       if (ParserState == TParserState.psCalculate)
       {
         TDBNativeExpression Expression = (TDBNativeExpression)Expr;
-        String s = ConceptTools_UpStr(Expression.ExprWord.Name.Trim());
 
         // "&" is the marker for all elements including unassigned ones, as opposed to "!" above.
         Expression.Result = "&";
