@@ -663,7 +663,6 @@ namespace MSSQLFunc
         // any month from 1 to 12.
         if (AccMonthNum < 1 || AccMonthNum > 12) throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, AccMonthNum, "месец", Expression.ExprWord.Name));
         if (NAtr < 1 || NAtr > 10) throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, NAtr, "ARG2", Expression.ExprWord.Name));
-        int CurAccMonth = AccMonthNum;
 
         StringBuilder Sb = new StringBuilder(
           "SELECT SUM(asm.PND-asm.PNK) AS aSUM,\r\n" +
@@ -688,9 +687,9 @@ namespace MSSQLFunc
         // given month; MPOD/MPOK and MSLS read that month only.
         String s0 = s.Substring(0, 4);
         if (s0 == "MGOD" || s0 == "MGOK")
-          Sb.AppendFormat("  AND (asm.AccMonth >= 1) AND (asm.AccMonth <= {0})", CurAccMonth);
+          Sb.AppendFormat("  AND (asm.AccMonth >= 1) AND (asm.AccMonth <= {0})", AccMonthNum);
         else
-          Sb.AppendFormat("  AND (asm.AccMonth = {0})", CurAccMonth);
+          Sb.AppendFormat("  AND (asm.AccMonth = {0})", AccMonthNum);
         SqlDataAdapter SDA = new SqlDataAdapter(Sb.ToString(), Expression.Handle);
         DataSet DS = new DataSet();
         if (Expression.Handle.State != ConnectionState.Open) Expression.Handle.Open();
