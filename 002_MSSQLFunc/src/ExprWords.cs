@@ -289,10 +289,10 @@ namespace MSSQLFunc
         int I, J;
 
         String s = ConceptTools_UpStr(Expression.ExprWord.Name.Trim());
-        int Params = (int)(Expression.GetValues(0));
+        int FirstValue = (int)(Expression.GetValues(0));
         // When the first value is zero, turnover names return 0 outright and balance names are
         // re-dispatched through the map below. Any other name leaves Result untouched.
-        if (Params == 0)
+        if (FirstValue == 0)
         {
           if (s == "MGOD" || s == "MGOK" ||
             s == "MPOD" || s == "MPOK" ||
