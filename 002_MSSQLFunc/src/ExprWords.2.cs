@@ -146,7 +146,7 @@ namespace MSSQLFunc
         int ExprIndex = (int)(MsSqlExpr.GetValues(0));
 
         string IdAcc;
-        string ReqdInOrderParser;
+        string InOrder;
         string v = ConceptTools_UpX(MsSqlExpr.GetValues(1));
         if (v == "DT")
         {
@@ -157,7 +157,7 @@ namespace MSSQLFunc
             MsSqlExpr.Result = null;
             return;
           }
-          ReqdInOrderParser = GetInOrderForAcc(MsSqlExpr, IdAcc);
+          InOrder = GetInOrderForAcc(MsSqlExpr, IdAcc);
         }
         else
         {
@@ -168,18 +168,18 @@ namespace MSSQLFunc
             MsSqlExpr.Result = null;
             return;
           }
-          ReqdInOrderParser = GetInOrderForAcc(MsSqlExpr, IdAcc);
+          InOrder = GetInOrderForAcc(MsSqlExpr, IdAcc);
         }
 
         char Divider = ' ';
         List<String> _Values = new List<String>();
         __DecodeANPRxOutput(Str, ref Divider, ref _Values);
 
-        if (ExprIndex > ReqdInOrderParser.Length)
+        if (ExprIndex > InOrder.Length)
           MsSqlExpr.Result = null;
         else
         {
-          int apIndex = ConceptTools_Hexen2Int(ReqdInOrderParser[ExprIndex - 1]);
+          int apIndex = ConceptTools_Hexen2Int(InOrder[ExprIndex - 1]);
           if (apIndex < 1 || apIndex > _Values.Count)
             MsSqlExpr.Result = null;
           else
