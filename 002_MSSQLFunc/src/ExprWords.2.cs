@@ -310,8 +310,8 @@ namespace MSSQLFunc
       if (ParserState == TParserState.psCalculate)
       {
         {
-          int _BankCode = Convert.ToInt32(MsSqlExpr.GetValues(0));
-          string tmpStr = String.Format("SELECT ForQuantity FROM Currencies WITH (NOLOCK) WHERE Code = {0}", _BankCode);
+          int CurrencyCode = Convert.ToInt32(MsSqlExpr.GetValues(0));
+          string tmpStr = String.Format("SELECT ForQuantity FROM Currencies WITH (NOLOCK) WHERE Code = {0}", CurrencyCode);
           SqlDataAdapter tbl = new SqlDataAdapter(tmpStr, MsSqlExpr.Handle);
           DataSet ds = new DataSet();
           if (MsSqlExpr.Handle.State != ConnectionState.Open)
