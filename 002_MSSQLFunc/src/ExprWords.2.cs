@@ -242,31 +242,30 @@ namespace MSSQLFunc
         StringBuilder tmpStr = new StringBuilder(
                    String.Format("SELECT CurrencyRate{0}, ForQuantity FROM RatesOfExchange WITH (NOLOCK) WHERE ", KindRate));
         List<SqlParameter> sqlParams = new List<SqlParameter>();
-        String _BankCode = MsSqlExpr.GetValues(1).ToString().Trim();
-        if ((ConceptTools_UpStr(_BankCode) == "NULL") || (_BankCode == string.Empty) || (_BankCode == "0"))
+        String _ArgValue = MsSqlExpr.GetValues(1).ToString().Trim();
+        if ((ConceptTools_UpStr(_ArgValue) == "NULL") || (_ArgValue == string.Empty) || (_ArgValue == "0"))
           tmpStr.Append(" BANK IS NULL");
         else
         {
           tmpStr.Append(" BANK = @Bank");
-          sqlParams.Add(new SqlParameter("@Bank", _BankCode));
+          sqlParams.Add(new SqlParameter("@Bank", _ArgValue));
         }
-        object kc = MsSqlExpr.GetValues(2);
-        _BankCode = Convert.ToString(kc).Trim();
-        if (ConceptTools_UpStr(_BankCode) == "NULL" || (_BankCode == string.Empty) || (_BankCode == "0"))
+        _ArgValue = Convert.ToString(MsSqlExpr.GetValues(2)).Trim();
+        if (ConceptTools_UpStr(_ArgValue) == "NULL" || (_ArgValue == string.Empty) || (_ArgValue == "0"))
           tmpStr.Append(" AND KindCurrency IS NULL");
         else
         {
           tmpStr.Append(" AND KindCurrency = @KindCurrency");
-          sqlParams.Add(new SqlParameter("@KindCurrency", _BankCode));
+          sqlParams.Add(new SqlParameter("@KindCurrency", _ArgValue));
         }
         object d = MsSqlExpr.GetValues(0);
-        _BankCode = (d == null ? null : ConceptTools_StripQuotes((string)d));
-        if (_BankCode == null || ConceptTools_UpStr(_BankCode) == "NULL" || (_BankCode == string.Empty) || (_BankCode == "0"))
+        _ArgValue = (d == null ? null : ConceptTools_StripQuotes((string)d));
+        if (_ArgValue == null || ConceptTools_UpStr(_ArgValue) == "NULL" || (_ArgValue == string.Empty) || (_ArgValue == "0"))
           tmpStr.Append(" AND RateDate IS NULL");
         else
         {
           tmpStr.Append(" AND RateDate = @RateDate");
-          sqlParams.Add(new SqlParameter("@RateDate", _BankCode));
+          sqlParams.Add(new SqlParameter("@RateDate", _ArgValue));
         }
 
         SqlDataAdapter tbl = new SqlDataAdapter(tmpStr.ToString(), MsSqlExpr.Handle);
