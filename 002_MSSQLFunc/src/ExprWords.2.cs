@@ -429,28 +429,28 @@ namespace MSSQLFunc
 
       if (ParserState == TParserState.psCalculate)
       {
-        int In01 = 0;
+        int Column = 0;
         if (j == 2 || j == 3)
         {
-          In01 = (int)(MsSqlExpr.GetValues(4));
+          Column = (int)(MsSqlExpr.GetValues(4));
           switch (j)
           {
             case 2:
-              if (In01 < 1 || In01 > 3)
+              if (Column < 1 || Column > 3)
                 throw new Exception(
-                  String.Format(ParseConstants.S_InvalidParamValue, In01, "колона", MsSqlExpr.ExprWord.Name));
+                  String.Format(ParseConstants.S_InvalidParamValue, Column, "колона", MsSqlExpr.ExprWord.Name));
               break;
             case 3:
-              if (In01 < 1 || In01 > 9)
+              if (Column < 1 || Column > 9)
                 throw new Exception(
-                  String.Format(ParseConstants.S_InvalidParamValue, In01, "колона", MsSqlExpr.ExprWord.Name));
+                  String.Format(ParseConstants.S_InvalidParamValue, Column, "колона", MsSqlExpr.ExprWord.Name));
               break;
           }
         }
         string TableName = _Params1[j, 1];
         string SqlStr = "SELECT SUM(Amount";
         if (j == 2 || j == 3)
-          SqlStr += (In01);
+          SqlStr += (Column);
         SqlStr += String.Format(") AS ResVal FROM {0} WITH (NOLOCK) ", TableName);
         SqlStr += " WHERE Final = 1";
         SqlStr += String.Format(" AND Year{0} = {1}", _Params[j, 1], (MsSqlExpr.GetValues(0)));
@@ -604,10 +604,10 @@ namespace MSSQLFunc
         string wAccount = ConceptTools_UpX(MsSqlExpr.GetValues(0));
         wAccount = ConceptTools_StripQuotes(wAccount);
 
-        int In01 = (int)(MsSqlExpr.GetValues(3));
-        if (In01 < 1 || In01 > 10)
+        int Column = (int)(MsSqlExpr.GetValues(3));
+        if (Column < 1 || Column > 10)
           throw new Exception(
-            String.Format(ParseConstants.S_InvalidParamValue, In01, "колона", MsSqlExpr.ExprWord.Name));
+            String.Format(ParseConstants.S_InvalidParamValue, Column, "колона", MsSqlExpr.ExprWord.Name));
 
         string tmpStr = "SELECT SUM(GND) AS k1, SUM(GNK) AS k2, SUM(GOD) AS k3, SUM(GOK) AS k4,\r\n" +
                   "          SUM(PND) AS k5, SUM(PNK) AS k6, SUM(POD) AS k7, SUM(POK) AS k8,\r\n" +
@@ -629,7 +629,7 @@ namespace MSSQLFunc
         DataTable ResultTable = ds.Tables[0];
         if (ResultTable.Rows.Count > 0)
         {
-          object obj = ResultTable.Rows[0][In01 - 1];
+          object obj = ResultTable.Rows[0][Column - 1];
           if (obj is DBNull)
             MsSqlExpr.Result = 0;
           else
@@ -719,7 +719,7 @@ namespace MSSQLFunc
           MsSqlExpr.Result = v;
         }
         else
-          MsSqlExpr.Result = (int)0;
+          MsSqlExpr.Result = 0;
       }
       else
       {
