@@ -665,26 +665,26 @@ namespace MSSQLFunc
 
         tmpStr += String.Format("ForYear = {0}", _Year);
         List<SqlParameter> sqlParams = new List<SqlParameter>();
-        String _AccDebit = ConceptTools_StripQuotes(ConceptTools_UpX(
+        String _Account = ConceptTools_StripQuotes(ConceptTools_UpX(
                   MsSqlExpr.GetValues(2)));
 
-        if (_AccDebit.Length < 1 || _AccDebit == "NULL" || MsSqlExpr.GetValues(2) == null)
+        if (_Account.Length < 1 || _Account == "NULL" || MsSqlExpr.GetValues(2) == null)
           tmpStr += " AND AccountDebit IS NULL";
         else
         {
           tmpStr += " AND AccountDebit = @AccountDebit";
-          sqlParams.Add(new SqlParameter("@AccountDebit", _AccDebit));
+          sqlParams.Add(new SqlParameter("@AccountDebit", _Account));
         }
 
 
-        _AccDebit = ConceptTools_StripQuotes(ConceptTools_UpX(MsSqlExpr.GetValues(3)));
+        _Account = ConceptTools_StripQuotes(ConceptTools_UpX(MsSqlExpr.GetValues(3)));
 
-        if (_AccDebit.Length < 1 || _AccDebit == "NULL" || MsSqlExpr.GetValues(3) == null)
+        if (_Account.Length < 1 || _Account == "NULL" || MsSqlExpr.GetValues(3) == null)
           tmpStr += " AND AccountCredit IS NULL";
         else
         {
           tmpStr += " AND AccountCredit = @AccountCredit";
-          sqlParams.Add(new SqlParameter("@AccountCredit", _AccDebit));
+          sqlParams.Add(new SqlParameter("@AccountCredit", _Account));
         }
 
         SqlDataAdapter tbl = new SqlDataAdapter(tmpStr, MsSqlExpr.Handle);
