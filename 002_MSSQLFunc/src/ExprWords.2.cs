@@ -655,7 +655,7 @@ namespace MSSQLFunc
         string wordName = ConceptTools_UpStr(MsSqlExpr.ExprWord.Name.Trim());
         int _Year = (int)(MsSqlExpr.GetValues(0));
         int _Month = (int)(MsSqlExpr.GetValues(1));
-        if (_Month < 1 || _Month > ORCount)
+        if (_Month < 1 || _Month > 13)
           throw new Exception(
             String.Format(ParseConstants.S_InvalidParamValue, _Month, "месец", MsSqlExpr.ExprWord.Name));
 

@@ -611,11 +611,11 @@ namespace MSSQLFunc
 
         // Range checks for M, F and M1 run only at compile time; run time trusts them because the
         // column name is built from m1 and f.
-        if (!IsValueInInterval(m, 1, ORCount))
+        if (!IsValueInInterval(m, 1, 13))
           throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, m, "M", "SCElKol"));
         if (!IsValueInInterval(f, 1, 2))
           throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, f, "F", "SCElKol"));
-        if (!IsValueInInterval(m1, 1, ORCount))
+        if (!IsValueInInterval(m1, 1, 13))
           throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, m1, "M1", "SCElKol"));
       }
     }
