@@ -50,9 +50,7 @@ namespace MSSQLFunc
 
         string stmt = String.Format(sql, strings[0], strings[1], Ne.GetValues(0), Ne.GetValues(1));
 
-        double Value = ValueToDBFLT8(Ne.Handle, stmt, Ne.ExprWord, false);
-
-        Ne.Result = Value;
+        Ne.Result = ValueToDBFLT8(Ne.Handle, stmt, Ne.ExprWord, false);
       }
       else
       {
@@ -103,13 +101,11 @@ namespace MSSQLFunc
 
         int bIni = colIni - 1; int bFin = colFin - 1;
         double rsum = 0;
-        double Row = 0;
         for (int i = bIni; i <= bFin; i++)
         {
           // Every entry already passed ConceptTools_IsNumeric above, so double.Parse of the same
           // text (a comma read as a dot) is expected to succeed here.
-          Row = double.Parse(strings[i].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
-          rsum += Row;
+          rsum += double.Parse(strings[i].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         Ne.Result = rsum;
