@@ -636,12 +636,12 @@ namespace MSSQLFunc
 
         // An empty or missing parameter value defaults to month 1. A non-integer stored value
         // makes Int32.Parse throw.
-        string stmt = ValuePDBCHAR(Ne.Handle, sql, Ne.ExprWord, true);
+        string value = ValuePDBCHAR(Ne.Handle, sql, Ne.ExprWord, true);
 
-        if (String.IsNullOrEmpty(stmt))
+        if (String.IsNullOrEmpty(value))
           Ne.Result = 1;
         else
-          Ne.Result = Int32.Parse(stmt);
+          Ne.Result = Int32.Parse(value);
       }
     }
 
