@@ -44,7 +44,7 @@ namespace MSSQLFunc
           throw new Exception(String.Format(ParseConstants.S_InvalidVar, strings[1], "глава", GetFormContext2Name(Ne)));
 
         // Context supplies group and head codes, checked as integers above; formula arguments
-        // supply row and column, typed as Int at compile time. All four go into the SQL text, so
+        // supply row and column, typed as integers in psCheck. All four go into the SQL text, so
         // the integer checks are what keep the statement well formed.
         string sql = "SELECT Amount FROM CalcAccAnalysesRows WITH (NOLOCK) WHERE GroupId = {0} AND HeadId = {1} AND RowId = {2} AND ColumnId = {3}";
 
@@ -569,8 +569,8 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      // m, f and m1 are read before the state check because both branches use them: compile-time
-      // validation ranges them, and run time builds the SQL from them.
+      // m, f and m1 are read before the state check because both branches use them: psCheck
+      // ranges them, and psCalculate builds the SQL from them.
       short m = (short)(int)Ne.GetValues(1);
       short f = (short)(int)Ne.GetValues(5);
       short m1 = (short)(int)Ne.GetValues(6);
@@ -605,7 +605,7 @@ namespace MSSQLFunc
         CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(5));
         CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(6));
 
-        // Range checks for M, F and M1 run only at compile time; run time trusts them because the
+        // Range checks for M, F and M1 run only in psCheck; psCalculate trusts them because the
         // column name is built from m1 and f.
         if (!IsValueInInterval(m, 1, 13))
           throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, m, "M", "SCElKol"));
