@@ -592,7 +592,7 @@ namespace MSSQLFunc
 
             // Fifteen field names, held as a plain array in FieldNames. Their positions are fixed
             // by this order, so inserting a name shifts every later index.
-            var localFieldNames = new string[]
+            FieldNames = new string[]
             {
                 "AnElValue1",
                 "AnElValue2",
@@ -610,7 +610,6 @@ namespace MSSQLFunc
                 "Digit3",
                 "TextSign"
             };
-            FieldNames = localFieldNames;
             // A CultureInfo built from an LCID is a writable copy, so its number and date formats
             // can be changed without touching the shared read-only culture object. Other cultural
             // settings of the current thread are kept.
@@ -704,9 +703,8 @@ namespace MSSQLFunc
 
 
 
-            // CURDATE takes no arguments and returns a string. The text of that string follows the
-            // dd.MM.yyyy short date pattern set above only if _CURDATE formats with the current
-            // culture.
+            // CURDATE takes no arguments and returns a string. _CURDATE formats it with
+            // ParseConstants.CommonDateFormat, not with the short date pattern set above.
             AddExprWord(new DBNativeParser.TStringFunction("CURDATE", new DBNativeParser.TEvaluateProc(_CURDATE), 0), "2", 101);
 
 
