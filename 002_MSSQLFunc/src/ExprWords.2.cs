@@ -402,29 +402,29 @@ namespace MSSQLFunc
     {
       TDBNativeExpression MsSqlExpr = (TDBNativeExpression)Expr;
 
-      string[,] _Params;
-      _Params = new string[4, 2];
-      _Params[0, 0] = "BAL";
-      _Params[0, 1] = "Balance";
-      _Params[1, 0] = "OPR";
-      _Params[1, 1] = "StIncExp";
-      _Params[2, 0] = "OPP";
-      _Params[2, 1] = "RepMonStream";
-      _Params[3, 0] = "OSK";
-      _Params[3, 1] = "RepOwnCap";
-      string[,] _Params1;
-      _Params1 = new string[4, 2];
-      _Params1[0, 0] = "BAL";
-      _Params1[0, 1] = "CalcBalancesRows";
-      _Params1[1, 0] = "OPR";
-      _Params1[1, 1] = "CalcStIncExpRows";
-      _Params1[2, 0] = "OPP";
-      _Params1[2, 1] = "CalcRepMonStreamRows";
-      _Params1[3, 0] = "OSK";
-      _Params1[3, 1] = "CalcRepOwnCapRows";
+      string[,] _KindNames;
+      _KindNames = new string[4, 2];
+      _KindNames[0, 0] = "BAL";
+      _KindNames[0, 1] = "Balance";
+      _KindNames[1, 0] = "OPR";
+      _KindNames[1, 1] = "StIncExp";
+      _KindNames[2, 0] = "OPP";
+      _KindNames[2, 1] = "RepMonStream";
+      _KindNames[3, 0] = "OSK";
+      _KindNames[3, 1] = "RepOwnCap";
+      string[,] _TableNames;
+      _TableNames = new string[4, 2];
+      _TableNames[0, 0] = "BAL";
+      _TableNames[0, 1] = "CalcBalancesRows";
+      _TableNames[1, 0] = "OPR";
+      _TableNames[1, 1] = "CalcStIncExpRows";
+      _TableNames[2, 0] = "OPP";
+      _TableNames[2, 1] = "CalcRepMonStreamRows";
+      _TableNames[3, 0] = "OSK";
+      _TableNames[3, 1] = "CalcRepOwnCapRows";
       int j = 0;
       for (int i = 0; i < 4; i++)
-        if (ConceptTools_UpStr(MsSqlExpr.ExprWord.Name).Trim() == _Params[i, 0])
+        if (ConceptTools_UpStr(MsSqlExpr.ExprWord.Name).Trim() == _KindNames[i, 0])
           j = i;
 
       if (ParserState == TParserState.psCalculate)
@@ -447,15 +447,15 @@ namespace MSSQLFunc
               break;
           }
         }
-        string TableName = _Params1[j, 1];
+        string TableName = _TableNames[j, 1];
         string SqlStr = "SELECT SUM(Amount";
         if (j == 2 || j == 3)
           SqlStr += (Column);
         SqlStr += String.Format(") AS ResVal FROM {0} WITH (NOLOCK) ", TableName);
         SqlStr += " WHERE Final = 1";
-        SqlStr += String.Format(" AND Year{0} = {1}", _Params[j, 1], (MsSqlExpr.GetValues(0)));
+        SqlStr += String.Format(" AND Year{0} = {1}", _KindNames[j, 1], (MsSqlExpr.GetValues(0)));
         SqlStr += String.Format(" AND ForMonth = {0}", (MsSqlExpr.GetValues(1)));
-        SqlStr += String.Format(" AND Kind{0} = {1}", _Params[j, 1], (MsSqlExpr.GetValues(2)));
+        SqlStr += String.Format(" AND Kind{0} = {1}", _KindNames[j, 1], (MsSqlExpr.GetValues(2)));
         SqlStr += String.Format(" AND RowId = {0}", (MsSqlExpr.GetValues(3)));
         MsSqlExpr.Result = ValueToDBFLT8(MsSqlExpr.Handle, SqlStr, MsSqlExpr.ExprWord, false);
         if (MsSqlExpr.ExprWord.IsNull)
