@@ -146,7 +146,7 @@ namespace MSSQLFunc
         int ExprIndex = (int)(MsSqlExpr.GetValues(0));
 
         string IdAcc;
-        string ReqdInOrderParser;
+        string InOrder;
         string v = ConceptTools_UpX(MsSqlExpr.GetValues(1));
         if (v == "DT")
         {
@@ -157,7 +157,7 @@ namespace MSSQLFunc
             MsSqlExpr.Result = null;
             return;
           }
-          ReqdInOrderParser = GetInOrderForAcc(MsSqlExpr, IdAcc);
+          InOrder = GetInOrderForAcc(MsSqlExpr, IdAcc);
         }
         else
         {
@@ -168,18 +168,18 @@ namespace MSSQLFunc
             MsSqlExpr.Result = null;
             return;
           }
-          ReqdInOrderParser = GetInOrderForAcc(MsSqlExpr, IdAcc);
+          InOrder = GetInOrderForAcc(MsSqlExpr, IdAcc);
         }
 
         char Divider = ' ';
         List<String> _Values = new List<String>();
         __DecodeANPRxOutput(Str, ref Divider, ref _Values);
 
-        if (ExprIndex > ReqdInOrderParser.Length)
+        if (ExprIndex > InOrder.Length)
           MsSqlExpr.Result = null;
         else
         {
-          int apIndex = ConceptTools_Hexen2Int(ReqdInOrderParser[ExprIndex - 1]);
+          int apIndex = ConceptTools_Hexen2Int(InOrder[ExprIndex - 1]);
           if (apIndex < 1 || apIndex > _Values.Count)
             MsSqlExpr.Result = null;
           else
@@ -242,31 +242,30 @@ namespace MSSQLFunc
         StringBuilder tmpStr = new StringBuilder(
                    String.Format("SELECT CurrencyRate{0}, ForQuantity FROM RatesOfExchange WITH (NOLOCK) WHERE ", KindRate));
         List<SqlParameter> sqlParams = new List<SqlParameter>();
-        String _BankCode = MsSqlExpr.GetValues(1).ToString().Trim();
-        if ((ConceptTools_UpStr(_BankCode) == "NULL") || (_BankCode == string.Empty) || (_BankCode == "0"))
+        String _ArgValue = MsSqlExpr.GetValues(1).ToString().Trim();
+        if ((ConceptTools_UpStr(_ArgValue) == "NULL") || (_ArgValue == string.Empty) || (_ArgValue == "0"))
           tmpStr.Append(" BANK IS NULL");
         else
         {
           tmpStr.Append(" BANK = @Bank");
-          sqlParams.Add(new SqlParameter("@Bank", _BankCode));
+          sqlParams.Add(new SqlParameter("@Bank", _ArgValue));
         }
-        object kc = MsSqlExpr.GetValues(2);
-        _BankCode = Convert.ToString(kc).Trim();
-        if (ConceptTools_UpStr(_BankCode) == "NULL" || (_BankCode == string.Empty) || (_BankCode == "0"))
+        _ArgValue = Convert.ToString(MsSqlExpr.GetValues(2)).Trim();
+        if (ConceptTools_UpStr(_ArgValue) == "NULL" || (_ArgValue == string.Empty) || (_ArgValue == "0"))
           tmpStr.Append(" AND KindCurrency IS NULL");
         else
         {
           tmpStr.Append(" AND KindCurrency = @KindCurrency");
-          sqlParams.Add(new SqlParameter("@KindCurrency", _BankCode));
+          sqlParams.Add(new SqlParameter("@KindCurrency", _ArgValue));
         }
         object d = MsSqlExpr.GetValues(0);
-        _BankCode = (d == null ? null : ConceptTools_StripQuotes((string)d));
-        if (_BankCode == null || ConceptTools_UpStr(_BankCode) == "NULL" || (_BankCode == string.Empty) || (_BankCode == "0"))
+        _ArgValue = (d == null ? null : ConceptTools_StripQuotes((string)d));
+        if (_ArgValue == null || ConceptTools_UpStr(_ArgValue) == "NULL" || (_ArgValue == string.Empty) || (_ArgValue == "0"))
           tmpStr.Append(" AND RateDate IS NULL");
         else
         {
           tmpStr.Append(" AND RateDate = @RateDate");
-          sqlParams.Add(new SqlParameter("@RateDate", _BankCode));
+          sqlParams.Add(new SqlParameter("@RateDate", _ArgValue));
         }
 
         SqlDataAdapter tbl = new SqlDataAdapter(tmpStr.ToString(), MsSqlExpr.Handle);
@@ -310,8 +309,8 @@ namespace MSSQLFunc
       if (ParserState == TParserState.psCalculate)
       {
         {
-          int _BankCode = Convert.ToInt32(MsSqlExpr.GetValues(0));
-          string tmpStr = String.Format("SELECT ForQuantity FROM Currencies WITH (NOLOCK) WHERE Code = {0}", _BankCode);
+          int CurrencyCode = Convert.ToInt32(MsSqlExpr.GetValues(0));
+          string tmpStr = String.Format("SELECT ForQuantity FROM Currencies WITH (NOLOCK) WHERE Code = {0}", CurrencyCode);
           SqlDataAdapter tbl = new SqlDataAdapter(tmpStr, MsSqlExpr.Handle);
           DataSet ds = new DataSet();
           if (MsSqlExpr.Handle.State != ConnectionState.Open)
@@ -403,60 +402,60 @@ namespace MSSQLFunc
     {
       TDBNativeExpression MsSqlExpr = (TDBNativeExpression)Expr;
 
-      string[,] _Params;
-      _Params = new string[4, 2];
-      _Params[0, 0] = "BAL";
-      _Params[0, 1] = "Balance";
-      _Params[1, 0] = "OPR";
-      _Params[1, 1] = "StIncExp";
-      _Params[2, 0] = "OPP";
-      _Params[2, 1] = "RepMonStream";
-      _Params[3, 0] = "OSK";
-      _Params[3, 1] = "RepOwnCap";
-      string[,] _Params1;
-      _Params1 = new string[4, 2];
-      _Params1[0, 0] = "BAL";
-      _Params1[0, 1] = "CalcBalancesRows";
-      _Params1[1, 0] = "OPR";
-      _Params1[1, 1] = "CalcStIncExpRows";
-      _Params1[2, 0] = "OPP";
-      _Params1[2, 1] = "CalcRepMonStreamRows";
-      _Params1[3, 0] = "OSK";
-      _Params1[3, 1] = "CalcRepOwnCapRows";
+      string[,] _KindNames;
+      _KindNames = new string[4, 2];
+      _KindNames[0, 0] = "BAL";
+      _KindNames[0, 1] = "Balance";
+      _KindNames[1, 0] = "OPR";
+      _KindNames[1, 1] = "StIncExp";
+      _KindNames[2, 0] = "OPP";
+      _KindNames[2, 1] = "RepMonStream";
+      _KindNames[3, 0] = "OSK";
+      _KindNames[3, 1] = "RepOwnCap";
+      string[,] _TableNames;
+      _TableNames = new string[4, 2];
+      _TableNames[0, 0] = "BAL";
+      _TableNames[0, 1] = "CalcBalancesRows";
+      _TableNames[1, 0] = "OPR";
+      _TableNames[1, 1] = "CalcStIncExpRows";
+      _TableNames[2, 0] = "OPP";
+      _TableNames[2, 1] = "CalcRepMonStreamRows";
+      _TableNames[3, 0] = "OSK";
+      _TableNames[3, 1] = "CalcRepOwnCapRows";
       int j = 0;
       for (int i = 0; i < 4; i++)
-        if (ConceptTools_UpStr(MsSqlExpr.ExprWord.Name).Trim() == _Params[i, 0])
+        if (ConceptTools_UpStr(MsSqlExpr.ExprWord.Name).Trim() == _KindNames[i, 0])
           j = i;
 
       if (ParserState == TParserState.psCalculate)
       {
-        int In01 = 0;
+        int Column = 0;
         if (j == 2 || j == 3)
         {
-          In01 = (int)(MsSqlExpr.GetValues(4));
+          Column = (int)(MsSqlExpr.GetValues(4));
           switch (j)
           {
             case 2:
-              if (In01 < 1 || In01 > 3)
+              if (Column < 1 || Column > 3)
                 throw new Exception(
-                  String.Format(ParseConstants.S_InvalidParamValue, In01, "колона", MsSqlExpr.ExprWord.Name));
+                  String.Format(ParseConstants.S_InvalidParamValue, Column, "колона", MsSqlExpr.ExprWord.Name));
               break;
             case 3:
-              if (In01 < 1 || In01 > 9)
+              if (Column < 1 || Column > 9)
                 throw new Exception(
-                  String.Format(ParseConstants.S_InvalidParamValue, In01, "колона", MsSqlExpr.ExprWord.Name));
+                  String.Format(ParseConstants.S_InvalidParamValue, Column, "колона", MsSqlExpr.ExprWord.Name));
               break;
           }
         }
-        string TableName = _Params1[j, 1];
+        string TableName = _TableNames[j, 1];
         string SqlStr = "SELECT SUM(Amount";
         if (j == 2 || j == 3)
-          SqlStr += (In01);
+          SqlStr += (Column);
         SqlStr += String.Format(") AS ResVal FROM {0} WITH (NOLOCK) ", TableName);
         SqlStr += " WHERE Final = 1";
-        SqlStr += String.Format(" AND Year{0} = {1}", _Params[j, 1], (MsSqlExpr.GetValues(0)));
+        SqlStr += String.Format(" AND Year{0} = {1}", _KindNames[j, 1], (MsSqlExpr.GetValues(0)));
         SqlStr += String.Format(" AND ForMonth = {0}", (MsSqlExpr.GetValues(1)));
-        SqlStr += String.Format(" AND Kind{0} = {1}", _Params[j, 1], (MsSqlExpr.GetValues(2)));
+        SqlStr += String.Format(" AND Kind{0} = {1}", _KindNames[j, 1], (MsSqlExpr.GetValues(2)));
         SqlStr += String.Format(" AND RowId = {0}", (MsSqlExpr.GetValues(3)));
         MsSqlExpr.Result = ValueToDBFLT8(MsSqlExpr.Handle, SqlStr, MsSqlExpr.ExprWord, false);
         if (MsSqlExpr.ExprWord.IsNull)
@@ -605,10 +604,10 @@ namespace MSSQLFunc
         string wAccount = ConceptTools_UpX(MsSqlExpr.GetValues(0));
         wAccount = ConceptTools_StripQuotes(wAccount);
 
-        int In01 = (int)(MsSqlExpr.GetValues(3));
-        if (In01 < 1 || In01 > 10)
+        int Column = (int)(MsSqlExpr.GetValues(3));
+        if (Column < 1 || Column > 10)
           throw new Exception(
-            String.Format(ParseConstants.S_InvalidParamValue, In01, "колона", MsSqlExpr.ExprWord.Name));
+            String.Format(ParseConstants.S_InvalidParamValue, Column, "колона", MsSqlExpr.ExprWord.Name));
 
         string tmpStr = "SELECT SUM(GND) AS k1, SUM(GNK) AS k2, SUM(GOD) AS k3, SUM(GOK) AS k4,\r\n" +
                   "          SUM(PND) AS k5, SUM(PNK) AS k6, SUM(POD) AS k7, SUM(POK) AS k8,\r\n" +
@@ -630,7 +629,7 @@ namespace MSSQLFunc
         DataTable ResultTable = ds.Tables[0];
         if (ResultTable.Rows.Count > 0)
         {
-          object obj = ResultTable.Rows[0][In01 - 1];
+          object obj = ResultTable.Rows[0][Column - 1];
           if (obj is DBNull)
             MsSqlExpr.Result = 0;
           else
@@ -656,7 +655,7 @@ namespace MSSQLFunc
         string wordName = ConceptTools_UpStr(MsSqlExpr.ExprWord.Name.Trim());
         int _Year = (int)(MsSqlExpr.GetValues(0));
         int _Month = (int)(MsSqlExpr.GetValues(1));
-        if (_Month < 1 || _Month > ORCount)
+        if (_Month < 1 || _Month > 13)
           throw new Exception(
             String.Format(ParseConstants.S_InvalidParamValue, _Month, "месец", MsSqlExpr.ExprWord.Name));
 
@@ -666,26 +665,26 @@ namespace MSSQLFunc
 
         tmpStr += String.Format("ForYear = {0}", _Year);
         List<SqlParameter> sqlParams = new List<SqlParameter>();
-        String _AccDebit = ConceptTools_StripQuotes(ConceptTools_UpX(
+        String _Account = ConceptTools_StripQuotes(ConceptTools_UpX(
                   MsSqlExpr.GetValues(2)));
 
-        if (_AccDebit.Length < 1 || _AccDebit == "NULL" || MsSqlExpr.GetValues(2) == null)
+        if (_Account.Length < 1 || _Account == "NULL" || MsSqlExpr.GetValues(2) == null)
           tmpStr += " AND AccountDebit IS NULL";
         else
         {
           tmpStr += " AND AccountDebit = @AccountDebit";
-          sqlParams.Add(new SqlParameter("@AccountDebit", _AccDebit));
+          sqlParams.Add(new SqlParameter("@AccountDebit", _Account));
         }
 
 
-        _AccDebit = ConceptTools_StripQuotes(ConceptTools_UpX(MsSqlExpr.GetValues(3)));
+        _Account = ConceptTools_StripQuotes(ConceptTools_UpX(MsSqlExpr.GetValues(3)));
 
-        if (_AccDebit.Length < 1 || _AccDebit == "NULL" || MsSqlExpr.GetValues(3) == null)
+        if (_Account.Length < 1 || _Account == "NULL" || MsSqlExpr.GetValues(3) == null)
           tmpStr += " AND AccountCredit IS NULL";
         else
         {
           tmpStr += " AND AccountCredit = @AccountCredit";
-          sqlParams.Add(new SqlParameter("@AccountCredit", _AccDebit));
+          sqlParams.Add(new SqlParameter("@AccountCredit", _Account));
         }
 
         SqlDataAdapter tbl = new SqlDataAdapter(tmpStr, MsSqlExpr.Handle);
@@ -720,7 +719,7 @@ namespace MSSQLFunc
           MsSqlExpr.Result = v;
         }
         else
-          MsSqlExpr.Result = (int)0;
+          MsSqlExpr.Result = 0;
       }
       else
       {

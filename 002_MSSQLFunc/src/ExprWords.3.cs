@@ -44,15 +44,13 @@ namespace MSSQLFunc
           throw new Exception(String.Format(ParseConstants.S_InvalidVar, strings[1], "глава", GetFormContext2Name(Ne)));
 
         // Context supplies group and head codes, checked as integers above; formula arguments
-        // supply row and column, typed as Int at compile time. All four go into the SQL text, so
+        // supply row and column, typed as integers in psCheck. All four go into the SQL text, so
         // the integer checks are what keep the statement well formed.
         string sql = "SELECT Amount FROM CalcAccAnalysesRows WITH (NOLOCK) WHERE GroupId = {0} AND HeadId = {1} AND RowId = {2} AND ColumnId = {3}";
 
         string stmt = String.Format(sql, strings[0], strings[1], Ne.GetValues(0), Ne.GetValues(1));
 
-        double Value = ValueToDBFLT8(Ne.Handle, stmt, Ne.ExprWord, false);
-
-        Ne.Result = Value;
+        Ne.Result = ValueToDBFLT8(Ne.Handle, stmt, Ne.ExprWord, false);
       }
       else
       {
@@ -103,13 +101,11 @@ namespace MSSQLFunc
 
         int bIni = colIni - 1; int bFin = colFin - 1;
         double rsum = 0;
-        double Row = 0;
         for (int i = bIni; i <= bFin; i++)
         {
           // Every entry already passed ConceptTools_IsNumeric above, so double.Parse of the same
           // text (a comma read as a dot) is expected to succeed here.
-          Row = double.Parse(strings[i].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
-          rsum += Row;
+          rsum += double.Parse(strings[i].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         Ne.Result = rsum;
@@ -573,8 +569,8 @@ namespace MSSQLFunc
     {
       TDBNativeExpression Ne = (TDBNativeExpression)Expr;
 
-      // m, f and m1 are read before the state check because both branches use them: compile-time
-      // validation ranges them, and run time builds the SQL from them.
+      // m, f and m1 are read before the state check because both branches use them: psCheck
+      // ranges them, and psCalculate builds the SQL from them.
       short m = (short)(int)Ne.GetValues(1);
       short f = (short)(int)Ne.GetValues(5);
       short m1 = (short)(int)Ne.GetValues(6);
@@ -609,13 +605,13 @@ namespace MSSQLFunc
         CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(5));
         CommonProcs.CompatibileTypes(Ne.ExprWord, TExprValueType.evtInteger, Ne.GetExprValueTypes(6));
 
-        // Range checks for M, F and M1 run only at compile time; run time trusts them because the
+        // Range checks for M, F and M1 run only in psCheck; psCalculate trusts them because the
         // column name is built from m1 and f.
-        if (!IsValueInInterval(m, 1, ORCount))
+        if (!IsValueInInterval(m, 1, 13))
           throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, m, "M", "SCElKol"));
         if (!IsValueInInterval(f, 1, 2))
           throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, f, "F", "SCElKol"));
-        if (!IsValueInInterval(m1, 1, ORCount))
+        if (!IsValueInInterval(m1, 1, 13))
           throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, m1, "M1", "SCElKol"));
       }
     }
@@ -640,12 +636,12 @@ namespace MSSQLFunc
 
         // An empty or missing parameter value defaults to month 1. A non-integer stored value
         // makes Int32.Parse throw.
-        string stmt = ValuePDBCHAR(Ne.Handle, sql, Ne.ExprWord, true);
+        string value = ValuePDBCHAR(Ne.Handle, sql, Ne.ExprWord, true);
 
-        if (String.IsNullOrEmpty(stmt))
+        if (String.IsNullOrEmpty(value))
           Ne.Result = 1;
         else
-          Ne.Result = Int32.Parse(stmt);
+          Ne.Result = Int32.Parse(value);
       }
     }
 
