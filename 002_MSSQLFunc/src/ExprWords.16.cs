@@ -560,7 +560,7 @@ namespace MSSQLFunc
           Field = "AccAmount1";
           DateField = "Maturity";
         }
-        else if (IsValueInInterval(KindPayDoc, 12, ORCount))
+        else if (IsValueInInterval(KindPayDoc, 12, 13))
         {
           TblName = "CurrencyRevaluation";
           Field = "CurrTranslDifference";
@@ -617,7 +617,7 @@ namespace MSSQLFunc
         if (!IsValueInInterval(Month, 1, 12))
           throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, Month,
             "ARGA", NExpr.ExprWord.Name));
-        if (!IsValueInInterval(KindPayDoc, 1, ORCount) && !IsValueInInterval(KindPayDoc, 19, 20) &&
+        if (!IsValueInInterval(KindPayDoc, 1, 13) && !IsValueInInterval(KindPayDoc, 19, 20) &&
           KindPayDoc != 22 && KindPayDoc != 23)
           throw new Exception(String.Format(ParseConstants.S_InvalidParamValue, KindPayDoc,
             "ARGB", NExpr.ExprWord.Name));

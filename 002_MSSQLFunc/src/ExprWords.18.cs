@@ -479,7 +479,7 @@ namespace MSSQLFunc
             return double.TryParse(text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result);
         }
 
-        private static int ConceptTools_Hexen2Int(char ch)
+        private static int ConceptTools_Hex2Int(char ch)
         {
             return int.Parse(ch.ToString(), NumberStyles.AllowHexSpecifier);
         }

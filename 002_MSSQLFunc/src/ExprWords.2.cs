@@ -179,7 +179,7 @@ namespace MSSQLFunc
           MsSqlExpr.Result = null;
         else
         {
-          int apIndex = ConceptTools_Hexen2Int(InOrder[ExprIndex - 1]);
+          int apIndex = ConceptTools_Hex2Int(InOrder[ExprIndex - 1]);
           if (apIndex < 1 || apIndex > _Values.Count)
             MsSqlExpr.Result = null;
           else

@@ -204,8 +204,8 @@ namespace MSSQLFunc
                 }
                 else
                 {
-                    // A constant equal to ORCount yields 0 without querying the database.
-                    if (ArgCatIsConstant && (ArgCatValue == ORCount))
+                    // A constant of 13 yields 0 without querying the database.
+                    if (ArgCatIsConstant && (ArgCatValue == 13))
                     {
                         WordExpr.Result = 0;
                         return;
