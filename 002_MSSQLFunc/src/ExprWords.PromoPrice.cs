@@ -251,7 +251,7 @@ namespace MSSQLFunc
         #endregion
 
 
-        #region _BPDISP
+        #region Value checks
 
         /// <summary>
         /// Returns true when v equals any element of va. An empty array gives false.

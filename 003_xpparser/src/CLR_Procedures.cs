@@ -13,7 +13,7 @@ namespace xp_parser
 {
   public class CLR_Procedures
   {
-    #region xmlFile
+    #region Parser procedures
 
     /// <summary>
     /// Static, so it is shared by every connection using this AppDomain and lives until the
